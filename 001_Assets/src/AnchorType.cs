@@ -1,0 +1,7 @@
+public enum AnchorType
+{
+    Left,
+    Right,
+    Bottom,
+    Top
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.API
+{
+    public enum MediaType
+    {
+        Movie,
+        TVShowEpisode,
+        Custom
+    }
+}

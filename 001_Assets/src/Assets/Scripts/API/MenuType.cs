@@ -1,0 +1,9 @@
+namespace Assets.Scripts.API
+{
+    public enum MenuType
+    {
+        Menu,
+        Category,
+        Item
+    }
+}

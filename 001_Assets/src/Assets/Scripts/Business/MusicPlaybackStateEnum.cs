@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Business
+{
+    public enum MusicPlaybackStateEnum
+    {
+        Stopped,
+        Playing,
+        Paused
+    }
+}

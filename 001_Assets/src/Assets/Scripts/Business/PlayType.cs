@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Business
+{
+    /// <summary>
+    /// How the media is played.
+    /// </summary>
+    public enum PlayType
+    {
+        Natif,
+        Stream,
+        Remote
+    }
+}

@@ -1,0 +1,13 @@
+namespace Assets.Scripts.Business
+{
+    /// <summary>
+    /// The behaviour mode of the application.
+    /// </summary>
+    public enum RenvetecBehaviourModeEnum
+    {
+        Standard,
+        ReadOnly,
+        Integrator,
+        Administrator
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Business
+{
+    public enum RescrapTypeEnum
+    {
+        Unknown,
+        MovieToMovie,
+        MovieToTVShow,
+        TVShowEpisodesToTVShowEpisodes
+    }
+}

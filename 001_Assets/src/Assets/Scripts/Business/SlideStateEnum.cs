@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Business
+{
+    public enum SlideStateEnum
+    {
+        Hidden,
+        Visible,
+        FadeIn,
+        FadeOut
+    }
+}

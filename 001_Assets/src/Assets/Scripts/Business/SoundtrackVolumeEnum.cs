@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Business
+{
+    public enum SoundtrackVolumeEnum
+    {
+        Minimum,
+        Low,
+        Medium,
+        High,
+        Maximum
+    }
+}

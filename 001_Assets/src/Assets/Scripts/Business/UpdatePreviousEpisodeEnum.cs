@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Business
+{
+    public enum UpdatePreviousEpisodeEnum
+    {
+        Ask,
+        Always,
+        Never
+    }
+}

@@ -1,0 +1,7 @@
+public enum GradientDir
+{
+    Vertical,
+    Horizontal,
+    DiagonalLeftToRight,
+    DiagonalRightToLeft
+}

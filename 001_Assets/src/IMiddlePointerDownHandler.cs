@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IMiddlePointerDownHandler : IEventSystemHandler
+{
+    void OnMiddlePointerDown(PointerEventData data);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IMiddlePointerUpHandler : IEventSystemHandler
+{
+    void OnMiddlePointerUp(PointerEventData data);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IRightPointerDownHandler : IEventSystemHandler
+{
+    void OnRightPointerDown(PointerEventData data);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IRightPointerUpHandler : IEventSystemHandler
+{
+    void OnRightPointerUp(PointerEventData data);
+}

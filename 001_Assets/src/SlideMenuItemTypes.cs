@@ -1,0 +1,5 @@
+public enum SlideMenuItemTypes
+{
+    Button,
+    Text
+}

@@ -1,0 +1,6 @@
+public enum TweenMethod
+{
+    Manual,
+    From,
+    To
+}
