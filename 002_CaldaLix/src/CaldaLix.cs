@@ -53,7 +53,7 @@ namespace CaldaLix
             var meanVolumeDbLine = output.Where(x => x.Contains("mean_volume")).SingleOrDefault();
             // A line such as "mean_volume: -20.3 dB" is split after the colon and cut at the "d"
             // of "dB", leaving "-20.3" once spaces are removed.
-            var meanVolumeDbString = meanVolumeDbLine.Split(':')[1].Split('d')[0].Replace(" ", string.Empty);
+            var meanVolumeDbString = meanVolumeDbLine?.Split(':')[1].Split('d')[0].Replace(" ", string.Empty);
 
             float meanVolumeFileDb;
             if (float.TryParse(meanVolumeDbString, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out meanVolumeFileDb))
@@ -73,7 +73,8 @@ namespace CaldaLix
                 return ProcessName + " " + process.StartInfo.Arguments;
             }
 
-            // Null means the measured level could not be parsed, and the second run never started.
+            // Null means the measured level was missing (no audio stream) or could not be parsed,
+            // and the second run never started.
             return null;
         }
 
@@ -98,8 +99,8 @@ namespace CaldaLix
                 return fadeOutString;
             }
 
-            // With no fades the filter string ends in "dB,", followed by the closing quote.
-            return string.Empty;
+            // With no fades, ffmpeg's pass-through filter follows the "dB," of the volume filter.
+            return "anull";
         }
 
         public static void ConvertOnTheFly(string inputPath, string outputPath)

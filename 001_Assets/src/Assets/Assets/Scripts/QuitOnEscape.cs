@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Assets.Assets.Scripts
+namespace Assets.Scripts
 {
     public class QuitOnEscape : MonoBehaviour
     {
