@@ -5,7 +5,6 @@ using Assets.Scripts.Framework;
 using ExtensionMethods.String;
 using JsonFx.Json;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,0 +1,42 @@
+// Part of the engine stand-in (UnityEngine.Events): UnityAction and UnityEvent with runtime listeners.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>Marks the events, which Instantiate gives fresh to a copy (runtime listeners are not copied).</summary>
+    internal interface IEngineEvent
+    {
+    }
+
+    /// <summary>A list of listeners called in the order they were added.</summary>
+    [Serializable]
+    public partial class UnityEvent : IEngineEvent
+    {
+        private readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { _listeners.Add(call); }
+
+        public void Invoke()
+        {
+            foreach (var l in _listeners.ToArray()) l();
+        }
+    }
+
+    [Serializable]
+    public partial class UnityEvent<T0> : IEngineEvent
+    {
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var l in _listeners.ToArray()) l(arg0);
+        }
+    }
+}
