@@ -1,8 +1,5 @@
 using Assets.Scripts.Business;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Controllers.Submenus;
-using Assets.Scripts.Infos;
-using Assets.Scripts.Manager;
 using Assets.Scripts.UI;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,13 +1,9 @@
 using Assets.Scripts.Business;
 using Assets.Scripts.Components.EditMedia;
 using Assets.Scripts.Components.Layout;
-using Assets.Scripts.Components.Submenus;
 using Assets.Scripts.Controllers;
-using Assets.Scripts.Components.Submenus.Extra;
-using Assets.Scripts.Components.Submenus.Settings;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Framework;
-using Assets.Scripts.KeyListeners;
 using Assets.Scripts.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using Assets.Scripts.Business;
 using Assets.Scripts.Components.Layout;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Framework;
-using ExtensionMethods.String;
 using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,12 +4,10 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Layout;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Events;
-using ExtensionMethods;
-using ExtensionMethods.String;
 using JsonFx.Json;
 using TMPro;
 using UnityEngine;
+using Debug = Assets.Scripts.Business.Debug;
 using UnityEngine.UI;
 
 /// <summary>

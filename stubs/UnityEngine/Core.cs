@@ -52,6 +52,8 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj) { Engine.QueueDestroy(obj); }
 
+        public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj, t); }
+
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Engine.Instantiate(original, parent, false);

@@ -21,6 +21,7 @@ namespace UnityEngine
         internal static readonly List<Component> SceneComponents = new List<Component>();
         private static readonly List<Component> StartQueue = new List<Component>();
         private static readonly List<Object> PendingDestroy = new List<Object>();
+        private static readonly List<KeyValuePair<Object, float>> DelayedDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
 
         private sealed partial class InvokeEntry
@@ -42,6 +43,7 @@ namespace UnityEngine
             SceneComponents.Clear();
             StartQueue.Clear();
             PendingDestroy.Clear();
+            DelayedDestroy.Clear();
             Invokes.Clear();
             MessageCache.Clear();
             CreatingAsset = false;
@@ -262,8 +264,18 @@ namespace UnityEngine
             if (!PendingDestroy.Contains(obj)) PendingDestroy.Add(obj);
         }
 
+        internal static void QueueDestroy(Object obj, float delay)
+        {
+            if ((object)obj != null) DelayedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
         internal static void RunDestroys()
         {
+            foreach (var d in DelayedDestroy.Where(d => Time.time >= d.Value).ToList())
+            {
+                DelayedDestroy.Remove(d);
+                QueueDestroy(d.Key);
+            }
             for (int guard = 0; guard < 100 && PendingDestroy.Count > 0; guard++)
             {
                 var batch = PendingDestroy.ToList();

@@ -34,7 +34,7 @@ namespace Assets.Scripts.Business
         /// Shortcut to the shared business singleton, read for the offline flag and for showing
         /// timeout errors.
         /// </summary>
-        protected static ZappitiBusiness ZappitiBusiness => ZappitiBusiness.Instance;
+        protected static RenvetecBusiness ZappitiBusiness => RenvetecBusiness.Instance;
 
         /// <summary>
         /// The file name is the SHA-1 of function name plus request JSON, so the same call with the

@@ -1,4 +1,3 @@
-using Assets.Scripts.Entities.Activation;
 using Assets.Scripts.Entities.Notification;
 using System;
 using System.Collections;

@@ -7,6 +7,7 @@ namespace Assets.Scripts.Business
     {
         Natif,
         Stream,
-        Remote
+        Remote,
+        Smb
     }
 }

@@ -8,6 +8,9 @@ namespace Assets.Scripts.Business
         Standard,
         ReadOnly,
         Integrator,
-        Administrator
+        Administrator,
+        Docked,
+        CloudMultiUser,
+        ZBoxServer
     }
 }

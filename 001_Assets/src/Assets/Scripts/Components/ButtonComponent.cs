@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using Zappiti.Api.Common;
+using Renvetec.Api.Common;
 using UnityEngine.UI;
-using jsonToSharp;
 using System.Linq;
 using UnityEngine.Events;
 using Assets.Scripts.Components.EditMedia;
@@ -12,7 +11,6 @@ using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Models.MenuBar;
 using Assets.Scripts.Models;
-using Assets.Scripts.Controllers.CrossBarControllers;
 using System.Xml.XPath;
 using static Assets.Scripts.Models.MenuBar.MenuBarModel;
 using Assets.Scripts.Components.Menu;
@@ -64,7 +62,7 @@ namespace Assets.Scripts.Components
 		{
 			bool displayImage = false;
 
-			if (ZappitiBusiness.Instance.Settings.HeaderOnMovie &&
+			if (RenvetecBusiness.Instance.Settings.HeaderOnMovie &&
 				(this._button.Type == ButtonType.Movie || this._button.Type == ButtonType.Custom) && MenuSettings.MenuCode != MenuCode.search &&
 				(this._button.AdditionalItem != AdditionalItemType._Unknown && this._button.AdditionalItem != AdditionalItemType._4K))
 			{
@@ -77,7 +75,7 @@ namespace Assets.Scripts.Components
 					displayImage = IsHeaderApplied(pathToFile);
 				}
 			}
-			else if (ZappitiBusiness.Instance.Settings.HeaderOnMovie && (this._button.Type == ButtonType.Movie || this._button.Type == ButtonType.Custom)
+			else if (RenvetecBusiness.Instance.Settings.HeaderOnMovie && (this._button.Type == ButtonType.Movie || this._button.Type == ButtonType.Custom)
 				&& MenuSettings.MenuCode != MenuCode.search && (this._button.AdditionalItem == AdditionalItemType._4K))
 			{
 				string path = Converter.GetHeaderRessourcePath(this._button.Container, this._button.VideoDefinition);
@@ -104,7 +102,7 @@ namespace Assets.Scripts.Components
 				return false;
 
 			Sprite sprite = null;
-			sprite = ZappitiBusiness.Instance.GetSpriteFromResource(path);
+			sprite = RenvetecBusiness.Instance.GetSpriteFromResource(path);
 			if (sprite != null)
 			{
 				this.HeaderMovieImage.sprite = sprite;
@@ -153,7 +151,7 @@ namespace Assets.Scripts.Components
 		/// </summary>
 		public void OnSelect()
 		{
-			if (ZappitiBusiness.Instance.IsParentalControlActive)
+			if (RenvetecBusiness.Instance.IsParentalControlActive)
 			{
 				SelectAsChildren();
 			}
@@ -166,7 +164,7 @@ namespace Assets.Scripts.Components
 		{
 			this.Animator.SetBool("Selected", true);
 			_selected = this;
-			ZappitiController.Instance.FadeOutLastMenu();
+			RenvetecController.Instance.FadeOutLastMenu();
 		}
 		private void SelectAsChildren()
 		{
@@ -175,12 +173,12 @@ namespace Assets.Scripts.Components
 				case ButtonType.Movie:
 				case ButtonType.Episode:
 				case ButtonType.Custom:
-					ZappitiController.Instance.PlaySelected(this.Button);
+					RenvetecController.Instance.PlaySelected(this.Button);
 					return;
 				default:
 					this.Animator.SetBool("Selected", true);
 					_selected = this;
-					ZappitiController.Instance.FadeOutLastMenu();
+					RenvetecController.Instance.FadeOutLastMenu();
 					return;
 			}
 
@@ -237,17 +235,17 @@ namespace Assets.Scripts.Components
 				case ButtonType.Group:
 				case ButtonType.Custom:
 					{
-						defaultSprite = IsSearchResult ? ZappitiBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icones-recherche-movie") : ZappitiBusiness.Instance.GetSpriteFromResource("component/Themes/Posters/MovieNoPicture");
+						defaultSprite = IsSearchResult ? RenvetecBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icones-recherche-movie") : RenvetecBusiness.Instance.GetSpriteFromResource("component/Themes/Posters/MovieNoPicture");
 					}
 					break;
 				case ButtonType.TVShow:
 				case ButtonType.Season:
 				case ButtonType.Episode:
-					defaultSprite = IsSearchResult ? ZappitiBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icone-recherche-vide-tv-shows") : ZappitiBusiness.Instance.GetSpriteFromResource("component/Themes/Posters/TvShowNoPicture");
+					defaultSprite = IsSearchResult ? RenvetecBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icone-recherche-vide-tv-shows") : RenvetecBusiness.Instance.GetSpriteFromResource("component/Themes/Posters/TvShowNoPicture");
 					break;
 				case ButtonType.SearchPerson:
 					{
-						defaultSprite = IsSearchResult ? ZappitiBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icone-recherche-vide-actors") : this.Image.sprite;
+						defaultSprite = IsSearchResult ? RenvetecBusiness.Instance.GetSpriteFromResource("component/Themes/SearchIcons/icone-recherche-vide-actors") : this.Image.sprite;
 					}
 					break;
 				case ButtonType.SearchTrack:
@@ -256,7 +254,7 @@ namespace Assets.Scripts.Components
 					}
 					break;
 				default:
-					defaultSprite = ZappitiBusiness.Instance.GetSpriteFromResource("Resources/ElementsBackground/1px-transparent");
+					defaultSprite = RenvetecBusiness.Instance.GetSpriteFromResource("Resources/ElementsBackground/1px-transparent");
 					break;
 			}
 		}
@@ -361,7 +359,7 @@ namespace Assets.Scripts.Components
 						MenuBarContextHolder context = this.gameObject.AddComponent<MenuBarContextHolder>();
 						context.Source = this._button;
 						context.ContextType =
-							ZappitiController.Instance.InGroup ? MenuBarContextsEnum.TvShowFolderEpisode
+							RenvetecController.Instance.InGroup ? MenuBarContextsEnum.TvShowFolderEpisode
 						  : MenuBarContextsEnum.TvShowEpisode;
 					}
 					break;
@@ -477,7 +475,7 @@ namespace Assets.Scripts.Components
 					case ButtonType.SearchPerson:
 					case ButtonType.Custom:
 						{
-							this.ReflectionEffect.SetActive(ZappitiBusiness.Instance.Settings.HasAReflection);
+							this.ReflectionEffect.SetActive(RenvetecBusiness.Instance.Settings.HasAReflection);
 						}
 						break;
 					default:
@@ -548,7 +546,7 @@ namespace Assets.Scripts.Components
 		{
 			RootController.Instance.HideContextualPopup();
 
-			ZappitiController.Instance.ShowMedia(this.Button);
+			RenvetecController.Instance.ShowMedia(this.Button);
 			yield break;
 		}
 		/// <summary>
@@ -629,7 +627,7 @@ namespace Assets.Scripts.Components
 
 		const int StartTrigger = 90;
 
-		public Zappiti.Api.Common.Button Button
+		public Renvetec.Api.Common.Button Button
 		{
 			get
 			{
@@ -682,7 +680,7 @@ namespace Assets.Scripts.Components
 		private float _lastStart;
 		private AspectRatioFitter.AspectMode _aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
 		private bool _titleVisible;
-		private Zappiti.Api.Common.Button _button;
+		private Renvetec.Api.Common.Button _button;
 		public SeenState SeenState { get => _button.SeenState; }
 		public AspectRatioFitter.AspectMode AspectMode
 		{

@@ -5,6 +5,7 @@ using System.Threading;
 using Assets.Scripts.Business;
 using JsonFx.Json;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Components
 {

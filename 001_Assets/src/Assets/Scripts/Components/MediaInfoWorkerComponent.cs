@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Helpers.AnalyseHelpers;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using FileInfo = Assets.Scripts.Helpers.AnalyseHelpers.FileInfo;
 
 namespace Assets.Scripts.Components

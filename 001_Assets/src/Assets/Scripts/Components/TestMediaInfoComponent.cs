@@ -7,9 +7,11 @@ using Assets.Scripts.Helpers.AnalyseHelpers;
 using Assets.Scripts.Helpers.AnalyseHelpers.MediaInfoHelpers;
 using Assets.Scripts.Helpers.PathHelpers;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Results;
+using Button = UnityEngine.UI.Button;
 
 namespace Assets.Scripts.Components
 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Business;
-using Assets.Scripts.Business.Lirc;
 using Assets.Scripts.Business.Pictures;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Menu;
@@ -8,9 +7,7 @@ using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.ScreenSaver;
 using Assets.Scripts.Components.Security;
 using Assets.Scripts.Components.Service;
-using Assets.Scripts.Components.WebService;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Controllers.Lirc;
 using Assets.Scripts.Controllers.ToolTips;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers;
@@ -18,7 +15,6 @@ using Assets.Scripts.Helpers.BrowsingHelpers;
 using Assets.Scripts.Helpers.DeviceHelpers;
 using Assets.Scripts.Helpers.ScreenHelpers;
 using Assets.Scripts.Helpers.UpdateHelpers;
-using Assets.Scripts.Helpers.UserAgentHelpers;
 using Assets.Scripts.UI;
 using JsonFx.Json;
 using System;
@@ -29,7 +25,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using Assets.Scripts.Components.Popups;
-using Assets.Scripts.Components.WebService.Push;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Models;
 using Renvetec.Api.Common.Results;
@@ -38,7 +33,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Assets.Scripts.Framework.Cache;
 using Assets.Scripts.Models.Popups;
 
 namespace Assets.Scripts.Controllers
@@ -695,7 +689,7 @@ namespace Assets.Scripts.Controllers
             // menu item.
             if (NavigationController.Instance.IsCurrentViewSyno())
             {
-                popupContextual.ButtonSource = NavigationController.Instance.CurrentActiveView.gameObject.GetComponent<Synopsis.SynopsisComponent>().Button;
+                popupContextual.ButtonSource = NavigationController.Instance.CurrentActiveView.gameObject.GetComponent<Components.Synopsis.SynopsisComponent>().Button;
             }
             else if (NavigationController.Instance.IsCurrentViewShowcaseMenu())
             {

@@ -1,10 +1,6 @@
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Modules.Home.Custom;
-using Assets.Scripts.Modules.VideoSyrivio;
-using Assets.Scripts.Modules.VideoSyrivio.Views;
-using Assets.Scripts.Modules.VideoSyrivio.ViewModels;
 using Assets.Scripts.Models.MenuBar;
 using System;
 using UnityEngine;

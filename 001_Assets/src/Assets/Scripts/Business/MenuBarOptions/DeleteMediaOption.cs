@@ -1,10 +1,6 @@
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Controllers.Popin;
-using Assets.Scripts.Modules.VideoSyrivio;
-using Assets.Scripts.Modules.VideoSyrivio.ViewModels;
-using Assets.Scripts.Modules.VideoSyrivio.Views;
 using Assets.Scripts.Models;
 using Assets.Scripts.Models.MenuBar;
 using System;

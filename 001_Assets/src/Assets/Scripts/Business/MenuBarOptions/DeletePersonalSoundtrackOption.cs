@@ -2,7 +2,6 @@ using Assets.Scripts.Business;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Modules.Home.Custom;
 using Assets.Scripts.Models.MenuBar;
 using System;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Business.MenuBarOptions;
 using Assets.Scripts.Components.Layout;
 using Assets.Scripts.Components.NavigationHelpers;
-using Assets.Scripts.Components.NavigationHelpers.Gestures;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
 using Assets.Scripts.UI;

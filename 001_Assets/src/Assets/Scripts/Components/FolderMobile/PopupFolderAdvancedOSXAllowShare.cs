@@ -1,4 +1,3 @@
-using Assets.Scripts.Behaviors;
 using UnityEngine;
 using UnityEngine.UI;
 using Renvetec.Api.Common;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Behaviors;
 using Assets.Scripts.Business;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.BrowsingHelpers;
@@ -9,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Results;
+using Button = UnityEngine.UI.Button;
 
 namespace Assets.Scripts.Components.FolderMobile
 {

@@ -6,6 +6,7 @@ using System.Net;
 using Assets.Scripts.Business;
 using Assets.Scripts.Helpers;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Components.MireVideo

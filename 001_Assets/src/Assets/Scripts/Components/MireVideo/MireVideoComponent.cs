@@ -16,6 +16,8 @@ using Renvetec.Api.Common;
 
 namespace Assets.Scripts.Components.MireVideo
 {
+    using Menu = Renvetec.Api.Common.Menu;
+
     /// <summary>
     /// Browses the test-pattern tree from online storage, downloads a chosen video to local storage
     /// and plays it.
@@ -227,7 +229,7 @@ namespace Assets.Scripts.Components.MireVideo
                 Destroy(externalAssetDownloader.gameObject);
             }
 
-            var factory = (RenvetecPlayerHelper)PlayerHelperFactory.Create();
+            var factory = (ZappitiPlayerHelper)PlayerHelperFactory.Create();
             RenvetecPluginFirmwareBridge pluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
 
             int? bestSystem = null;

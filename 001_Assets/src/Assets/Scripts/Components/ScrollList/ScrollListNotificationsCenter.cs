@@ -1,4 +1,5 @@
 using Assets.Scripts.Business;
+using Assets.Scripts.Entities.Notification;
 
 namespace Assets.Scripts.Components.ScrollList
 {

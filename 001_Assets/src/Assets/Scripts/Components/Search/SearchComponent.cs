@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Components.Home;
 using Assets.Scripts.Components.Standalone;
 using Assets.Scripts.Controllers;
 

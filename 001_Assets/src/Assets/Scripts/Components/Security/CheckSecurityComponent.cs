@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Business;
-using Assets.Scripts.Business.DTO;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.PinCode;
 using Assets.Scripts.Components.Popups;

@@ -1,11 +1,9 @@
 namespace Assets.Scripts.Components.Slideshow
 {
     using Assets.Scripts.Business;
-    using Assets.Scripts.Business.Medias;
     using Assets.Scripts.Components.NavigationHelpers;
     using Assets.Scripts.Controllers;
     using Assets.Scripts.Helpers;
-    using Assets.Scripts.Helpers.Cache;
     using Assets.Scripts.Helpers.PathHelpers;
     using System.Collections.Generic;
     using UnityEngine;

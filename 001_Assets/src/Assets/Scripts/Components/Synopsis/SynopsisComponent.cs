@@ -5,7 +5,6 @@ namespace Assets.Scripts.Components.Synopsis
     using Assets.Scripts.Business.Pictures;
     using Assets.Scripts.Components.Background;
     using Assets.Scripts.Components.Menu;
-    using Assets.Scripts.Components.Navigation;
     using Assets.Scripts.Components.NavigationHelpers;
     using Assets.Scripts.Components.UI;
     using Assets.Scripts.Controllers;
@@ -30,11 +29,14 @@ namespace Assets.Scripts.Components.Synopsis
     using System.Text.RegularExpressions;
     using System.Threading;
     using UnityEngine;
+    using Debug = UnityEngine.Debug;
     using UnityEngine.Events;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
     using Renvetec.Api.Common.Results;
+    using Media = Renvetec.Api.Common.Media;
     using Object = UnityEngine.Object;
+    using FileInfo = System.IO.FileInfo;
 
     public class SynopsisComponent : AbstractMenuComponent
     {

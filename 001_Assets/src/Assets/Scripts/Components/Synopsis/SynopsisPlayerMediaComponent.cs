@@ -17,9 +17,13 @@ namespace Assets.Scripts.Components.Synopsis
     using System.Linq;
     using System.Text;
     using UnityEngine;
+    using Debug = UnityEngine.Debug;
     using UnityEngine.Events;
     using UnityEngine.UI;
     using Renvetec.Api.Common;
+    using Media = Renvetec.Api.Common.Media;
+    using ErrorCode = Assets.Scripts.API.ErrorCode;
+    using SeenState = Renvetec.Api.Common.SeenState;
 
     /// <summary>
     /// Overlay that plays the media chosen in a synopsis view, either on the device's own player or

@@ -12,9 +12,9 @@ namespace Assets.Scripts.Components.Trinnov
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using Zappiti.Api.Common;
+    using Renvetec.Api.Common;
     using UnityEngine;
-    using Zappiti.Api.Common.Results;
+    using Renvetec.Api.Common.Results;
 
     public class TrinnovComponent : MonoBehaviour
     {
@@ -134,7 +134,7 @@ namespace Assets.Scripts.Components.Trinnov
                 Code = MenuCode.Trinnov
             };
 
-            ZappitiController.Instance.ShowTrinnovFolderMenu(menu);
+            RenvetecController.Instance.ShowTrinnovFolderMenu(menu);
         }
 
         private TrinnovVideoElement GetElementBasedOnPath(Guid elementId)
@@ -172,7 +172,7 @@ namespace Assets.Scripts.Components.Trinnov
 
                 yield return Prefabs.Instance.InstanciateAssetBundleView<ExternalAssetDownloader>(
                     "ContextualViews/Loaders/ExternalAssetDownloader",
-                    ZappitiController.Instance.CanvasContextual.gameObject, result =>
+                    RenvetecController.Instance.CanvasContextual.gameObject, result =>
                     {
                         externalAssetDownloader = result;
                     });
@@ -189,7 +189,7 @@ namespace Assets.Scripts.Components.Trinnov
                 {
                     Destroy(externalAssetDownloader.gameObject);
 
-                    ZappitiController.Instance.FadeInLastMenu();
+                    RenvetecController.Instance.FadeInLastMenu();
 
                     yield break;
                 }
@@ -198,7 +198,7 @@ namespace Assets.Scripts.Components.Trinnov
             }
 
             yield return null;
-            var video = new ZappitiPluginFirmwareBridge();
+            var video = new RenvetecPluginFirmwareBridge();
             video.PlayVideo(Path.Combine(Path.Combine(BusinessPath.CommonPath, "Trinnov"), Path.GetFileName(element.Path)), false, "Local");
             this._applicationFocusLost = true;
 
@@ -212,7 +212,7 @@ namespace Assets.Scripts.Components.Trinnov
                 {
                     DirectOutputHelper.SetTVSystemBack();
                 }
-                ZappitiController.Instance.FadeInLastMenu();
+                RenvetecController.Instance.FadeInLastMenu();
                 this._applicationFocusLost = false;
             }
         }

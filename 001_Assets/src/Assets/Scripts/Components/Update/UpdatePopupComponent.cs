@@ -5,7 +5,7 @@ namespace Assets.Scripts.Components.Update
     using Assets.Scripts.Helpers;
     using Assets.Scripts.Helpers.UpdateHelpers;
     using JsonFx.Json;
-    using Zappiti.Api.Common.Results;
+    using Renvetec.Api.Common.Results;
     using UnityEngine;
     using UnityEngine.UI;
 

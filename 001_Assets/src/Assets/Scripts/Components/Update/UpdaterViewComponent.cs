@@ -11,7 +11,7 @@ namespace Assets.Scripts.Components.Update
     using System.IO;
     using System.Linq;
     using System.Text;
-    using Zappiti.Api.Common.Results;
+    using Renvetec.Api.Common.Results;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -108,7 +108,7 @@ namespace Assets.Scripts.Components.Update
                 return;
             }
 
-            var culture = ZappitiBusiness.Instance.Configuration.LastCultureUsed == "fr-FR" ? "fr-FR" : "en-US";
+            var culture = RenvetecBusiness.Instance.Configuration.LastCultureUsed == "fr-FR" ? "fr-FR" : "en-US";
             var version = this._targetVersion.Substring(0, this._targetVersion.LastIndexOf("."));
 
             string url = $"http://updates.example/Changelog?application={application}&culture={culture}&version={version}";

@@ -4,14 +4,12 @@ using System.Linq;
 using System.Collections.Generic;
 using Assets.Scripts.Business;
 using Assets.Scripts.Business.NetworkAnalyses;
-using Assets.Scripts.Business.Playback;
-using Assets.Scripts.Business.Results;
-using Assets.Scripts.Helpers.BrowsingHelpers.PlayerSharedFolderHelpers;
 using Assets.Scripts.Helpers.PathHelpers;
 using UnityEngine;
-using Zappiti.Api.Common;
-using Zappiti.Api.Common.Results;
-using FileType = Zappiti.Api.Common.FileType;
+using Debug = UnityEngine.Debug;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
+using FileType = Renvetec.Api.Common.FileType;
 
 namespace Assets.Scripts.Helpers.BrowsingHelpers
 {
@@ -158,9 +156,9 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                                  CryptedPassword = CryptedPassword
                              };
 
-            ZappitiBusiness.Instance.Configuration.AddCredentials(path, credential);
+            RenvetecBusiness.Instance.Configuration.AddCredentials(path, credential);
 
-            ZappitiBusiness.Instance.SaveConfiguration();
+            RenvetecBusiness.Instance.SaveConfiguration();
         }
 
         /// <summary>
@@ -186,7 +184,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 yield break;
             }
 
-            var credential = ZappitiBusiness.Instance.Configuration.GetCredential(path.Name);
+            var credential = RenvetecBusiness.Instance.Configuration.GetCredential(path.Name);
             if (credential != null)
             {
                 var u = credential.User;
@@ -266,7 +264,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             var folderInfo = pathList.LastOrDefault();
             if (folderInfo != null)
             {
-                var credential = ZappitiBusiness.Instance.Configuration.GetCredential(folderInfo.Path);
+                var credential = RenvetecBusiness.Instance.Configuration.GetCredential(folderInfo.Path);
                 if (credential != null)
                 {
                     userCredential.User = credential.User;
@@ -285,7 +283,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             var host = pathList.LastOrDefault(k => k.FolderInfoType == FolderInfoType.HOST);
             if (host != null)
             {
-                var credential = ZappitiBusiness.Instance.Configuration.GetCredential(host.Name);
+                var credential = RenvetecBusiness.Instance.Configuration.GetCredential(host.Name);
                 if (credential != null)
                 {
                     userCredential.User = credential.User;

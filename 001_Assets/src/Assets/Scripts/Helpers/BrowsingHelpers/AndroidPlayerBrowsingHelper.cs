@@ -7,9 +7,10 @@ using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.FolderMobile;
 using Assets.Scripts.Helpers.PathHelpers;
-using Zappiti.Api.Common;
-using Zappiti.Api.Common.Results;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Helpers.BrowsingHelpers
 {
@@ -28,7 +29,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
         private void ReloadVolumeLabels()
         {
-            var pluginBridge = new ZappitiPluginFirmwareBridge();
+            var pluginBridge = new RenvetecPluginFirmwareBridge();
 		    var usbInfos = pluginBridge.GetUsbList();
 		    foreach (var usbInfo in usbInfos)
 		    {
@@ -98,6 +99,16 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         }
 
         /// <summary>
+        /// The name the player is known by on the local network, derived from the device host
+        /// name as SMB does: the part before the first dot, upper case, at most 15 characters.
+        /// </summary>
+        public override string GetNetbiosName()
+        {
+            var hostName = System.Net.Dns.GetHostName().Split('.')[0].ToUpperInvariant();
+            return hostName.Length > 15 ? hostName.Substring(0, 15) : hostName;
+        }
+
+        /// <summary>
         /// Matches the exact mount path first, then any path below a mount ("/mnt/x/movies" gets
         /// the label of "/mnt/x"). The caller's flag makes the bridge reload at most once per batch
         /// of lookups.
@@ -134,7 +145,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         /// </summary>
         public override void StartScanIpAdress()
         {
-            var pluginBridge = new ZappitiPluginFirmwareBridge();
+            var pluginBridge = new RenvetecPluginFirmwareBridge();
             pluginBridge.GetSubnetServers();
             NotifierHelper.Show("Messages.NetworkDiscovery", NotificationType.Information);
         }
@@ -146,7 +157,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         /// </summary>
         public override IEnumerator GetDevices(Action<FoldersResult> onGetDevicesCompleted)
         {
-            var pluginBridge = new ZappitiPluginFirmwareBridge();
+            var pluginBridge = new RenvetecPluginFirmwareBridge();
             var result = pluginBridge.GetTaskStatus("getSubnetServers");
             switch (result)
             {
@@ -175,7 +186,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             }
         }
 
-        private static FoldersResult GetSubNetResult(ZappitiPluginFirmwareBridge bridge)
+        private static FoldersResult GetSubNetResult(RenvetecPluginFirmwareBridge bridge)
         {
             var devices = bridge.GetSubnetServersResult();
             
@@ -206,7 +217,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 // in the path; without a Device entry nothing is requested and null is returned.
                 var requestShare = pathList.Where(k=>k.FolderInfoType == FolderInfoType.Device).FirstOrDefault();
                 if (requestShare != null)
-                    yield return StartCoroutine(ZappitiClient.GetFolderRequest(lastPath.Path, User, requestShare.Name, requestShare.Workgroup, CryptedPassword, (k) => { resultFolder = k; }	));
+                    yield return StartCoroutine(RenvetecClient.GetFolderRequest(lastPath.Path, User, requestShare.Name, requestShare.Workgroup, CryptedPassword, (k) => { resultFolder = k; }	));
             }
             else
             {
@@ -225,7 +236,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                     case FolderInfoType.Device:
 
                         resultFolder = new FoldersResult();
-                        var credential = ZappitiBusiness.Instance.Configuration.GetCredential(lastPath.Name);
+                        var credential = RenvetecBusiness.Instance.Configuration.GetCredential(lastPath.Name);
                         // A configured shared folder for this server takes the place of share
                         // discovery.
                         if (credential != null && !string.IsNullOrEmpty(credential.SharedFolder))
@@ -235,7 +246,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
                         if (resultFolder.Folders == null)
                         {
-                            var bridge = new ZappitiPluginFirmwareBridge();
+                            var bridge = new RenvetecPluginFirmwareBridge();
                             resultFolder.Folders = null;
                             // The bridge wants a bare host name, so backslashes are removed
                             // ("\\\\NAS" becomes "NAS"). If the bridge finds nothing, a direct SMB
@@ -249,13 +260,13 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                         resultFolder.ErrorCode = ErrorCode.Ok;
                     
                         // The cloud mode skips the remote client, so only the shares are listed.
-                        if (ZappitiBusiness.Instance.IsZappitiCloud)
+                        if (RenvetecBusiness.Instance.IsRenvetecCloud)
                         {
                             break;
                         }
                         // Adds the drives the remote client reports for this server after the
                         // shares found above; its other folder types are dropped.
-                        yield return StartCoroutine(ZappitiClient.GetFolderRequest(lastPath.Path, User, lastPath.Name, lastPath.Workgroup, CryptedPassword, (k) =>
+                        yield return StartCoroutine(RenvetecClient.GetFolderRequest(lastPath.Path, User, lastPath.Name, lastPath.Workgroup, CryptedPassword, (k) =>
                         {
                             var folders = new List<FolderInfo>();
                             if (resultFolder.Folders != null)
@@ -292,7 +303,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                             {
                                 var splittedPath = lastPath.Path.Split(new[] {'\\', '/'}, StringSplitOptions.RemoveEmptyEntries);
                                 var requestPath = ContextualPath + "/" + string.Join("/", splittedPath.Skip(2).ToArray());
-                                resultFolder = ZappitiBusiness.Instance.GetFoldersFromUnity(requestPath);
+                                resultFolder = RenvetecBusiness.Instance.GetFoldersFromUnity(requestPath);
                                 var windowsPath = "\\\\" + string.Join("\\", splittedPath.Take(2).ToArray());
                                 if (resultFolder != null && resultFolder.Folders != null)
                                 {
@@ -306,7 +317,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                         else
                         {
                             // Local storage paths are already real file-system paths.
-                            resultFolder = ZappitiBusiness.Instance.GetFoldersFromUnity(lastPath.Path);
+                            resultFolder = RenvetecBusiness.Instance.GetFoldersFromUnity(lastPath.Path);
                         }
                         break;
                 }
@@ -337,7 +348,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 {
                     var splittedPath = path.Path.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
                     var requestPath = ContextualPath + "/" + string.Join("/", splittedPath.Skip(2).ToArray());
-                    resultFile = ZappitiBusiness.Instance.GetFilesFromUnity(requestPath, extensions);
+                    resultFile = RenvetecBusiness.Instance.GetFilesFromUnity(requestPath, extensions);
                     var windowsPath = "\\\\" + string.Join("\\", splittedPath.Take(2).ToArray());
                     if (resultFile != null && resultFile.FilesWithPath != null)
                     {
@@ -352,7 +363,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             }
             else if (pathList.Any(k => k.FolderInfoType == FolderInfoType.Folder))
             {
-                resultFile = ZappitiBusiness.Instance.GetFilesFromUnity(path.Path, extensions);
+                resultFile = RenvetecBusiness.Instance.GetFilesFromUnity(path.Path, extensions);
             }
             onRefreshCompleted(resultFile);
         }
@@ -368,7 +379,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             try
             {
                 string rootStoragePath = "/mnt/media_rw/";
-                var pluginBridge = new ZappitiPluginFirmwareBridge();
+                var pluginBridge = new RenvetecPluginFirmwareBridge();
                 // The "Player4K" platform mounts drives under /storage instead of /mnt/media_rw.
                 if (pluginBridge.GetPlatformName().Equals("Player4K"))
                 {
@@ -444,13 +455,13 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
         protected override IEnumerator GetSmbShares(string host, string username, string cryptedPassword, string workgroup, Action<FolderInfo[]> onResult)
         {
-            var bridge = new ZappitiPluginFirmwareBridge();
+            var bridge = new RenvetecPluginFirmwareBridge();
             yield return StartCoroutine(bridge.GetSharedFolders(host, username, cryptedPassword, workgroup, onResult));
         }
 
         public override bool IsPlayerSharedFolderAvailable(string playerName)
         {
-            var bridge = new ZappitiPluginFirmwareBridge();
+            var bridge = new RenvetecPluginFirmwareBridge();
             return bridge.IsPlayerSharedFolderAvailable(playerName);
         }
     }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
-using Zappiti.Api.Common;
-using Zappiti.Api.Common.Results;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
 
 namespace Assets.Scripts.Helpers.BrowsingHelpers
 {
@@ -28,7 +28,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         {
             FoldersResult resultFolder = null;
             // A null path and device request the server's top-level device list.
-            yield return StartCoroutine(ZappitiClient.GetFolderRequest(null, User, null, null, CryptedPassword, k => resultFolder = k));
+            yield return StartCoroutine(RenvetecClient.GetFolderRequest(null, User, null, null, CryptedPassword, k => resultFolder = k));
             onGetDevicesCompleted(resultFolder);
         }
 
@@ -38,7 +38,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             var path = pathList.LastOrDefault();
             var device = pathList.Where(k => k.FolderInfoType == FolderInfoType.Device).Select(k => k.Name).FirstOrDefault();
             // An empty path list throws here, because path is null.
-            yield return StartCoroutine(ZappitiClient.GetFolderRequest(path.Path, User, device, null, CryptedPassword, k => resultFolder = k));
+            yield return StartCoroutine(RenvetecClient.GetFolderRequest(path.Path, User, device, null, CryptedPassword, k => resultFolder = k));
             onRefreshCompleted(resultFolder);
         }
 
@@ -48,7 +48,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             var path = pathList.LastOrDefault();
             var device = pathList.Where(k => k.FolderInfoType == FolderInfoType.Device).Select(k => k.Name).FirstOrDefault();
             // Lists only the video extensions, whatever extensions were passed in.
-            yield return StartCoroutine(ZappitiClient.GetFilesRequest(path.Path, ScanConst.VideoExtension.ToArray(), k => resultFile = k));
+            yield return StartCoroutine(RenvetecClient.GetFilesRequest(path.Path, ScanConst.VideoExtension.ToArray(), k => resultFile = k));
             onRefreshCompleted(resultFile);
         }
 
@@ -57,7 +57,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             if (onResult == null)
                 yield break;
             SharedFoldersResult result = null;
-            yield return StartCoroutine(ZappitiClient.GetSharedFolders(path, username, cryptedPassword, null, k => result = k));
+            yield return StartCoroutine(RenvetecClient.GetSharedFolders(path, username, cryptedPassword, null, k => result = k));
             // A transport failure and a server error both report null.
             if (result == null || result.ErrorCode != ErrorCode.Ok)
             {
@@ -74,7 +74,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             if (onResult == null)
                 yield break;
             TestCredentialResult result = null;
-            yield return StartCoroutine(ZappitiClient.TestCredentialRequest(path, username, cryptedPassword, k => result = k));
+            yield return StartCoroutine(RenvetecClient.TestCredentialRequest(path, username, cryptedPassword, k => result = k));
             // The login is kept only when the server answered, even if it says the credentials are
             // invalid.
             if (result == null || result.ErrorCode != ErrorCode.Ok)

@@ -13,7 +13,7 @@ namespace Assets.Scripts.Helpers.DeviceHelpers
         /// </summary>
         public static DeviceHelper Create()
         {
-            var zappitiPluginFirmwareBridge = new ZappitiPluginFirmwareBridge();
+            var zappitiPluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
             switch (zappitiPluginFirmwareBridge.GetPlatformName())
             {
                 case "PlayerDolbyVision":

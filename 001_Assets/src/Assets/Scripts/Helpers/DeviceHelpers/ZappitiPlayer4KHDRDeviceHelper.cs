@@ -26,7 +26,7 @@ namespace Assets.Scripts.Helpers.DeviceHelpers
         {
             get
             {
-                var zappitiPluginFirmwareBridge = new ZappitiPluginFirmwareBridge();
+                var zappitiPluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
                 return zappitiPluginFirmwareBridge.GetDisplayName();
             }
         }

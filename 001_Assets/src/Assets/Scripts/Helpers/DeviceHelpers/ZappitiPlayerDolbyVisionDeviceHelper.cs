@@ -25,7 +25,7 @@ namespace Assets.Scripts.Helpers.DeviceHelpers
         {
             get
             {
-                var zappitiPluginFirmwareBridge = new ZappitiPluginFirmwareBridge();
+                var zappitiPluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
                 return zappitiPluginFirmwareBridge.GetDisplayName();
             }
         }

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Business;
-using Assets.Scripts.Business.Constants;
-using Assets.Scripts.Business.PluginBridgeInterfaces;
-using Assets.Scripts.Components.CommonComponents;
-using Assets.Scripts.Components.FoldersManagementComponents;
 using Assets.Scripts.Components.ZappitiExplorer;
 using Assets.Scripts.Helpers.BrowsingHelpers;
 using Assets.Scripts.Helpers.PathHelpers;
 using UnityEngine;
-using Zappiti.Api.Common;
-using Zappiti.Api.Common.Results;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
 using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Helpers.FileProcessHelpers

@@ -16,6 +16,7 @@ using System.Diagnostics;
 using System.Threading;
 using Ionic.Zip;
 using ThreadState = System.Threading.ThreadState;
+using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Helpers.PlayerHelpers
 {
@@ -117,7 +118,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
             var json = JsonWriter.Serialize(new StartVideoExRequest()
             {
-                ApiKey = AbstractRenvetecClient.GetApiKey(),
+                ApiKey = AbstractZappitiClient.GetApiKey(),
                 AuthKey = RenvetecBusiness.Instance.AuthKey,
                 Collection = RenvetecBusiness.Instance.Collection,
                 Ip = RenvetecBusiness.Instance.Configuration.Ip,

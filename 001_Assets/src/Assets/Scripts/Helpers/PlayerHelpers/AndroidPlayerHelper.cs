@@ -8,8 +8,10 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Youtube;
+using Media = Renvetec.Api.Common.Media;
 
 namespace Assets.Scripts.Helpers.PlayerHelpers
 {

@@ -22,11 +22,11 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
     public class PlayerHelperFactory
     {
         /// <summary>
-        /// Always returns RenvetecPlayerHelper, whatever the platform.
+        /// Always returns ZappitiPlayerHelper, whatever the platform.
         /// </summary>
         public static AbstractPlayerHelper Create()
         {
-            return new RenvetecPlayerHelper();
+            return new ZappitiPlayerHelper();
         }
     }
 }

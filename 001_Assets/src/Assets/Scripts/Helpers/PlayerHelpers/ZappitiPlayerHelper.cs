@@ -8,20 +8,24 @@ using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.ScreenHelpers;
 using Assets.Scripts.Models.Popups;
-using Zappiti.Api.Common;
-using Zappiti.Api.Common.Results;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
 using Assets.Scripts.Business.Youtube.YoutubeExtractor;
 using System.Linq;
 using System.IO;
 using Assets.Scripts.Helpers.AnalyseHelpers;
 using Assets.Scripts.Helpers.AnalyseHelpers.MediaInfoHelpers;
 using Assets.Scripts.Components.Popups;
-using Zappiti.Api.Common.Youtube;
+using Renvetec.Api.Common.Youtube;
 using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 using ErrorCode = Assets.Scripts.API.ErrorCode;
+using Media = Renvetec.Api.Common.Media;
+using TechnicalInfo = Renvetec.Api.Common.TechnicalInfo;
 using Assets.Scripts.Components;
 using Assets.Scripts.Controllers.ToolTips;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Helpers.PlayerHelpers
 {
@@ -50,7 +54,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             ErrorCode playError = ErrorCode.Failed;
             string source = "local";
             new AndroidBridge();
-            var firmwareBridge = new ZappitiPluginFirmwareBridge();
+            var firmwareBridge = new RenvetecPluginFirmwareBridge();
 
             // URLs skip the existence check; only local paths are checked, and the callback
             // reports nothing started.
@@ -93,7 +97,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                     if(technicalInfo.TechnicalInfoType == TechnicalInfoTypeEnum.LongTime) {
                         SetTechnicalInfoResult setTechnicalInfoResult = null;
 
-                        yield return RootController.Instance.StartCoroutine(ZappitiClient.SetTechnicalInfo(mediaId, technicalInfo, (r) =>
+                        yield return RootController.Instance.StartCoroutine(RenvetecClient.SetTechnicalInfo(mediaId, technicalInfo, (r) =>
                         {
                             setTechnicalInfoResult = r;
                         }));
@@ -226,7 +230,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 }
             }
 
-            var loop = ZappitiBusiness.Instance.Configuration.RepeatVideo;
+            var loop = RenvetecBusiness.Instance.Configuration.RepeatVideo;
 
             // The firmware is expected to clear this flag when playback ends; the wait loop below
             // depends on it.
@@ -243,7 +247,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                     playError = firmwareBridge.PlayVideo(contextualMediaPath, loop, source);
                 else if ((File.GetAttributes(contextualMediaPath) & FileAttributes.Directory) == FileAttributes.Directory)
                 {
-                    switch (ZappitiBusiness.Instance.GetStructureType(contextualMediaPath))
+                    switch (RenvetecBusiness.Instance.GetStructureType(contextualMediaPath))
                     {
                         case ZappitiExplorer.StructureType.None:
                             //Handled after
@@ -351,18 +355,18 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
             TechnicalInfo technical = null;
             var mediaInfoHelper = FactoryMediaInfoHelper.Create();
-            ZappitiPluginFirmwareBridge firmware = new ZappitiPluginFirmwareBridge();
+            RenvetecPluginFirmwareBridge firmware = new RenvetecPluginFirmwareBridge();
 
             // When the firmware can read media info, an ISO is mounted and its disk folder is
             // analysed instead of the image file.
             if (firmware.IsPlayerMediaInfoAvailable() && contextualMediaPath.EndsWith(".iso", StringComparison.OrdinalIgnoreCase))
             {
                 firmware.MountIso(contextualMediaPath);
-                contextualMediaPath = ZappitiPluginFirmwareBridge.MountRoot + "disk/";
+                contextualMediaPath = RenvetecPluginFirmwareBridge.MountRoot + "disk/";
             }
 
             GetTrueMediaInfoResult trueMediaInfoResult = null;
-            yield return RootController.Instance.StartCoroutine(ZappitiClient.GetTrueMediaInfo(mediaId, (r) =>
+            yield return RootController.Instance.StartCoroutine(RenvetecClient.GetTrueMediaInfo(mediaId, (r) =>
             {
                 trueMediaInfoResult = r;
             }));
@@ -370,7 +374,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             // Server data wins; a local analysis runs only when the server returns no usable
             // result.
             if (trueMediaInfoResult != null 
-                && trueMediaInfoResult.ErrorCode == Zappiti.Api.Common.ErrorCode.None
+                && trueMediaInfoResult.ErrorCode == Renvetec.Api.Common.ErrorCode.None
                 && trueMediaInfoResult.TechnicalInfo != null)
             {
                  technical = trueMediaInfoResult.TechnicalInfo;
@@ -381,7 +385,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 // technical is written there and read only after the wait.
                 var thread = new ThreadedMethod(() =>
                 {
-                    var cultureInfo = new System.Globalization.CultureInfo(ZappitiBusiness.Instance.Configuration.LastCultureUsed);
+                    var cultureInfo = new System.Globalization.CultureInfo(RenvetecBusiness.Instance.Configuration.LastCultureUsed);
 
                     if (Directory.Exists(contextualMediaPath))
                     {
@@ -415,10 +419,10 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 LauchWithMenu = false
             };
             new AndroidBridge();
-            var firmwareBridge = new ZappitiPluginFirmwareBridge();
+            var firmwareBridge = new RenvetecPluginFirmwareBridge();
 
             // With Enable, the menu launches right away and no question popup is shown.
-            if (ZappitiBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Enable.ToString())
+            if (RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Enable.ToString())
             {
                 result.LauchWithMenu = true;
                 if (onSuccess != null)
@@ -428,10 +432,10 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 }
             }
 
-            if (ZappitiBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Undefined.ToString())
+            if (RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Undefined.ToString())
             {
                 SimpleConfirmPopup confirmPop = null;
-                yield return RootController.Instance.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SimpleConfirmPopup>("ContextualViews/PopupWindows/SimpleConfirmBox", ZappitiController.Instance.Canvas.gameObject, res => confirmPop = res));
+                yield return RootController.Instance.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SimpleConfirmPopup>("ContextualViews/PopupWindows/SimpleConfirmBox", RenvetecController.Instance.Canvas.gameObject, res => confirmPop = res));
                 // If the popup cannot be created, onSuccess is never called, so the caller keeps
                 // its own default values.
                 if (confirmPop == null)
@@ -474,7 +478,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 yield return RootController.Instance.StartCoroutine(confirmPop.WaitForClose());
 
             }
-            else if (ZappitiBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Disable.ToString())
+            else if (RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Disable.ToString())
             {
 
                 if (onSuccess != null)
@@ -491,18 +495,18 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         {
             // The notice is shown once; the sequence is marked done only after the popup object
             // has been destroyed.
-            if (ZappitiBusiness.Instance.Configuration.IsSequenceDone(TooltipSequences.NewBluRayMenu.ToString()))
+            if (RenvetecBusiness.Instance.Configuration.IsSequenceDone(TooltipSequences.NewBluRayMenu.ToString()))
             {
                 yield break;
             }
 
-            GameObject canvas = ZappitiController.Instance.Canvas.gameObject;
+            GameObject canvas = RenvetecController.Instance.Canvas.gameObject;
 
             GameObject FirmwareBlurayMenuPopup = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("ContextualViews/PopupWindows/FirmwareBlurayMenuPopup"), canvas.transform);
 
             yield return new WaitUntil(() => FirmwareBlurayMenuPopup == null);
 
-            ZappitiBusiness.Instance.Configuration.UpdateSequenceState(TooltipSequences.NewBluRayMenu.ToString(), true);
+            RenvetecBusiness.Instance.Configuration.UpdateSequenceState(TooltipSequences.NewBluRayMenu.ToString(), true);
         }
 
         public override IEnumerator PlayStream(string streamUrl, Media media)
@@ -557,7 +561,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 yield break;
             }
 
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
 
             try
             {
@@ -602,7 +606,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 currentVideo = playlist[0];
             }
 
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
             try
             {
                 if (!IsUrl(currentVideo) && !Exist(currentVideo))
@@ -629,7 +633,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                     foreach (string element in playlist)
                         f.Write(element.Split('/').Last() + "\r\n");
                 }
-                var repeat = ZappitiBusiness.Instance.Configuration.RepeatVideo;
+                var repeat = RenvetecBusiness.Instance.Configuration.RepeatVideo;
                 result = firmware.VideoPlaylist(playlistPath, playlistTitlePath, currentVideo, 0, repeat, source);
             }
             catch (Exception exception)
@@ -650,11 +654,11 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         public override bool OpenMusicFile(string contextualMediaPath, string uiMediaPath, bool subFolderIncluded = false,
             bool forcePlaylist = false)
         {
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
 
             firmware.SetRepeatMusicMode(false);
 
-            firmware.SetShuffleMode(ZappitiBusiness.Instance.Configuration.ShuffleMusicMode);
+            firmware.SetShuffleMode(RenvetecBusiness.Instance.Configuration.ShuffleMusicMode);
             try
             {
                 if (!IsUrl(contextualMediaPath) && !Exist(contextualMediaPath))
@@ -681,7 +685,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
         private IEnumerator PreparePlaylistCoroutine(string[] playlist, int position)
         {
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
             firmware.StopMusic();
 
             var maxElement = playlist.Length;
@@ -717,7 +721,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             try
             {
                 // Without playlist mode, only the chosen file is kept, so position stays 0.
-                if (ZappitiBusiness.Instance.Configuration.PlaylistMusic || forcePlaylist)
+                if (RenvetecBusiness.Instance.Configuration.PlaylistMusic || forcePlaylist)
                 {
                     files = subFolderIncluded
                         ? Directory.GetFiles(folderPath, "*", SearchOption.AllDirectories)
@@ -764,7 +768,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
         public override string GetLastVideoBookmarkValues()
         {
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
             return firmware.GetBookmark(LastVideoPlayedInfo.VideoMountPath);
         }
 
@@ -783,7 +787,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
         public override void SetIsPlaying(bool isPlaying)
         {
-            var firmware = new ZappitiPluginFirmwareBridge();
+            var firmware = new RenvetecPluginFirmwareBridge();
             firmware.SetIsPlaying(isPlaying);
         }
     }

@@ -3,13 +3,8 @@ using System.Collections;
 using Assets.Scripts.Business;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Backstage;
-using Assets.Scripts.Components.Menu.Containers;
-using Assets.Scripts.Constants;
-using Assets.Scripts.Constants.PlayerConstants;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Controllers.Player;
-using Assets.Scripts.Factories;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models;
 using Assets.Scripts.Models.MenuBar;
@@ -19,8 +14,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Zappiti.Api.Common;
-using Button = Zappiti.Api.Common.Button;
+using Renvetec.Api.Common;
+using Button = Renvetec.Api.Common.Button;
 
 namespace Assets.Scripts.Components.Menu.Buttons
 {
@@ -431,7 +426,7 @@ namespace Assets.Scripts.Components.Menu.Buttons
 
 			// With parental control active, playable video types start playing at once. Every
 			// other type fades the menu out to open its content.
-			if (ZappitiBusiness.Instance.IsParentalControlActive)
+			if (RenvetecBusiness.Instance.IsParentalControlActive)
 			{
 				SelectAsChildren ();
 				return;
@@ -448,11 +443,11 @@ namespace Assets.Scripts.Components.Menu.Buttons
 				Animator.SetBool("Selected", true);
 				_selected = this;
 
-				ZappitiController.Instance.FadeOutLastMenu();
+				RenvetecController.Instance.FadeOutLastMenu();
 			}
 			else
 			{
-				ZappitiController.Instance.ShowMedia(Button);
+				RenvetecController.Instance.ShowMedia(Button);
 			}
 		}
 
@@ -463,13 +458,13 @@ namespace Assets.Scripts.Components.Menu.Buttons
 				case ButtonType.NamedVideo:
 				case ButtonType.Episode:
 				case ButtonType.CustomVideo:
-					ZappitiController.Instance.PlaySelected(Button);
+					RenvetecController.Instance.PlaySelected(Button);
 					break;
 				default:
 					Animator.SetBool("Selected", true);
 					_selected = this;
 
-					ZappitiController.Instance.FadeOutLastMenu();
+					RenvetecController.Instance.FadeOutLastMenu();
 					break;
 			}
 		}
@@ -478,7 +473,7 @@ namespace Assets.Scripts.Components.Menu.Buttons
 		{
 			RootController.Instance.HideContextualPopup();
 
-			ZappitiController.Instance.ShowMedia(Button);
+			RenvetecController.Instance.ShowMedia(Button);
 
 			yield break;
 		}
@@ -492,7 +487,7 @@ namespace Assets.Scripts.Components.Menu.Buttons
 			{
 				case ButtonType.NamedVideo:
 					_ctxHolder.Source = _button;
-					_ctxHolder.ContextType = ZappitiController.Instance.InGroup ? MenuBarContextsEnum.FileInGroupButton : MenuBarContextsEnum.FileNotInGroupButton;
+					_ctxHolder.ContextType = RenvetecController.Instance.InGroup ? MenuBarContextsEnum.FileInGroupButton : MenuBarContextsEnum.FileNotInGroupButton;
 					break;
 				case ButtonType.Episode:
 					_ctxHolder.Source = _button;

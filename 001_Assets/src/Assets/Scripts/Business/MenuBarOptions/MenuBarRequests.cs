@@ -1,0 +1,68 @@
+using System;
+
+namespace Assets.Scripts.Business.MenuBarOptions
+{
+    // Requests of the menu bar actions to the media server. The function called is the type name
+    // without "Request".
+
+    public abstract class MenuBarActionRequest
+    {
+        public Guid ApiKey { get; set; }
+
+        public Guid AuthKey { get; set; }
+
+        public string Collection { get; set; }
+
+        /// <summary>
+        /// The item acted on.
+        /// </summary>
+        public Guid Id { get; set; }
+    }
+
+    public class DeleteMediaRequest : MenuBarActionRequest
+    {
+    }
+
+    public class DeleteGroupRequest : MenuBarActionRequest
+    {
+    }
+
+    public class DeleteFromGroupRequest : MenuBarActionRequest
+    {
+    }
+
+    public class GroupItemRequest : MenuBarActionRequest
+    {
+        public string GroupName { get; set; }
+    }
+
+    public class RenameGroupRequest : MenuBarActionRequest
+    {
+        public string Name { get; set; }
+    }
+
+    public class SetThisAsGroupPictureRequest : MenuBarActionRequest
+    {
+    }
+
+    public class SetPictureFromSagaRequest : MenuBarActionRequest
+    {
+    }
+
+    public class DeletePersonalSoundtrackRequest : MenuBarActionRequest
+    {
+        public string PersonalSoundtrackId { get; set; }
+    }
+
+    public class DisableModuleRequest : MenuBarActionRequest
+    {
+    }
+
+    public class DeleteFromNextModuleRequest : MenuBarActionRequest
+    {
+    }
+
+    public class SelectShowcasedModuleRequest : MenuBarActionRequest
+    {
+    }
+}

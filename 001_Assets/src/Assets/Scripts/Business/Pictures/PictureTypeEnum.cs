@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Business.Pictures
+{
+    public enum PictureTypeEnum
+    {
+        Poster,
+        Background
+    }
+}

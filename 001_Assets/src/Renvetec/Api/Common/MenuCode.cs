@@ -1,0 +1,11 @@
+namespace Renvetec.Api.Common
+{
+    public enum MenuCode
+    {
+        Movie,
+        TVEpisode,
+        MireVideo,
+        Trinnov,
+        search,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renvetec.Api.Common
+{
+    /// <summary>
+    /// Menus that are loaded by name.
+    /// </summary>
+    public enum MenuName
+    {
+        Movies,
+    }
+}

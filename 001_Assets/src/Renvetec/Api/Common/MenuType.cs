@@ -1,0 +1,10 @@
+namespace Renvetec.Api.Common
+{
+    public enum MenuType
+    {
+        Menu,
+        Category,
+        Item,
+        Top,
+    }
+}

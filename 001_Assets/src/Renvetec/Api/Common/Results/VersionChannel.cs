@@ -1,0 +1,8 @@
+namespace Renvetec.Api.Common.Results
+{
+    public enum VersionChannel
+    {
+        Stable,
+        Developement,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Renvetec.Api.Common
+{
+    public enum TechnicalInfoTypeEnum
+    {
+        LongTime,
+    }
+}
