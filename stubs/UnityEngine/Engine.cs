@@ -430,7 +430,9 @@ namespace UnityEngine
             }
             var type = v.GetType();
             if (type.IsPrimitive || type.IsEnum || v is string || v is decimal) return v;
-            if (v is Delegate || v is Events.IEngineEvent) return Skip;
+            if (v is Delegate) return Skip;
+            // An event is copied without the listeners added at run time.
+            if (v is Events.IEngineEvent) return Activator.CreateInstance(type);
             if (depth > 7) return Skip;
             if (type.IsValueType)
             {

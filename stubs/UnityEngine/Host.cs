@@ -76,7 +76,7 @@ namespace UnityEngine
         /// <summary>
         /// The non-empty texts of the enabled Text, TextMeshProUGUI and InputField components (an
         /// input field shows its text, or its placeholder when empty) on active objects, skipping
-        /// what is under a disabled Canvas.
+        /// what is under a disabled Canvas or a transparent CanvasGroup.
         /// </summary>
         public static List<string> VisibleTexts()
         {
@@ -91,6 +91,8 @@ namespace UnityEngine
             if (go._destroyed || !go._activeSelf) return;
             var canvas = go.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled) return;
+            var group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0f) return;
             foreach (var c in go._components.ToList())
             {
                 if (c._destroyed || skip.Contains(c)) continue;

@@ -63,6 +63,12 @@ namespace Assets.Scripts
                 var view = Object.Instantiate(prefab, parent == null ? null : parent.transform);
                 view.name = prefab.name;
                 result = view.GetComponent<T>();
+                // A view that opens takes the keyboard focus.
+                var viewComponent = view.GetComponent<Components.NavigationHelpers.ViewComponent>();
+                if (result != null && viewComponent != null)
+                {
+                    viewComponent.FocusIn();
+                }
                 if (result == null)
                 {
                     UnityEngine.Debug.LogError("The view " + viewPath + " has no " + typeof(T).Name);

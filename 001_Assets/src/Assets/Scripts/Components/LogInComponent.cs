@@ -118,7 +118,7 @@ namespace Assets.Scripts.Components
         private IEnumerator ShowRemovePasswordCoroutine()
         {
             ResetPasswordComponent resetPasswordComponent = null;
-            yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<ResetPasswordComponent>("ContextualViews/Account/ResetPasswordPopup", RootController.Instance.CurrentApplication.Canvas, result => resetPasswordComponent = result));
+            yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<ResetPasswordComponent>("ContextualViews/Account/ResetPasswordPopup", RootController.Instance.Canvas.gameObject, result => resetPasswordComponent = result));
 
             if (resetPasswordComponent == null)
             {

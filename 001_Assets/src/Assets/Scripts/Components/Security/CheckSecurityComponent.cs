@@ -208,15 +208,20 @@ namespace Assets.Scripts.Components.Security
         }
 
         /// <summary>
+        /// Counts the exit window down, frame by frame, after the first Cancel.
+        /// </summary>
+        private void Update()
+        {
+            if (_lifetime > 0)
+                _lifetime -= Time.deltaTime;
+        }
+
+        /// <summary>
         /// Check user want exit
         /// </summary>
         private void CheckExit()
         {
-            if (_lifetime > 0)
-            {
-                _lifetime -= Time.deltaTime;
-            }
-            else
+            if (_lifetime <= 0)
             {
                 // Once the window has run out the first press is forgotten, so the next press only
                 // warns again.
@@ -628,7 +633,7 @@ namespace Assets.Scripts.Components.Security
 
             confirmPop.Init(new[] {
                     new SimpleFlexibleAnswerModel() {AnswerValue = "Button.Ok", DefaultSelected = true, DestroyOnSelect = true},
-                }, "Messages.FirstStartBody", "Messages.FirstStartTitle");
+                }, "Messages.FirstStartTitle", "Messages.FirstStartBody");
 
             yield return StartCoroutine(confirmPop.WaitForClose());
 
