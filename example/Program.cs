@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.ScreenSaver;
 using Assets.Scripts.Components.StatusMessage;
@@ -74,7 +75,7 @@ namespace Example
                 ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "media-center-data"));
 
             Scene.Build();
-            Console.WriteLine("Type a line: :up :down :left :right :enter :esc (Cancel), :wait, or text/digits. :quit ends.");
+            Console.WriteLine("Type a line: :up :down :left :right :enter :esc :cancel :f6 :wait, digits, or text. :quit ends.");
             var shown = "";
             while (!Application.HostQuitRequested)
             {
@@ -100,6 +101,18 @@ namespace Example
                     Input.HostPress(key);
                 else if (line.Trim() == ":cancel")
                     Input.HostButton("Cancel");
+                else if (line.Trim() == ":f6")
+                    Input.HostPress(KeyCode.F6);
+                else if (line.Length > 0 && line.All(char.IsDigit))
+                {
+                    // Digits are pressed one a frame, and typed into a selected field.
+                    foreach (var digit in line)
+                    {
+                        Input.HostPress(KeyCode.Alpha0 + (digit - '0'));
+                        Input.HostType(digit.ToString());
+                        device.Step(0.05f);
+                    }
+                }
                 else if (line.Trim() != ":wait")
                     Input.HostType(line);
             }

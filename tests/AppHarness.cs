@@ -35,6 +35,7 @@ namespace Tests
             // A new process would start with no business state and an empty data folder.
             typeof(RenvetecBusiness).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(AuthSequence).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Assets.Scripts.Controllers.Applications.RenvetecController).GetProperty("Instance").SetValue(null, null);
             // The folders stay: the application creates them once per process.
             if (Directory.Exists(DataFolder))
                 foreach (var file in Directory.GetFiles(DataFolder, "*", SearchOption.AllDirectories))

@@ -8,6 +8,7 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.Menu.Buttons;
 using Assets.Scripts.Components.NavigationHelpers;
+using Assets.Scripts.Components.Search;
 using Assets.Scripts.Components.Stage;
 using Assets.Scripts.Components.UI;
 using Assets.Scripts.Controllers;
@@ -33,6 +34,13 @@ public class SearchRootComponent : MenuComponent {
 	public ButtonComponent EpisodesResults;
 	public ButtonComponent ActorsResults;
 	public ButtonComponent DirectorsResults;
+
+    // The header over each kind of result, in the order of the buttons above.
+    public ResultTabComponent TitlesTab;
+    public ResultTabComponent TvShowsTab;
+    public ResultTabComponent EpisodesTab;
+    public ResultTabComponent ActorsTab;
+    public ResultTabComponent DirectorsTab;
 
     public GridLayoutGroup RightContainer;
     public LayoutElement LeftContainer;
@@ -75,6 +83,13 @@ public class SearchRootComponent : MenuComponent {
             buttonComponent.ParentMenu = this;
         }
 
+        ResultTabComponent[] tabs = { TitlesTab, TvShowsTab, EpisodesTab, ActorsTab, DirectorsTab };
+        string[] kinds = { "Titles", "TvShows", "Episodes", "Actors", "Directors" };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            tabs[i].HeaderValue.text = LocalizationComponent.TranslateText("Search." + kinds[i]);
+        }
+
         Canvas.worldCamera = RootController.Instance.MainCamera;
 
         // Created before any early exit so Update can read its Count without a null check.
@@ -114,9 +129,9 @@ public class SearchRootComponent : MenuComponent {
         // The left column is two buttons tall plus one vertical gap, e.g. height 300 with margins
         // 10 and 10 gives 620.
         LeftContainer.minHeight = _menuSettings.ButtonHeight * 2 + _menuSettings.PageMenuSettings.Margin.Bottom + _menuSettings.PageMenuSettings.Margin.Top;
-        LeftContainer.minWidth = LeftContainer.minWidth * 0.67f;
+        LeftContainer.minWidth = LeftContainer.minHeight * 0.67f;
         LeftContainer.preferredHeight = _menuSettings.ButtonHeight * 2 + _menuSettings.PageMenuSettings.Margin.Bottom + _menuSettings.PageMenuSettings.Margin.Top;
-        // Width keeps a 0.67 ratio to that height, e.g. 620 gives about 415.
+        // Both widths keep a 0.67 ratio to that height, e.g. 620 gives about 415, on every reload.
         LeftContainer.preferredWidth = LeftContainer.preferredHeight * 0.67f;
 
         StartCoroutine(ApplyBackgroundCoroutine());
@@ -393,6 +408,11 @@ public class SearchRootComponent : MenuComponent {
 
     public override void FadeIn()
     {
+        // The controller fades a menu in as soon as it is loaded, before InitMenu has read the
+        // theme settings; InitMenu fades this one in once its buttons are filled.
+        if (_menuSettings == null)
+            return;
+
         StartCoroutine(ApplyBackgroundCoroutine());
         _isUnloading = false;
         RenvetecController.Instance.InitSort(gameObject.name, this);

@@ -78,6 +78,7 @@ namespace DeviceStandIn
 
         private bool AnswerFirmware(AndroidCall c, ref object r)
         {
+            if (MissingFirmwareMethods.Contains(c.Member)) throw new MissingMethodException(FirmwareClass, c.Member);
             switch (c.Member)
             {
                 case "GetModelName": r = ModelName; return true;

@@ -52,7 +52,8 @@ namespace DeviceStandIn
         public string DisplayName = "Renvetec OS 1.0";
         /// <summary>"Player4K", "PlayerHDR" or "PlayerDolbyVision".</summary>
         public string PlatformName = "PlayerHDR";
-        public string RemoteModel = "";
+        /// <summary>The remote's model: "ZAP005", "ZAP006" or "ZAP007" have a remote help.</summary>
+        public string RemoteModel = "ZAP005";
         public string DeviceId = "STANDIN-DEVICE-0001";
         public bool IsRenvetecPlayer = true;
         public bool DolbyVision;
@@ -94,6 +95,8 @@ namespace DeviceStandIn
         public int TaskPolls = 1;
         /// <summary>The Debian MediaInfo command line tool.</summary>
         public string MediaInfoCommand = "mediainfo";
+        /// <summary>FirmwareBridge methods this (older) firmware lacks: calling one fails.</summary>
+        public List<string> MissingFirmwareMethods = new List<string>();
 
         // ---- Records ----
         public readonly List<RecordedCall> Calls = new List<RecordedCall>();

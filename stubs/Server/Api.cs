@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ServerStandIn
 {
-    internal class Api
+    internal partial class Api
     {
         // Renvetec.Api.Common.ErrorCode values.
         private const int None = 0, Failed = 1, InvalidParameters = 4, InvalidLogin = 7, TooMuchTry = 9,
@@ -62,6 +62,7 @@ namespace ServerStandIn
                 { "DisableModule", r => Result(None) },
                 { "DeleteFromNextModule", r => Result(None) },
                 { "SelectShowcasedModule", r => Result(None) },
+                { "EditMedia", EditMedia },
                 // Player remote control (RenvetecRemoteControlClient).
                 { "Press", r => Result(None) },
                 // Cloud (RenvetecCloudClient).
@@ -254,32 +255,32 @@ namespace ServerStandIn
         /// <summary>A menu of code search: the media, shows and people whose names hold the text.</summary>
         private JObject Search(JObject request)
         {
+            // Always five buttons, one a kind, in the order SearchRootComponent shows them: the first
+            // title (movie), show, episode, actor and director found; an empty Id where none is.
             var text = ((string)request["Text"] ?? string.Empty).Trim();
-            var buttons = new JArray();
-            if (text.Length > 0)
+            Func<string, bool> matches = s => text.Length > 0 && s != null && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+            var media = State.Media.OfType<JObject>().ToList();
+            Func<int, JObject, JObject> slot = (type, item) => item == null
+                ? new JObject { ["Id"] = Guid.Empty.ToString(), ["Type"] = type, ["Text"] = string.Empty }
+                : (State.FindButtons(State.IdOf(item)).FirstOrDefault()?.DeepClone() as JObject ?? new JObject
+                {
+                    ["Id"] = item["Id"], ["Text"] = item["Title"], ["Icon"] = item["Poster"], ["Type"] = type,
+                });
+            Func<string, int, JObject> person = (field, type) =>
             {
-                Func<string, bool> matches = s => s != null && s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
-                var media = State.Media.OfType<JObject>().ToList();
-                foreach (var show in media.Select(k => (string)k["TvShowName"]).Where(matches).Distinct())
-                {
-                    var button = State.AllButtons().FirstOrDefault(b => (int?)b["Type"] == ButtonTvShow && (string)b["Text"] == show);
-                    if (button != null)
-                        buttons.Add(button.DeepClone());
-                }
-                foreach (var item in media.Where(k => matches((string)k["Title"])))
-                {
-                    var button = State.FindButtons(State.IdOf(item)).FirstOrDefault();
-                    buttons.Add(button != null ? button.DeepClone() : new JObject
-                    {
-                        ["Id"] = item["Id"], ["Text"] = item["Title"], ["Icon"] = item["Poster"],
-                        ["Type"] = (int?)item["Type"] == MediaEpisode ? ButtonEpisode : ButtonMovie,
-                    });
-                }
-                var people = media.SelectMany(k => (k["Actors"] as JArray ?? new JArray()).Concat(k["Directors"] as JArray ?? new JArray()))
-                    .Select(k => (string)k).Where(matches).Distinct();
-                foreach (var person in people)
-                    buttons.Add(new JObject { ["Id"] = Guid.NewGuid().ToString(), ["Type"] = ButtonSearchPerson, ["Text"] = person });
-            }
+                var name = media.SelectMany(k => k[field] as JArray ?? new JArray()).Select(k => (string)k).FirstOrDefault(matches);
+                return name == null ? slot(type, null) : new JObject { ["Id"] = Guid.NewGuid().ToString(), ["Type"] = type, ["Text"] = name };
+            };
+            var show = media.Select(k => (string)k["TvShowName"]).FirstOrDefault(matches);
+            var showButton = show == null ? null : State.AllButtons().FirstOrDefault(b => (int?)b["Type"] == ButtonTvShow && (string)b["Text"] == show);
+            var buttons = new JArray
+            {
+                slot(ButtonMovie, media.FirstOrDefault(k => (int?)k["Type"] == MediaMovie && matches((string)k["Title"]))),
+                showButton != null ? showButton.DeepClone() : slot(ButtonTvShow, null),
+                slot(ButtonEpisode, media.FirstOrDefault(k => (int?)k["Type"] == MediaEpisode && matches((string)k["Title"]))),
+                person("Actors", ButtonSearchPerson),
+                person("Directors", ButtonSearchPerson),
+            };
             var menu = new JObject { ["Id"] = Guid.NewGuid().ToString(), ["Code"] = MenuCodeSearch, ["Buttons"] = buttons };
             return Result(None, "Menu", menu);
         }

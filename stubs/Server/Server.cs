@@ -24,7 +24,7 @@ namespace ServerStandIn
     /// certificate made by setup-hosts.sh) for the host names the code uses. POST
     /// /api/1.2/{Function} answers the API; GET and HEAD answer the plain hosts.
     /// </summary>
-    public class Server
+    public partial class Server
     {
         private const string ApiPrefix = "/api/1.2/";
 
@@ -172,6 +172,11 @@ namespace ServerStandIn
                     if (!_received.TryGetValue(function, out list))
                         _received[function] = list = new List<string>();
                     list.Add(body);
+                }
+                if (Refuses(request.Host.Host))
+                {
+                    context.Response.StatusCode = 503;
+                    return;
                 }
 
                 JObject json;

@@ -274,21 +274,63 @@ namespace UnityEngine
             try
             {
                 var go = new GameObject(LastName(path));
+                Component last = null;
                 foreach (var raw in File.ReadAllLines(f))
                 {
                     var line = raw.Trim();
                     if (line.Length == 0 || line.StartsWith("#")) continue;
+                    // "_field = Other/Prefab" sets a field of the component above to another prefab
+                    // (or its component); "_field = 5" fills an array field with 5 blank children.
+                    if (line.Contains("=") && last != null)
+                    {
+                        SetPrefabField(last, line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim());
+                        continue;
+                    }
                     var type = FindType(line);
                     if (type == null || !typeof(Component).IsAssignableFrom(type))
                     {
                         Debug.LogWarning("Prefab " + path + ": unknown component type " + line);
                         continue;
                     }
-                    go.AddComponent(type);
+                    last = go.AddComponent(type);
                 }
                 return go;
             }
             finally { Engine.CreatingAsset = prev; }
+        }
+
+        private static void SetPrefabField(Component c, string name, string value)
+        {
+            System.Reflection.FieldInfo field = null;
+            for (var t = c.GetType(); t != null && field == null; t = t.BaseType)
+                field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            int count;
+            if (field == null)
+                Debug.LogWarning("Prefab field " + name + " not found on " + c.GetType().Name);
+            else if (field.FieldType.IsArray && int.TryParse(value, out count))
+            {
+                var array = Array.CreateInstance(field.FieldType.GetElementType(), count);
+                for (var i = 0; i < count; i++)
+                {
+                    var child = new GameObject(name + i);
+                    child.transform.SetParent(c.transform, false);
+                    array.SetValue(child.AddComponent(field.FieldType.GetElementType()), i);
+                }
+                field.SetValue(c, array);
+            }
+            else if (value.StartsWith("+"))
+            {
+                // "_field = +Type, Type": the field's blank child also carries these components.
+                var holder = field.GetValue(c) as GameObject ?? (field.GetValue(c) as Component)?.gameObject;
+                foreach (var typeName in value.Substring(1).Split(','))
+                {
+                    var type = FindType(typeName.Trim());
+                    if (holder == null || type == null) Debug.LogWarning("Prefab field " + name + ": cannot add " + typeName);
+                    else if (holder.GetComponent(type) == null) holder.AddComponent(type);
+                }
+            }
+            else
+                field.SetValue(c, Load(value, field.FieldType));
         }
 
         internal static Type FindType(string fullName)

@@ -117,7 +117,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        internal Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
+        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 

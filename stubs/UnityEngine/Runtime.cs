@@ -36,13 +36,16 @@ namespace UnityEngine
         Return = 13,
         Escape = 27,
         Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         B = 98,
         V = 118,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
         KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
+        F6 = 287,
         JoystickButton0 = 330,
     }
 

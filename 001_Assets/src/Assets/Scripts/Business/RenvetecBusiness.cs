@@ -526,7 +526,8 @@ namespace Assets.Scripts.Business
         }
 
         /// <summary>
-        /// The sub-folders of a local folder.
+        /// The sub-folders of a local folder, typed like the drives they sit on: the browsing helper
+        /// lists the drives again for a Folder entry and asks the server for a RealPathMethod one.
         /// </summary>
         public FoldersResult GetFoldersFromUnity(string path)
         {
@@ -534,7 +535,7 @@ namespace Assets.Scripts.Business
             {
                 var folders = Directory.GetDirectories(path)
                     .OrderBy(k => k, StringComparer.OrdinalIgnoreCase)
-                    .Select(k => FolderInfo.Create(Path.GetFileName(k), k, FolderInfoType.Folder, BrowseStorageMethod.RealPathMethod))
+                    .Select(k => FolderInfo.Create(Path.GetFileName(k), k, FolderInfoType.Drive, BrowseStorageMethod.SenselessBrowsingMethod))
                     .ToArray();
                 return new FoldersResult { ErrorCode = ErrorCode.Ok, Folders = folders };
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Business.Services.StartVideo;
 using Renvetec.Api.Common;
 using UnityEngine;
 
@@ -216,14 +215,12 @@ namespace Assets.Scripts.Business
 
         /// <summary>
         /// Plays a file or URL with the player's video player; source is "local"/"Local" or
-        /// "Network". Returns when the playback ends, with an Assets.Scripts.API.ErrorCode value.
+        /// "Network". Returns once the player is asked, with an Assets.Scripts.API.ErrorCode value;
+        /// the application is paused while it plays.
         /// </summary>
         public Assets.Scripts.API.ErrorCode PlayVideo(string path, bool loop, string source)
         {
-            var result = (Assets.Scripts.API.ErrorCode)Call("PlayVideo", (int)Assets.Scripts.API.ErrorCode.Failed, path, loop, source);
-            // The call returns when the player hands control back.
-            StartVideoService.UnityIsPaused = false;
-            return result;
+            return (Assets.Scripts.API.ErrorCode)Call("PlayVideo", (int)Assets.Scripts.API.ErrorCode.Failed, path, loop, source);
         }
 
         /// <summary>
@@ -231,9 +228,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public Assets.Scripts.API.ErrorCode LaunchBlurayMenu(string path, bool mountIso)
         {
-            var result = (Assets.Scripts.API.ErrorCode)Call("LaunchBlurayMenu", (int)Assets.Scripts.API.ErrorCode.Failed, path, mountIso);
-            StartVideoService.UnityIsPaused = false;
-            return result;
+            return (Assets.Scripts.API.ErrorCode)Call("LaunchBlurayMenu", (int)Assets.Scripts.API.ErrorCode.Failed, path, mountIso);
         }
 
         /// <summary>

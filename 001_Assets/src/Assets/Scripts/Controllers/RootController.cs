@@ -436,6 +436,8 @@ namespace Assets.Scripts.Controllers
             {
                 var pluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
                 pluginFirmwareBridge.SetIsPlaying(false);
+                // Back from the native player: PlayNatif waits for this.
+                Assets.Scripts.Business.Services.StartVideo.StartVideoService.UnityIsPaused = false;
 
                 // Returning from pause while the screensaver was up moves to Awaking, so the next
                 // ShowSleepingScreen call removes it and restores the hidden canvases; any other
@@ -1300,8 +1302,12 @@ namespace Assets.Scripts.Controllers
         }
         #endregion
 
+        /// <summary>
+        /// The remote-control API on port 8990 (Scripts/API), answered by a component of this object.
+        /// </summary>
         private void StartLocalServer()
         {
+            gameObject.AddComponent<Assets.Scripts.API.LocalApiServer>();
         }
 
 

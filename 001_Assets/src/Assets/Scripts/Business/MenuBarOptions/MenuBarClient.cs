@@ -81,6 +81,11 @@ namespace Assets.Scripts.Business.MenuBarOptions
             return Send(new DeleteFromNextModuleRequest(), id, onResult);
         }
 
+        public static IEnumerator EditMedia(Guid id, EditMediaRequest request, Action<ErrorCodeResult> onResult)
+        {
+            return Send(request, id, onResult);
+        }
+
         public static IEnumerator SelectShowcasedModule(Guid id, Action<ErrorCodeResult> onResult)
         {
             return Send(new SelectShowcasedModuleRequest(), id, onResult);

@@ -65,4 +65,24 @@ namespace Assets.Scripts.Business.MenuBarOptions
     public class SelectShowcasedModuleRequest : MenuBarActionRequest
     {
     }
+
+    /// <summary>
+    /// The values edited on a media; those left null stay as they are.
+    /// </summary>
+    public class EditMediaRequest : MenuBarActionRequest
+    {
+        /// <summary>
+        /// In seconds.
+        /// </summary>
+        public int? Duration { get; set; }
+
+        public int? Rating100 { get; set; }
+
+        /// <summary>
+        /// Air date in ticks.
+        /// </summary>
+        public long? Aired { get; set; }
+
+        public Renvetec.Api.Common.AdditionalItemType? AdditionalItem { get; set; }
+    }
 }

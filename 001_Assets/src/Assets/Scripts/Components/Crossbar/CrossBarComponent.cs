@@ -55,6 +55,22 @@ namespace Assets.Scripts.Components.Crossbar
 		{
 			_versionText.text = UnityVersion.Version;
 			IsVisible = _canvas.enabled = false;
+
+			// Registers each type whose name ends with "Option" under its MenuBarItemsEnum value,
+			// before any context is built; names that do not match are skipped.
+			Type[] allItems = Assembly.GetAssembly(typeof(IMenuBarOption)).GetTypes().Where(k => k.Name.EndsWith("Option")).ToArray();
+			foreach(Type t in allItems)
+			{
+				string rawItemName = t.Name.Split('.').Last().Replace("Option","");
+				try
+				{
+					MenuBarItemsEnum item = (MenuBarItemsEnum)Enum.Parse(typeof(MenuBarItemsEnum), rawItemName);
+					MenuBarContexts.Register(item, (IMenuBarOption)Activator.CreateInstance(t));
+				}
+				catch (Exception)
+				{
+				}
+			}
 		}
 
 		public override void OnClose(bool forceClose = false)
@@ -330,22 +346,6 @@ namespace Assets.Scripts.Components.Crossbar
 
 			UpdateServerAndCollectionText();
 			IsVisible = _canvas.enabled = true;
-
-			// Finds types whose name ends with "Option" and tries to match each to a
-			// MenuBarItemsEnum value; names that do not match are skipped and the result is not
-			// stored.
-			Type[] allItems = Assembly.GetAssembly(typeof(IMenuBarOption)).GetTypes().Where(k => k.Name.EndsWith("Option")).ToArray();
-			foreach(Type t in allItems)
-			{
-				string rawItemName = t.Name.Split('.').Last().Replace("Option","");
-				try
-				{
-					MenuBarItemsEnum item = (MenuBarItemsEnum)Enum.Parse(typeof(MenuBarItemsEnum), rawItemName);
-				}
-				catch (Exception)
-				{
-				}
-			}
 
 			StartCoroutine(ShowMainPanelButtons());
 		}

@@ -88,11 +88,16 @@ namespace Assets.Scripts.Components.MireVideo
         }
 
         /// <summary>
-        /// A cancelled download with an error skips this branch and reaches the move.
+        /// A cancelled download was already cleaned up by CancelDownload and stops here.
         /// </summary>
         void OnDownloadCompleated(object sender, AsyncCompletedEventArgs arguments)
         {
-            if (arguments.Error != null && !arguments.Cancelled)
+            if (arguments.Cancelled)
+            {
+                return;
+            }
+
+            if (arguments.Error != null)
             {
                 CancelDownload();
 
@@ -101,6 +106,8 @@ namespace Assets.Scripts.Components.MireVideo
                 return;
             }
 
+            // A file of 1 KB or less is downloaded again over the old one, which the move replaces.
+            File.Delete(_currentPath);
             File.Move(_currentPath + "tmp", _currentPath);
 
             _downloadTerminated = true;

@@ -317,10 +317,8 @@ namespace Assets.Scripts.Components.Synopsis
                 _viewComponent.OnLeft.AddListener(ShowPreviousSynopsis);
                 _viewComponent.OnRight.AddListener(ShowNextSynopsis);
                 _viewComponent.OnPlay.AddListener(LaunchOverAction);
+                PosterButton.onClick.AddListener(LaunchOverAction);
             }
-
-            // This listener is added on every Init, including each Refresh.
-            PosterButton.onClick.AddListener(LaunchOverAction);
 
             //MenuBar
             var menubarHolder = GetComponent<MenuBarContextHolder>();
@@ -1517,7 +1515,7 @@ namespace Assets.Scripts.Components.Synopsis
             {
                 yield break;
             }
-            WizardComponent wizard = null;
+            wizard = null;
             yield return
                 StartCoroutine(
                     Prefabs.Instance.InstanciateAssetBundleView<WizardComponent>(
@@ -2005,7 +2003,7 @@ namespace Assets.Scripts.Components.Synopsis
                 //Remove children (because of tweens)
                 foreach (Transform t in c.transform)
                 {
-                    Destroy(t);
+                    Destroy(t.gameObject);
                 }
 
                 // Destroy instanciated pager

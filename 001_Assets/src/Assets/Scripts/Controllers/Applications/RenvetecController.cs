@@ -580,12 +580,7 @@ namespace Assets.Scripts.Controllers.Applications
         /// <summary>
         /// Downloads, in the background, the posters of the last menu that are not cached yet.
         /// </summary>
-        public Coroutine GetPictureNotInCacheYetCoroutine()
-        {
-            return StartCoroutine(GetPicturesNotInCache());
-        }
-
-        private IEnumerator GetPicturesNotInCache()
+        public IEnumerator GetPictureNotInCacheYetCoroutine()
         {
             var menu = LastMenuComponent;
             var themeSettings = RenvetecBusiness.Instance.ThemeSettings;

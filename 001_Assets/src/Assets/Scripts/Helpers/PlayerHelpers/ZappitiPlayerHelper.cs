@@ -232,8 +232,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
             var loop = RenvetecBusiness.Instance.Configuration.RepeatVideo;
 
-            // The firmware is expected to clear this flag when playback ends; the wait loop below
-            // depends on it.
+            // RootController clears this flag when the application comes back from the player
+            // (OnApplicationPause(false)); the wait loop below depends on it.
             StartVideoService.UnityIsPaused = true;
             StartVideoService.UiMediaPath = uiMediaPath;
 

@@ -17,8 +17,8 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
     public static class ScreenHelper
     {
         /// <summary>
-        /// Must be set to a non-zero value before first use of ScreenHelper on a device, since the
-        /// static constructor divides by it; at 0 the dimensions become infinite.
+        /// Must be set to a non-zero value before CurrentDevice is first read on a device, since
+        /// the screen is measured with it then; at 0 the dimensions become infinite.
         /// </summary>
         public static float ScreenDpi = 0;
 
@@ -30,7 +30,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         static ScreenHelper()
         {
             // In the editor a list of sample devices is used and CurrentDevice defaults to the
-            // first; on a device DeviceTypes stays null and CurrentDevice is measured.
+            // first; on a device DeviceTypes stays null and CurrentDevice is measured at first use.
             if (ApplicationHelper.IsRunningInEditor)
             {
                 DeviceTypes = new[]
@@ -51,13 +51,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
                     new PhysicalDeviceType() { Name = "Xperia 25", Diagonal = 4.6f, Width = 1280, Height = 720},
                     new PhysicalDeviceType() { Name = "Archos", Diagonal = 4f, Width = 800, Height = 480}
                 };
-
-                return;
             }
-
-            Vector2 currentDim = GetCurrentScreenDimensionsInInches();
-            float currentDiag = GetCurrentScreenDiagonalFromDimensionInInches(currentDim.x, currentDim.y);
-            CurrentDevice = new PhysicalDeviceType() { Name = "", Diagonal = currentDiag, Width = Screen.width, Height = Screen.height };
         }
 
         private static PhysicalDeviceType _currentDevice;
@@ -65,11 +59,17 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         {
             get
             {
-                if (_currentDevice == null)
+                if (_currentDevice == null && DeviceTypes != null)
                 {
-                    // Only reached in the editor path; on a device with CurrentDevice cleared to
-                    // null, DeviceTypes is null and this throws.
                     _currentDevice = DeviceTypes[0]; // Default                    
+                }
+                else if (_currentDevice == null)
+                {
+                    // Measured here rather than in the static constructor, which runs when
+                    // ScreenDpi is first set, before the value is there.
+                    Vector2 currentDim = GetCurrentScreenDimensionsInInches();
+                    float currentDiag = GetCurrentScreenDiagonalFromDimensionInInches(currentDim.x, currentDim.y);
+                    _currentDevice = new PhysicalDeviceType() { Name = "", Diagonal = currentDiag, Width = Screen.width, Height = Screen.height };
                 }
                 return _currentDevice;
             }

@@ -45,7 +45,7 @@ namespace Assets.Scripts.Business.Auth.Steps
             RenvetecController.Instance.BakeCleverSpriteBuffer();
 
             // load missing pictures for search if needed
-            RenvetecController.Instance.GetPictureNotInCacheYetCoroutine();
+            AuthSequence.Instance.StartCoroutine(RenvetecController.Instance.GetPictureNotInCacheYetCoroutine());
         }
 
         /// <summary>

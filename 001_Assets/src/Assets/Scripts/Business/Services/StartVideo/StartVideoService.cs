@@ -2,7 +2,8 @@ namespace Assets.Scripts.Business.Services.StartVideo
 {
     /// <summary>
     /// State shared with the player while a video plays outside the application: UnityIsPaused is
-    /// set before the launch and cleared when the player hands control back.
+    /// set before the launch and cleared when the application comes back from the player
+    /// (RootController.OnApplicationPause(false)).
     /// </summary>
     public static class StartVideoService
     {

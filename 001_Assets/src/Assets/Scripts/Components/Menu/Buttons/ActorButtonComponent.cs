@@ -384,7 +384,7 @@ namespace Assets.Scripts.Components.Menu.Buttons
 			}
 			else
 			{
-				down = select(totalButtonsOnPages-1);
+				down = select(totalButtonsOnPages-1 - pageIndex*(rowCount*colcount));
 			}
 
 			EngineButton.navigation = new Navigation

@@ -1,0 +1,463 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Assets.Scripts.Business;
+using Assets.Scripts.Components;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.Controllers.Applications;
+using Assets.Scripts.Helpers.AnalyseHelpers;
+using Assets.Scripts.Helpers.AnalyseHelpers.MediaInfoHelpers;
+using Assets.Scripts.Helpers.BrowsingHelpers;
+using Assets.Scripts.Helpers.DeviceHelpers;
+using Assets.Scripts.Helpers.ScreenHelpers;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests
+{
+    public class MediaTests : IDisposable
+    {
+        private readonly List<string> _folders = new List<string>();
+        private const string DirectOutputFile = "/sdcard/Android/data/com.elvenix.global/directOutputConfiguration.xml";
+        private readonly ITestOutputHelper _output;
+
+        public MediaTests(ITestOutputHelper output) { _output = output; }
+
+        public void Dispose() { _folders.ForEach(k => Directory.Delete(k, true)); }
+
+        private string NewFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "media-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            _folders.Add(folder);
+            return folder;
+        }
+
+        private static string Ffmpeg(string file, string arguments)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var p = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y " + arguments + " \"" + file + "\"") { UseShellExecute = false });
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+            return file;
+        }
+
+        /// <summary>A stand-in for mediainfo that prints the file it is given: the firmware then answers that XML.</summary>
+        private static string XmlAnswer(string folder)
+        {
+            var script = Path.Combine(folder, "mediainfo.sh");
+            File.WriteAllText(script, "#!/bin/sh\nexec cat \"$4\"\n");
+            File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            return script;
+        }
+
+        private static void Run(AppHarness app, IEnumerator routine)
+        {
+            var done = false;
+            app.Root.StartCoroutine(Then(routine, () => done = true));
+            app.Until(() => done, "the coroutine");
+        }
+
+        private static IEnumerator Then(IEnumerator routine, Action end)
+        {
+            yield return routine;
+            end();
+        }
+
+        private static T OffThread<T>(AppHarness app, Func<T> work)
+        {
+            var task = Task.Run(work);
+            app.Until(() => task.IsCompleted, "the worker thread");
+            return task.Result;
+        }
+
+        /// <summary>The media server the player knows.</summary>
+        private static AppHarness WithServer(AppHarness app)
+        {
+            RenvetecBusiness.Instance.Configuration.Ip = "127.0.0.1";
+            RenvetecBusiness.Instance.Configuration.Port = 8585;
+            return app;
+        }
+
+        private static void DirectOutput(bool enabled, int restoreTo, params string[] ignored)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
+            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>" + (enabled ? "true" : "false")
+                + "</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>" + restoreTo + "</ForceResolutionValue>"
+                + string.Concat(ignored.Select(k => "<" + k + ">true</" + k + ">")) + "</DirectOutputConfiguration>");
+        }
+
+        [Fact]
+        public void BrowsingListsTheServersOfTheLanThenTheSharesFoldersAndVideosOfOne()
+        {
+            var storage = NewFolder();
+            Directory.CreateDirectory(storage + "/Movies/Kids/Cartoons");
+            Directory.CreateDirectory(storage + "/Music");
+            File.WriteAllText(storage + "/Movies/film.mkv", "");
+            File.WriteAllText(storage + "/Movies/notes.txt", "");
+            File.WriteAllText(storage + "/Movies/Kids/toon.mp4", "");
+            using (var app = WithServer(new AppHarness(d => { d.StorageRoot = storage; d.Servers.Add("NAS12"); })))
+            {
+                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
+                var video = ScanConst.VideoExtension.ToArray();
+                FoldersResult servers = null, shares = null, folders = null, inner = null;
+                FilesResult files = null, innerFiles = null;
+
+                browser.ResetCredentials();
+                browser.StartScanIpAdress();
+                Run(app, browser.GetDevices(r => servers = r));
+                var nas = servers.Folders.Single();
+                Run(app, browser.GetFolders(new List<FolderInfo> { nas }, r => shares = r));
+                var path = new List<FolderInfo> { nas, shares.Folders.First(k => k.Name == "Movies") };
+                Run(app, browser.GetFolders(path, r => folders = r));
+                Run(app, browser.GetFiles(path, video, r => files = r));
+                path.Add(folders.Folders.Single());
+                Run(app, browser.GetFolders(path, r => inner = r));
+                Run(app, browser.GetFiles(path, video, r => innerFiles = r));
+
+                Assert.Equal(@"\\NAS12", nas.Path);
+                Assert.Equal(new[] { "Movies", "Music" }, shares.Folders.Select(k => k.Name).ToArray());
+                Assert.Equal(new[] { @"\\NAS12\Movies\Kids" }, folders.Folders.Select(k => k.Path).ToArray());
+                Assert.Equal(new[] { @"\\NAS12\Movies\film.mkv" }, files.FilesWithPath);
+                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\Cartoons" }, inner.Folders.Select(k => k.Path).ToArray());
+                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\toon.mp4" }, innerFiles.FilesWithPath);
+            }
+        }
+
+        private static readonly FolderInfo Nas = FolderInfo.Create("NAS", @"\\NAS", FolderInfoType.Device, BrowseStorageMethod.SenselessBrowsingMethod);
+
+        [Fact]
+        public void InServerModeTheMediaServerListsDrivesFoldersVideosAndChecksLogins()
+        {
+            using (var app = WithServer(new AppHarness()))
+            {
+                RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { User = "guest", CryptedPassword = "Z3Vlc3Q=" });
+                var browser = new GameObject("browser").AddComponent<ServerBrowsingHelper>();
+                FoldersResult top = null, inner = null;
+                FilesResult files = null;
+                bool? valid = null;
+
+                Run(app, browser.GetDevices(r => top = r));
+                Run(app, browser.GetFolders(new List<FolderInfo> { top.Folders[0] }, r => inner = r));
+                Run(app, browser.GetFiles(new List<FolderInfo> { top.Folders[0], inner.Folders[0] }, null, r => files = r));
+                Run(app, browser.TestCredentials(top.Folders[1], r => valid = r));
+
+                Assert.Equal(new[] { "Internal storage", "NAS" }, top.Folders.Select(k => k.Name).ToArray());
+                Assert.Equal(new[] { "/storage/emulated/0/Movies/The Long Road.mkv" }, files.FilesWithPath);
+                Assert.True(valid);
+                Assert.Equal("guest", browser.User);
+            }
+        }
+
+        [Fact]
+        public void BrowsingErrorsAreCollectedOnceAndShownTogether()
+        {
+            using (var app = new AppHarness(d => d.DisplayName = ""))
+            {
+                app.Until(() => RootController.Instance != null && RenvetecBusiness.Instance.Configuration != null, "the start");
+                app.Root.CheckFirmwareVersion();
+                BrowsingErrorMessage.PrepareErrorMessageIfNeeded(new BrowsingException(BrowsingError.FirmwareNotFound));
+                BrowsingErrorMessage.PrepareErrorMessageIfNeeded("404");
+
+                BrowsingErrorMessage.DisplayAllErrorMessages();
+
+                app.UntilShown("The player firmware could not be found." + Environment.NewLine + "Unknown error. (404)");
+            }
+        }
+
+        // The shares of a server: the one stored for it, else the firmware's, else the Java listing.
+        [Theory]
+        [InlineData("stored", "Films")]
+        [InlineData("firmware", "Movies, Music")]
+        [InlineData("java", "Movies, Music")]
+        public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmwareThenJava(string source, string expected)
+        {
+            var storage = NewFolder();
+            Directory.CreateDirectory(storage + "/Music");
+            Directory.CreateDirectory(storage + "/Movies");
+            using (var app = WithServer(new AppHarness(d =>
+            {
+                d.StorageRoot = storage;
+                if (source == "java") d.MissingFirmwareMethods.Add("GetSharedFolders");
+            })))
+            {
+                if (source == "stored")
+                    RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { SharedFolder = "Films" });
+                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
+                FoldersResult shares = null;
+
+                Run(app, browser.GetFolders(new List<FolderInfo> { Nas }, r => shares = r));
+
+                Assert.Equal(expected, string.Join(", ", shares.Folders.Select(k => k.Name)));
+                Assert.All(shares.Folders, k => Assert.Equal(@"\\NAS\" + k.Name, k.Path));
+                Assert.Equal(source == "java", app.Device.Calls.Any(k => k.Member == "GetFoldersFromPath"));
+            }
+        }
+
+        // Current login, stored login, guest, then empty: the first the server accepts is kept.
+        [Theory]
+        [InlineData("bob", "c3Rvcw==", "bob")]
+        [InlineData("guest", "", "guest")]
+        [InlineData("", "", "")]
+        public void CredentialsAreTriedStoredThenGuestThenEmpty(string acceptedUser, string acceptedPassword, string expectedUser)
+        {
+            var storage = NewFolder();
+            Directory.CreateDirectory(storage + "/Movies");
+            using (var app = new AppHarness(d => { d.StorageRoot = storage; d.SmbLogins[acceptedUser] = acceptedPassword; }))
+            {
+                RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { User = "bob", CryptedPassword = "c3Rvcw==" });
+                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
+                bool? valid = null;
+
+                Run(app, browser.TestCredentials(Nas, r => valid = r));
+
+                Assert.True(valid);
+                Assert.Equal(expectedUser, browser.User);
+            }
+        }
+
+        [Fact]
+        public void TheMediaInfoTestScreenAnalysesItsSamplesOnTheNasAndPrintsTheScore()
+        {
+            var storage = NewFolder();
+            // Sample "Testx264_1080p": 2.40:1 AVC at 24 fps without sound (all but its 13-minute runtime match).
+            Ffmpeg(storage + "/Films/Samples/VideoCodecs/1080p/x264/Tears_400_x264.mp4", "-f lavfi -i testsrc=size=1920x800:rate=24 -t 1 -c:v libx264 -preset ultrafast");
+            using (var app = WithServer(new AppHarness(d => d.StorageRoot = storage)))
+            {
+                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
+                screen.OutputOneShotPrefab = new GameObject("line");
+                screen.OutputOneShotPrefab.AddComponent<Text>();
+                screen.ButtonPrefab = new GameObject("button");
+                screen.ButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+                var label = new GameObject("Text");
+                label.AddComponent<Text>();
+                label.transform.SetParent(screen.ButtonPrefab.transform);
+                app.Until(() => RenvetecBusiness.Instance.Settings != null && screen.TestsName != null, "the test screen");
+
+                screen.InitOneShotView();
+
+                app.Until(() => screen._outputs.Any(k => k.GetComponent<Text>().text.StartsWith("Final score")), "the score");
+                var lines = screen._outputs.Select(k => k.GetComponent<Text>().text).ToList();
+                lines.ForEach(_output.WriteLine);
+                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", lines);
+                Assert.Equal("Final score : 10/198", lines.Last());
+            }
+        }
+
+        private static Assets.Scripts.Helpers.AnalyseHelpers.FileInfo WorkerReads(AppHarness app, string xmlFile)
+        {
+            var worker = new GameObject("worker").AddComponent<MediaInfoWorkerComponent>();
+            app.Device.Step(0.05f);
+            return OffThread(app, () => { worker.ComputeMediaInfo(xmlFile); return worker.GenerateFileInfo(); });
+        }
+
+        // The firmware's MediaInfo XML: codec names from the codec hint or the format.
+        [Theory]
+        [InlineData("<CodecID_Hint>Microsoft</CodecID_Hint><Format>VC-1</Format>", "VC-1")]
+        [InlineData("<CodecID_Hint>AVC HD</CodecID_Hint><Format>AVC</Format>", "AVC")]
+        [InlineData("<CodecID_Hint>DivX 5</CodecID_Hint><Format>MPEG-4 Visual</Format>", "DivX 5")]
+        [InlineData("<Format>MPEG Video</Format><Format_Version>Version 2</Format_Version>", "MPEG-2")]
+        public void TheVideoCodecComesFromTheHintElseTheFormat(string fields, string codec)
+        {
+            var folder = NewFolder();
+            File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Video\">" + fields + "</track></File></Mediainfo>");
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            {
+                Assert.Equal(codec, WorkerReads(app, folder + "/a.xml").StreamDetails.Videos.Single().Codec);
+            }
+        }
+
+        [Theory]
+        [InlineData("AC-3", "", "6", "Dolby Digital", "5.1")]
+        [InlineData("E-AC-3", "JOC", "8", "Atmos / Dolby Digital Plus", "7.1")]
+        [InlineData("MLP FBA", "16-ch", "8", "Atmos / TrueHD", "7.1")]
+        [InlineData("DTS", "MA / Core", "Object Based / 8", "DTS", "Object Based / 8")]
+        public void AudioFormatsAndChannelsGetTheirCommercialNames(string format, string profile, string channels, string name, string layout)
+        {
+            var folder = NewFolder();
+            File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Audio\"><Format>" + format + "</Format><Format_Profile>" + profile
+                + "</Format_Profile><Channel_s_>" + channels + "</Channel_s_></track></File></Mediainfo>");
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            {
+                var audio = WorkerReads(app, folder + "/a.xml").StreamDetails.Audios.Single();
+                Assert.Equal(name, audio.Format);
+                Assert.Equal(layout, audio.Channels);
+            }
+        }
+
+        [Fact]
+        public void EveryAudioAndTextTrackGivesItsLanguageAndTheFirstVideoItsHdrDepth()
+        {
+            var folder = NewFolder();
+            File.WriteAllText(folder + "/a.xml", "<Mediainfo><File>"
+                + "<track type=\"General\"><Format>Matroska</Format></track>\n"
+                + "<track type=\"Video\"><Format>HEVC</Format><Width>3840</Width><Height>2160</Height><FrameRate>23.976</FrameRate><BitDepth>10</BitDepth><Duration_String2>1 h 42 min</Duration_String2></track>\n"
+                + "<track type=\"Audio\"><Format>TrueHD</Format><Language>fr</Language><Channel_s_>8</Channel_s_></track>\n"
+                + "<track type=\"Audio\"><Format>AC-3</Format><Language>en</Language><Channel_s_>6</Channel_s_></track>\n"
+                + "<track type=\"Text\"><Language>en</Language></track>\n<track type=\"Text\"><Language>de</Language></track>\n"
+                + "</File></Mediainfo>");
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            {
+                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
+                app.Until(() => screen.TestsName != null, "the test screen");
+                app.Device.Step(0.05f);
+
+                var info = OffThread(app, () => AnalyseHelper.GetInfo(folder + "/a.xml", 1, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
+
+                Assert.Equal("HEVC", info.VideoCodec);
+                Assert.Equal(10, info.VideoColorDepth);
+                Assert.Equal("uhd", info.VideoDefinition);
+                Assert.Equal(102, info.Runtime);
+                Assert.Equal("TrueHD", info.AudioCodec);
+                Assert.Equal("7.1", info.AudioChannels);
+                Assert.Equal("FR, EN", info.AudioLanguages);
+                Assert.Equal("EN, DE", info.Subtitles);
+            }
+        }
+
+        // The Java plugin's JSON: one video and one audio stream; a duration in ms; nothing for a bad path.
+        [Fact]
+        public void WithoutFirmwareMediaInfoTheJavaPluginJsonIsReadAndHashes()
+        {
+            var folder = NewFolder();
+            var film = Ffmpeg(folder + "/film.mkv", "-f lavfi -i testsrc=size=1280x720:rate=25 -f lavfi -i sine -t 2 -c:v libx264 -preset ultrafast -c:a ac3 -ac 6 -metadata:s:a:0 language=fre");
+            using (var app = WithServer(new AppHarness(d => d.MediaInfoAvailable = false)))
+            {
+                app.Root.StartApplication();
+                app.UntilShown("Update the player");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => RenvetecController.Instance != null, "the media center");
+                var helper = FactoryMediaInfoHelper.Create();
+
+                var info = OffThread(app, () => AnalyseHelper.GetInfo(film, new System.IO.FileInfo(film).Length, CultureInfo.InvariantCulture, helper));
+                var none = OffThread(app, () => AnalyseHelper.GetInfo(folder + "/missing.mkv", 0, CultureInfo.InvariantCulture, helper));
+
+                Assert.IsType<PlayerMediaInfoHelper>(helper);
+                Assert.Equal("MKV", info.Container);
+                Assert.Equal("AVC", info.VideoCodec);
+                Assert.Equal("1280", info.Width);
+                Assert.Equal("720p", info.VideoDefinition);
+                Assert.Equal("AC-3", info.AudioCodec);
+                Assert.Equal("6", info.AudioChannels);
+                Assert.Equal("FR", info.AudioLanguages);
+                Assert.Null(none);
+                Assert.Contains(app.Device.Calls, k => k.Member == "MediaAction");
+
+                // The file hash, from the plugin.
+                var hasher = new GameObject("hash").AddComponent<GetHashComponent>();
+                app.Device.Step(0.05f);
+                Assert.Matches("^[0-9a-f]{16}$", OffThread(app, () => { hasher.ComputeHash(film); return hasher.Result; }));
+            }
+        }
+
+        [Fact]
+        public void AVideoMadeWithFfmpegIsAnalysedAndItsTvSystemSetThenRestored()
+        {
+            var folder = NewFolder();
+            var film = Ffmpeg(folder + "/film.mkv", "-f lavfi -i testsrc=size=1920x1080:rate=24 -t 1");
+            DirectOutput(true, 0);
+            using (var app = new AppHarness(d => d.TvSystem = 0))
+            {
+                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
+                app.Until(() => screen.TestsName != null, "the test screen");
+                app.Device.Step(0.05f);
+                var info = OffThread(app, () => AnalyseHelper.GetInfo(film, new System.IO.FileInfo(film).Length, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
+
+                var system = DirectOutputHelper.GetBestSystem(int.Parse(info.Width), (int)double.Parse(info.VideoFramerate, CultureInfo.InvariantCulture), int.Parse(info.Height));
+                _output.WriteLine(info.Width + "x" + info.Height + " at " + info.VideoFramerate + " fps: TV system "
+                    + DirectOutputHelper.AvailableSystems.First(k => k.Value == system).Key + " (" + system + ")");
+                Assert.True(DirectOutputHelper.IsEnabled());
+                DirectOutputHelper.SetTVSystem(system.Value);
+                var during = app.Device.TvSystem;
+                DirectOutputHelper.SetTVSystemBack();
+
+                Assert.Equal(15, system);
+                Assert.Equal(15, during);
+                Assert.Equal(0, app.Device.TvSystem);
+                Assert.Equal(new[] { 15, 0 }, app.Device.TvSystemsSet);
+
+                // The emergency key sequence forces AUTO and stores it.
+                DirectOutput(true, 11);
+                app.Device.TvSystem = 11;
+                DirectOutputHelper.SetTVSystemEmergencyFallback();
+                Assert.Equal(0, app.Device.TvSystem);
+                Assert.Contains("<ForceResolutionValue>0</ForceResolutionValue>", File.ReadAllText(DirectOutputFile));
+            }
+        }
+
+        [Theory]
+        // Film and PAL/NTSC families at 1080: film rates keep theirs, 25/29.97 go interlaced at double rate.
+        [InlineData(1920, 24, 1080, "", "1080P @ 24Hz")]
+        [InlineData(1920, 25, 1080, "", "1080I @ 50Hz")]
+        [InlineData(1920, 25, 1080, "Ignore1080i", "1080P @ 50Hz")]
+        [InlineData(1920, 29, 1080, "", "1080I @ 59Hz")]
+        [InlineData(1440, 30, 1080, "", "1080P @ 60Hz")]
+        [InlineData(1920, 59, 1080, "", "1080I @ 59Hz")]
+        // 720: low rates doubled, film rates up to 1080.
+        [InlineData(1280, 25, 720, "", "720P @ 50Hz")]
+        [InlineData(1280, 24, 720, "", "1080P @ 24Hz")]
+        [InlineData(1280, 60, 720, "Ignore720p", "1080P @ 60Hz")]
+        // SD: NTSC then 480p, PAL then 576p, then 720.
+        [InlineData(720, 29, 480, "", "NTSC")]
+        [InlineData(720, 29, 480, "IgnoreNTSC", "480P")]
+        [InlineData(720, 25, 576, "", "PAL")]
+        [InlineData(720, 25, 576, "IgnorePAL Ignore576p", "720P @ 50Hz")]
+        // 4K: 3840 keeps the rate, 4096 only at 24, ignored modes fall back.
+        [InlineData(3840, 24, 2160, "", "3840x2160P @ 24Hz")]
+        [InlineData(3840, 29, 2160, "", "3840x2160P @ 29Hz")]
+        [InlineData(3840, 24, 2160, "Ignore3840", "1080P @ 24Hz")]
+        [InlineData(4096, 24, 2160, "", "4096x2160P @ 24Hz")]
+        [InlineData(4096, 25, 2160, "", "3840x2160P @ 25Hz")]
+        [InlineData(4096, 24, 2160, "Ignore4096", "3840x2160P @ 24Hz")]
+        // Rates outside the families, or no width: AUTO.
+        [InlineData(1920, 48, 1080, "", "AUTO")]
+        public void TheBestTvSystemFollowsTheFrameRateFamilyAndTheIgnoredModes(int width, int fps, int height, string ignored, string expected)
+        {
+            DirectOutput(true, 0, ignored.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+
+            Assert.Equal(DirectOutputHelper.AvailableSystems[expected], DirectOutputHelper.GetBestSystem(width, fps, height));
+        }
+
+        [Theory]
+        [InlineData("Player4K", "Zappiti Player 4K", false, 50)]
+        [InlineData("PlayerHDR", "Zappiti Player 4K HDR", true, null)]
+        [InlineData("PlayerDolbyVision", "Zappiti Player Dolby Vision", true, null)]
+        public void EachPlayerModelHasItsDeviceHelper(string platform, string type, bool takes4096, int? fileLimit)
+        {
+            using (var app = new AppHarness(d => { d.PlatformName = platform; d.DisplayName = "OS 2.1"; }))
+            {
+                var create = typeof(DeviceHelper).Assembly.GetType("Assets.Scripts.Helpers.DeviceHelpers.DeviceHelperFactory").GetMethod("Create");
+                var helper = (DeviceHelper)create.Invoke(null, null);
+
+                Assert.Equal(type, helper.DeviceType);
+                Assert.Equal("OS 2.1", helper.OsVersion);
+                Assert.Equal(takes4096, helper.IsPictureSupported(4096, 2160));
+                Assert.False(helper.IsPictureSupported(0, 2160));
+                Assert.Equal(fileLimit, helper.FileLimit);
+            }
+        }
+
+        [Fact]
+        public void TheScreenIsMeasuredWithTheDpiSetAtStartUp()
+        {
+            // A Dolby Vision player is given 240 dpi at start-up; its 1920x1080 screen then measures 9.18 inches.
+            using (var app = new AppHarness(d => d.DolbyVision = true))
+            {
+                app.Until(() => RootController.Instance != null, "the start");
+
+                Assert.InRange(ScreenHelper.CurrentDevice.Diagonal, 9.17f, 9.19f);
+                Assert.InRange(ScreenHelper.GetDpiFromResolutionAndScreenDiag(), 239.9f, 240.1f);
+            }
+        }
+    }
+}
