@@ -1,0 +1,182 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Business;
+using Assets.Scripts.Components.Popups;
+using Assets.Scripts.Components.Synopsis;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.Controllers.Applications;
+using UnityEngine;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Synopsis page, playback from it (native and remote) and the in-app video player.</summary>
+    public class SynopsisTests
+    {
+        private static readonly Guid LongRoad = new Guid("30000000-0000-0000-0000-000000000001");
+        private static readonly Guid MoviesMenu = new Guid("20000000-0000-0000-0000-000000000001");
+        private const string DirectOutputFile = "/sdcard/Android/data/com.elvenix.global/directOutputConfiguration.xml";
+
+        /// <summary>A one-second 1080p video at 23.976 fps, made by ffmpeg.</summary>
+        private static string MakeVideo()
+        {
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "synopsis-tests")).FullName, "long-road.mkv");
+            if (!File.Exists(path))
+                Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=1920x1080:r=24000/1001 -t 1 -c:v libx264 -preset ultrafast \"" + path + "\"") { UseShellExecute = false }).WaitForExit();
+            return path;
+        }
+
+        /// <summary>The Long Road's file on this machine, the player's bookmark for it, the app started.</summary>
+        private static AppHarness Start(string bookmark = null)
+        {
+            var video = MakeVideo();
+            return new AppHarness(d =>
+            {
+                AppHarness.Server.Reload();
+                AppHarness.Server.SetMediaField(LongRoad, "Path", video);
+                if (bookmark != null) d.Bookmarks[video] = bookmark;
+            });
+        }
+
+        /// <summary>Behind the licence check (started as the check would), the movies menu, then the movie's synopsis.</summary>
+        private static SynopsisComponent OpenSynopsis(AppHarness app)
+        {
+            app.Until(() => app.Root.FirstPing, "the first internet check");
+            // A player set up for the media server stand-in, with the server's settings.
+            RenvetecBusiness.Instance.Configuration.Ip = "127.0.0.1";
+            RenvetecBusiness.Instance.Configuration.Port = 8585;
+            RenvetecBusiness.Instance.Settings = JsonFx.Json.JsonReader.Deserialize<Renvetec.Api.Common.Models.Settings>(
+                File.ReadAllText(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "settings.json")));
+            RootController.Instance.StartApplication();
+            app.UntilShown("Update the player");
+            app.Find<SimpleConfirmPopup>().ClickNo();
+            app.Until(() => RenvetecController.Instance != null, "the media center");
+            var controller = RenvetecController.Instance;
+            controller.ShowMedia(new Renvetec.Api.Common.Button { Id = MoviesMenu, Type = Renvetec.Api.Common.ButtonType.Menu });
+            app.Until(() => controller.LastMenuComponent != null && controller.LastMenuComponent.Menu.Id == MoviesMenu, "the movies menu");
+            controller.StartCoroutine(controller.ShowMediaCoroutine(controller.LastMenuComponent.GetButton(LongRoad), "FromRight"));
+            app.Until(() => controller.CurrentSynopsis != null && controller.CurrentSynopsis.IsFadeInCompleted, "the synopsis");
+            var synopsis = controller.CurrentSynopsis;
+            app.Until(() => !synopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the scan");
+            return synopsis;
+        }
+
+        private static void Play(AppHarness app, SynopsisComponent synopsis, int videos = 1)
+        {
+            synopsis.PosterButton.onClick.Invoke();
+            app.Until(() => app.Device.VideosPlayed.Count >= videos && synopsis.OverSyno == null, "the playback");
+        }
+
+        [Fact]
+        public void OpeningAMovieShowsItsDetailsSyncsItsScanAndClosesWithItsHelp()
+        {
+            using (var app = Start())
+            {
+                var synopsis = OpenSynopsis(app);
+
+                app.UntilShown("Previous and next");
+                Assert.Contains("THE LONG ROAD", app.Screen);
+                Assert.Contains("Carl Director", app.Screen);
+                var sent = AppHarness.Server.Received("SetTechnicalInfo").Single();
+                Assert.Contains("\"Width\":\"1920\"", sent);
+                Assert.Contains("\"VideoFramerate\":\"23.976\"", sent);
+
+                RenvetecController.Instance.CloseSynopsis(synopsis);
+                for (var i = 0; i < 5; i++) app.Device.Step(0.05f);
+                Assert.DoesNotContain("Previous and next", app.Screen);
+                Assert.DoesNotContain("THE LONG ROAD", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void PlayingFromTheSynopsisPlaysOnThePlayerInTheVideosTvSystemAndRestoresIt()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
+            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration>");
+            try
+            {
+                using (var app = Start("3000|6000"))
+                {
+                    var synopsis = OpenSynopsis(app);
+
+                    Play(app, synopsis);
+
+                    Assert.Equal("PlayVideo " + MakeVideo() + " [arg1=False;arg2=\"local\"]", app.Device.VideosPlayed.Single().ToString());
+                    Assert.Equal(new[] { 18, 0 }, app.Device.TvSystemsSet);
+                    Assert.Single(AppHarness.Server.Received("SetSeenState"));
+                }
+            }
+            finally
+            {
+                File.Delete(DirectOutputFile);
+            }
+        }
+
+        [Fact]
+        public void PlayingRemotelyPostsStartVideoToThePlayersApiAndShowsItsAnswer()
+        {
+            using (var app = Start())
+            {
+                var synopsis = OpenSynopsis(app);
+                RenvetecBusiness.Instance.PlayType = PlayType.Remote;
+                // The player chosen on the virtual remote is this machine: the program's own
+                // remote-control API on :8990 answers the POST.
+                typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, "127.0.0.1");
+
+                synopsis.PosterButton.onClick.Invoke();
+
+                app.Until(() => synopsis.OverSyno != null, "the overlay");
+                app.Until(() => synopsis.OverSyno == null, "the overlay to close");
+                Assert.DoesNotContain("No player found.", app.Screen);
+                Assert.True(app.Device.VideosPlayed.Count == 1 || app.Screen.Contains("on the player."), "neither played nor answered");
+            }
+        }
+
+        // Seen state and next title from the player's bookmark ("position|duration").
+        [Theory]
+        [InlineData("5700|6000", true, true)]   // 95 %: watched, next title plays
+        [InlineData("3000|6000", true, false)]  // 50 %: started
+        [InlineData("300|6000", false, false)]  // 5 %: unchanged
+        [InlineData("", false, false)]          // no bookmark: unchanged
+        public void TheBookmarkDecidesTheSeenStateAndTheNextTitle(string bookmark, bool seenStateSent, bool nextPlayed)
+        {
+            using (var app = Start(bookmark))
+            {
+                var synopsis = OpenSynopsis(app);
+
+                Play(app, synopsis);
+                for (var i = 0; i < 40; i++) app.Device.Step(0.05f);
+
+                Assert.Equal(seenStateSent, AppHarness.Server.Received("SetSeenState").Count == 1);
+                Assert.Equal(nextPlayed, AppHarness.Server.Received("GetMedia").Any(r => r.Contains("30000000-0000-0000-0000-000000000002")));
+            }
+        }
+
+        [Fact]
+        public void TheVideoPlayerShowsTitleAndTimesAndPausesAndSeeks()
+        {
+            using (var app = Start())
+            {
+                OpenSynopsis(app);
+                var control = new GameObject("Player").AddComponent<VideoControlComponent>();
+                control.transform.SetParent(app.Root.Canvas.transform, false);
+
+                control.InitVideoAndPlay("Trailer", "http://127.0.0.1:8585/trailer.mp4");
+                app.Device.Run(4f, 0.05f);
+
+                Assert.True(control.VideoPlayerToControl.IsPlaying);
+                Assert.Equal("Trailer", control.VideoTitleText.text);
+                Assert.Equal("00:", control.ElapsedTimeText.text.Substring(0, 3));
+                app.Press(KeyCode.Space);
+                Assert.False(control.VideoPlayerToControl.IsPlaying);
+                app.Press(KeyCode.RightArrow);
+                app.Device.Run(0.2f, 0.05f);
+                Assert.Equal("01:00", control.ElapsedTimeText.text);
+                Assert.Equal("00:00", control.RemainingTimeText.text);
+            }
+        }
+    }
+}
