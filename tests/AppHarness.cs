@@ -36,6 +36,9 @@ namespace Tests
             typeof(RenvetecBusiness).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(AuthSequence).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(Assets.Scripts.Controllers.Applications.RenvetecController).GetProperty("Instance").SetValue(null, null);
+            // ... and with no video playing (a test may end while one plays).
+            Assets.Scripts.Business.Services.StartVideo.StartVideoService.UiMediaPath = null;
+            Assets.Scripts.Business.Services.StartVideo.StartVideoService.UnityIsPaused = false;
             // The folders stay: the application creates them once per process.
             if (Directory.Exists(DataFolder))
                 foreach (var file in Directory.GetFiles(DataFolder, "*", SearchOption.AllDirectories))

@@ -123,7 +123,8 @@ namespace Tests
                 var synopsis = OpenSynopsis(app);
                 RenvetecBusiness.Instance.PlayType = PlayType.Remote;
                 // The player chosen on the virtual remote is this machine: the program's own
-                // remote-control API on :8990 answers the POST.
+                // remote-control API on :8990 answers the POST, and only once signed in (else NotLogged).
+                RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
                 typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, "127.0.0.1");
 
                 synopsis.PosterButton.onClick.Invoke();
@@ -131,7 +132,8 @@ namespace Tests
                 app.Until(() => synopsis.OverSyno != null, "the overlay");
                 app.Until(() => synopsis.OverSyno == null, "the overlay to close");
                 Assert.DoesNotContain("No player found.", app.Screen);
-                Assert.True(app.Device.VideosPlayed.Count == 1 || app.Screen.Contains("on the player."), "neither played nor answered");
+                Assert.DoesNotContain("on the player.", app.Screen);
+                Assert.StartsWith("PlayVideo " + MakeVideo() + " ", app.Device.VideosPlayed.Single().ToString());
             }
         }
 
