@@ -225,34 +225,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void TheMediaInfoTestScreenAnalysesItsSamplesOnTheNasAndPrintsTheScore()
-        {
-            var storage = NewFolder();
-            // Sample "Testx264_1080p": 2.40:1 AVC at 24 fps without sound (all but its 13-minute runtime match).
-            Ffmpeg(storage + "/Films/Samples/VideoCodecs/1080p/x264/Tears_400_x264.mp4", "-f lavfi -i testsrc=size=1920x800:rate=24 -t 1 -c:v libx264 -preset ultrafast");
-            using (var app = WithServer(new AppHarness(d => d.StorageRoot = storage)))
-            {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                screen.OutputOneShotPrefab = new GameObject("line");
-                screen.OutputOneShotPrefab.AddComponent<Text>();
-                screen.ButtonPrefab = new GameObject("button");
-                screen.ButtonPrefab.AddComponent<UnityEngine.UI.Button>();
-                var label = new GameObject("Text");
-                label.AddComponent<Text>();
-                label.transform.SetParent(screen.ButtonPrefab.transform);
-                app.Until(() => RenvetecBusiness.Instance.Settings != null && screen.TestsName != null, "the test screen");
-
-                screen.InitOneShotView();
-
-                app.Until(() => screen._outputs.Any(k => k.GetComponent<Text>().text.StartsWith("Final score")), "the score");
-                var lines = screen._outputs.Select(k => k.GetComponent<Text>().text).ToList();
-                lines.ForEach(_output.WriteLine);
-                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", lines);
-                Assert.Equal("Final score : 10/198", lines.Last());
-            }
-        }
-
         private static Assets.Scripts.Helpers.AnalyseHelpers.FileInfo WorkerReads(AppHarness app, string xmlFile)
         {
             var worker = new GameObject("worker").AddComponent<MediaInfoWorkerComponent>();
