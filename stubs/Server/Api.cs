@@ -1,5 +1,5 @@
 // Stand-in for the media server, the cloud API and the plain web hosts: the functions of
-// /api/1.2/ that the clients call (RenvetecClient, MediaCenterClient, MenuBarClient,
+// /api/1.2/ that the clients call (RenvetecClient, MenuBarClient,
 // RenvetecCloudClient, RenvetecRemoteControlClient). The licence functions always refuse.
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace ServerStandIn
             State = state;
             _functions = new Dictionary<string, Func<JObject, JObject>>(StringComparer.OrdinalIgnoreCase)
             {
-                // Media server (RenvetecClient, MediaCenterClient).
+                // Media server (RenvetecClient).
                 { "Menu", Menu },
                 { "GetState", r => Result(None, "Date", DateTime.UtcNow.Ticks, "TaskCount", 0) },
                 { "GetSettings", r => Result(None, "Settings", State.Settings.DeepClone()) },

@@ -287,7 +287,7 @@ namespace Assets.Scripts.API
                     break;
                 case "Media":
                     GetMediaResult media = null;
-                    yield return StartCoroutine(MediaCenterClient.GetMedia(((MediaRequest)call.Request).Id, k => media = k));
+                    yield return StartCoroutine(RenvetecClient.GetMedia(((MediaRequest)call.Request).Id, k => media = k));
                     call.Result = media == null || media.ErrorCode != Renvetec.Api.Common.ErrorCode.None
                         ? new MediaResult { ErrorCode = ErrorCode.Failed }
                         : new MediaResult { Media = ApiHelper.Convert(media.Media) };
@@ -360,7 +360,7 @@ namespace Assets.Scripts.API
             if (string.IsNullOrEmpty(databasePath))
             {
                 GetMediaResult found = null;
-                yield return StartCoroutine(MediaCenterClient.GetMedia(request.MediaId, k => found = k));
+                yield return StartCoroutine(RenvetecClient.GetMedia(request.MediaId, k => found = k));
                 if (found == null || found.Media == null)
                 {
                     yield break;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Assets.Scripts.Controllers.Applications;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Results;
 
@@ -105,6 +106,26 @@ namespace Assets.Scripts.Business
         public static IEnumerator TestCredentialRequest(FolderInfo folder, string user, string cryptedPassword, Action<TestCredentialResult> onResult)
         {
             return Get(Api, Prepare(new TestCredentialRequest() { Folder = folder, User = user, CryptedPassword = cryptedPassword }), onResult, useCache: false);
+        }
+
+        public static IEnumerator GetMedia(Guid mediaId, Action<GetMediaResult> onResult)
+        {
+            return Get(Api, Prepare(new GetMediaRequest() { Id = mediaId }), onResult);
+        }
+
+        public static IEnumerator SetSeenState(Guid mediaId, SeenState seenState, Action<SetSeenStateResult> onResult)
+        {
+            return Get(Api, Prepare(new SetSeenStateRequest() { Id = mediaId, SeenState = seenState }), onResult, useCache: false);
+        }
+
+        public static IEnumerator Search(string text, Action<MenuResult> onResult)
+        {
+            return Get(Api, Prepare(new SearchRequest() { Text = text }), onResult, useCache: false);
+        }
+
+        public static IEnumerator StartScan(bool newFilesOnly, bool forceRescrap, Action<StartScanResult> onResult)
+        {
+            return Get(Api, Prepare(new StartScanRequest() { NewFilesOnly = newFilesOnly, ForceRescrap = forceRescrap }), onResult, useCache: false);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Assets.Scripts.Components.EditMedia
             if (Selected == null)
                 yield break;
 
-            yield return StartCoroutine(MediaCenterClient.GetMedia(Selected.Id, result =>
+            yield return StartCoroutine(RenvetecClient.GetMedia(Selected.Id, result =>
             {
                 _media = result != null && result.ErrorCode == ErrorCode.None ? result.Media : null;
             }));

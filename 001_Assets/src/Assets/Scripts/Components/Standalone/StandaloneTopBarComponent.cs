@@ -48,7 +48,7 @@ namespace Assets.Scripts.Components.Standalone
         private IEnumerator SearchCoroutine(string text)
         {
             MenuResult searchResult = null;
-            yield return StartCoroutine(MediaCenterClient.Search(text, result => searchResult = result));
+            yield return StartCoroutine(RenvetecClient.Search(text, result => searchResult = result));
 
             if (searchResult == null || searchResult.Menu == null)
             {

@@ -370,7 +370,7 @@ namespace Assets.Scripts.Controllers.Applications
             ControllerState = RenvetecControllerState.LoadingMedia;
 
             GetMediaResult mediaResult = null;
-            yield return StartCoroutine(MediaCenterClient.GetMedia(button.Id, result => mediaResult = result));
+            yield return StartCoroutine(RenvetecClient.GetMedia(button.Id, result => mediaResult = result));
 
             if (mediaResult == null || mediaResult.Media == null)
             {
@@ -488,7 +488,7 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             SetSeenStateResult seenResult = null;
-            yield return StartCoroutine(MediaCenterClient.SetSeenState(button.Id, seenState, result => seenResult = result));
+            yield return StartCoroutine(RenvetecClient.SetSeenState(button.Id, seenState, result => seenResult = result));
 
             if (seenResult == null || seenResult.ErrorCode != ErrorCode.None)
             {
@@ -717,7 +717,7 @@ namespace Assets.Scripts.Controllers.Applications
             yield return new WaitForSeconds(delaySeconds);
 
             StartScanResult scanResult = null;
-            yield return StartCoroutine(MediaCenterClient.StartScan(newFilesOnly, forceRescrap, result => scanResult = result));
+            yield return StartCoroutine(RenvetecClient.StartScan(newFilesOnly, forceRescrap, result => scanResult = result));
 
             if (scanResult == null || scanResult.ErrorCode != ErrorCode.None)
             {
