@@ -12,7 +12,7 @@ namespace Assets.Scripts.Business
     /// </summary>
     class RenvetecClient : AbstractZappitiClient
     {
-        private static string Api
+        internal static string Api
         {
             get
             {

@@ -5,30 +5,18 @@ using Renvetec.Api.Common.Results;
 namespace Assets.Scripts.Business.MenuBarOptions
 {
     /// <summary>
-    /// Client of the media server for the menu bar actions, at the address of the configuration
-    /// (Ip and Port). With no address the callback receives null. Answers are never cached.
+    /// Client of the media server for the menu bar actions, at RenvetecClient's address. With no
+    /// address the callback receives null. Answers are never cached.
     /// </summary>
     class MenuBarClient : AbstractZappitiClient
     {
-        private static string Api
-        {
-            get
-            {
-                var configuration = RenvetecBusiness.Instance.Configuration;
-                if (configuration == null || string.IsNullOrEmpty(configuration.Ip))
-                    return null;
-
-                return string.Format(ApiLocalFormat, configuration.Ip, configuration.Port);
-            }
-        }
-
         private static IEnumerator Send<T>(T request, Guid id, Action<ErrorCodeResult> onResult) where T : MenuBarActionRequest
         {
             request.ApiKey = ApiKey;
             request.AuthKey = RenvetecBusiness.Instance.AuthKey;
             request.Collection = RenvetecBusiness.Instance.Collection;
             request.Id = id;
-            return Get(Api, request, onResult, useCache: false, showLoadingBar: true);
+            return Get(RenvetecClient.Api, request, onResult, useCache: false, showLoadingBar: true);
         }
 
         public static IEnumerator DeleteMedia(Guid id, Action<ErrorCodeResult> onResult)
