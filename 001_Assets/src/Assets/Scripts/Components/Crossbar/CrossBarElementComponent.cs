@@ -12,19 +12,15 @@ namespace Assets.Scripts.Components.Crossbar
     /// One item of the menu bar's vertical list: icon, label and, for toggles, its switch. It
     /// moves to the grid slot it is given, smoothly or at once.
     /// </summary>
-    public class CrossBarElementComponent : MonoBehaviour
+    public class CrossBarElementComponent : CrossBarItemComponent
     {
-        private const float MoveDuration = 0.15f;
-
         [SerializeField] private Image _icon;
         [SerializeField] private Text _label;
         [SerializeField] private Toggle _toggle;
-        [SerializeField] private GameObject _selection;
         [SerializeField] private Popup _popup;
 
         private MenuBarItem _item;
         private LayoutGridHandler _gridHandler;
-        private bool _active;
         private Vector2 _targetPosition;
         private Vector3 _targetScale = Vector3.one;
         private float _moveTime = -1f;
@@ -92,36 +88,6 @@ namespace Assets.Scripts.Components.Crossbar
             }
         }
 
-        public void SetSelected(bool selected)
-        {
-            if (_selection != null)
-                _selection.SetActive(selected);
-        }
-
-        /// <summary>
-        /// Shows or hides the item; not immediate fades it.
-        /// </summary>
-        public void SetActive(bool active, bool immediate)
-        {
-            _active = active;
-            CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
-            if (canvasGroup == null || immediate)
-            {
-                if (canvasGroup != null)
-                    canvasGroup.alpha = active ? 1f : 0f;
-                gameObject.SetActive(active);
-                return;
-            }
-
-            gameObject.SetActive(true);
-            StartCoroutine(Fade(canvasGroup, active));
-        }
-
-        public bool IsActive()
-        {
-            return _active;
-        }
-
         /// <summary>
         /// The popup that chooses this item's value (slideshow speed and transition), or null.
         /// </summary>
@@ -183,23 +149,6 @@ namespace Assets.Scripts.Components.Crossbar
 
             rectTransform.anchoredPosition = position;
             rectTransform.localScale = scale;
-        }
-
-        private IEnumerator Fade(CanvasGroup canvasGroup, bool active)
-        {
-            float from = canvasGroup.alpha;
-            float to = active ? 1f : 0f;
-            float time = 0f;
-            while (time < MoveDuration)
-            {
-                time += Time.deltaTime;
-                canvasGroup.alpha = Mathf.Lerp(from, to, time / MoveDuration);
-                yield return null;
-            }
-
-            canvasGroup.alpha = to;
-            if (!active && !_active)
-                gameObject.SetActive(false);
         }
     }
 }

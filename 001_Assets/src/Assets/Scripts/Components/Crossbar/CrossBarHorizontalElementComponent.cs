@@ -9,15 +9,11 @@ namespace Assets.Scripts.Components.Crossbar
     /// One panel of the menu bar's horizontal row: its icon and title, placed on a slot of the
     /// row.
     /// </summary>
-    public class CrossBarHorizontalElementComponent : MonoBehaviour
+    public class CrossBarHorizontalElementComponent : CrossBarItemComponent
     {
-        private const float MoveDuration = 0.15f;
-
         [SerializeField] private Image _icon;
         [SerializeField] private Text _title;
-        [SerializeField] private GameObject _selection;
 
-        private bool _active;
         private Vector3 _targetPosition;
         private Vector3 _targetScale = Vector3.one;
         private float _moveTime = -1f;
@@ -58,33 +54,6 @@ namespace Assets.Scripts.Components.Crossbar
             }
         }
 
-        public void SetSelected(bool selected)
-        {
-            if (_selection != null)
-                _selection.SetActive(selected);
-        }
-
-        public void SetActive(bool active, bool immediate)
-        {
-            _active = active;
-            CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
-            if (canvasGroup == null || immediate)
-            {
-                if (canvasGroup != null)
-                    canvasGroup.alpha = active ? 1f : 0f;
-                gameObject.SetActive(active);
-                return;
-            }
-
-            gameObject.SetActive(true);
-            StartCoroutine(Fade(canvasGroup, active));
-        }
-
-        public bool IsActive()
-        {
-            return _active;
-        }
-
         private void Update()
         {
             if (_moveTime < 0f)
@@ -96,23 +65,6 @@ namespace Assets.Scripts.Components.Crossbar
             transform.localScale = Vector3.Lerp(transform.localScale, _targetScale, t);
             if (t >= 1f)
                 _moveTime = -1f;
-        }
-
-        private IEnumerator Fade(CanvasGroup canvasGroup, bool active)
-        {
-            float from = canvasGroup.alpha;
-            float to = active ? 1f : 0f;
-            float time = 0f;
-            while (time < MoveDuration)
-            {
-                time += Time.deltaTime;
-                canvasGroup.alpha = Mathf.Lerp(from, to, time / MoveDuration);
-                yield return null;
-            }
-
-            canvasGroup.alpha = to;
-            if (!active && !_active)
-                gameObject.SetActive(false);
         }
     }
 }
