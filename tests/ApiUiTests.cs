@@ -9,11 +9,16 @@ using Assets.Scripts.API;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Security;
+using Assets.Scripts.Components.TriggerSelectable;
+using Assets.Scripts.Components.VirtualRemote;
+using Assets.Scripts.Controllers.Applications;
+using Assets.Scripts.Helpers.Animation;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models.Buttons;
 using JsonFx.Json;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -143,6 +148,98 @@ namespace Tests
                 canvas.AddComponent<QuitOnEscape>();
                 app.Press(KeyCode.Escape);
                 Assert.True(Application.HostQuitRequested);
+            }
+        }
+
+        // Signed in to the main menu behind the licence check (as the check would).
+        private static AppHarness MediaCenter()
+        {
+            var app = new AppHarness(device =>
+            {
+                device.Packages["com.elvenix.zappitiservice"] = "9.0.0";
+                Directory.CreateDirectory(AppHarness.DataFolder);
+                File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,"
+                    + "\"Ip\":\"127.0.0.1\",\"Port\":8585,\"LastCollectionUsed\":\"Movies\",\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},"
+                    + "\"Settings\":{\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}");
+            });
+            app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+            UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+            app.Root.StartApplication();
+            app.UntilShown("Update the player");
+            app.Press(KeyCode.DownArrow);
+            app.Press(KeyCode.Return);
+            app.UntilShown("TV Shows");
+            return app;
+        }
+
+        [Fact]
+        public void MediaCenterUiPiecesWorkOnTheSignedInProgram()
+        {
+            using (var app = MediaCenter())
+            {
+                // The context menu of the focused tile opens the menu bar on that tile's options.
+                app.Press(KeyCode.RightArrow);
+                app.Root.ShowContextualPopup();
+                app.UntilShown("Identify");
+                Assert.NotNull(app.Find<ContextMenuComponent>());
+                Assert.True(app.Root.MenuBar.IsVisible);
+                app.Root.HideContextualPopup();
+                app.Root.MenuBar.OnClose(true);
+
+                app.Root.ContactSupport();
+                app.UntilShown("Send an e-mail");
+                app.Press(KeyCode.UpArrow);
+                app.Press(KeyCode.Return);
+                app.UntilShown("The e-mail has been sent to the support.");
+                Assert.Single(AppHarness.Server.Received("ContactSupport"));
+                Assert.Null(app.Find<ContextMenuComponent>());
+
+                // The banner blinks once an internet check fails (every 15 s), fades when one passes.
+                var banner = app.Root.NoInternetWarnerComponent.CanvasGroup;
+                try
+                {
+                    AppHarness.Server.InternetDown = true;
+                    app.Device.Run(16f, 0.25f);
+                    app.Until(() => banner.alpha > 0.5f, "the banner");
+                }
+                finally { AppHarness.Server.InternetDown = false; }
+                app.Device.Run(16f, 0.25f);
+                app.Until(() => banner.alpha <= 0f, "the banner to fade");
+
+                var canvas = app.Root.Canvas.gameObject;
+                var selections = 0;
+                var trigger = Add<TriggerSelectableComponent>(canvas, "Trigger");
+                trigger.OnSelected = () => selections++;
+                EventSystem.current.SetSelectedGameObject(trigger.gameObject);
+                app.Device.Step(0.05f);
+                EventSystem.current.SetSelectedGameObject(null);
+                app.Device.Step(0.05f);
+                Assert.Equal(1, selections);
+
+                var curve = canvas.AddComponent<CurveAnimation>();
+                curve.Curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+                curve.Min = new Vector2(10, 100);
+                curve.Max = new Vector2(30, 300);
+                Assert.Equal(131.25f, curve.GetYFromX(15), 3);
+                Assert.Equal(20f, curve.GetXFromAbsciss(0.5f), 3);
+
+                // SetText: French only for exactly fr-FR.
+                var texts = new[] { "fr-FR", "fr-BE" }.Select(culture =>
+                {
+                    RenvetecBusiness.Instance.Configuration.LastCultureUsed = culture;
+                    var text = Add<Text>(canvas, culture).gameObject.AddComponent<SetText>();
+                    text.frenchMessage = "Bonjour";
+                    text.englishMessage = "Hello";
+                    app.Device.Step(0.05f);
+                    return text.GetComponent<Text>().text;
+                }).ToArray();
+                Assert.Equal(new[] { "Bonjour", "Hello" }, texts);
+
+                var remote = RenvetecController.Instance.VirtualRemote;
+                remote.HideOrShow(false);
+                Assert.False(remote.isActiveAndEnabled);
+                remote.HideOrShow(true);
+                Assert.True(remote.GetComponent<VirtualRemoteKeyboardComponent>().Ok.isActiveAndEnabled);
             }
         }
 

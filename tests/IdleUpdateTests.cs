@@ -168,6 +168,32 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("1.1.0", true)]
+        [InlineData("1.0.0", false)]
+        public void UpdatePopupOffersOnlyANewerVersion(string published, bool offered)
+        {
+            using (var app = new AppHarness())
+            {
+                try
+                {
+                    AppHarness.Server.SetVersions("Zappiti", published);
+                    ToLicenceCheck(app);
+                    app.Root.StartApplication();
+
+                    app.Until(() => app.Find<UpdatePopupComponent>() != null || RenvetecController.Instance != null, "the offer or the media center");
+                    var popup = app.Find<UpdatePopupComponent>();
+                    Assert.Equal(offered, popup != null);
+                    Assert.Equal(offered, Assets.Scripts.Helpers.UpdateHelpers.UpdateHelper.IsUpdateAvailable());
+                    if (!offered) return;
+                    app.UntilShown("Update the player");
+                    Assert.Contains("Media Center 1.1.0", app.Screen);
+                    Assert.Same(popup.MediaCenterLogo, popup.Logo.sprite);
+                }
+                finally { AppHarness.Server.Reload(); }
+            }
+        }
+
         [Fact]
         public void CompanionServiceUpdateDownloadsItsOwnPackage()
         {

@@ -174,11 +174,12 @@ namespace Tests
             }
         }
 
-        // The shares of a server: the one stored for it, else the firmware's, else the Java listing.
+        // The shares of a server: the one stored for it, else the firmware's, else the Java listing;
+        // then the drives the media server has for it (its plain folders are dropped).
         [Theory]
-        [InlineData("stored", "Films")]
-        [InlineData("firmware", "Movies, Music")]
-        [InlineData("java", "Movies, Music")]
+        [InlineData("stored", "Films, usb")]
+        [InlineData("firmware", "Movies, Music, usb")]
+        [InlineData("java", "Movies, Music, usb")]
         public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmwareThenJava(string source, string expected)
         {
             var storage = NewFolder();
@@ -222,6 +223,36 @@ namespace Tests
 
                 Assert.True(valid);
                 Assert.Equal(expectedUser, browser.User);
+            }
+        }
+
+        [Fact]
+        public void TheMediaInfoTestScreenAnalysesItsSamplesOnTheNasAndPrintsTheScore()
+        {
+            var storage = NewFolder();
+            // Sample "Testx264_1080p": 2.40:1 AVC at 24 fps without sound (all but its 13-minute runtime match).
+            Ffmpeg(storage + "/Films/Samples/VideoCodecs/1080p/x264/Tears_400_x264.mp4", "-f lavfi -i testsrc=size=1920x800:rate=24 -t 1 -c:v libx264 -preset ultrafast");
+            using (var app = WithServer(new AppHarness(d => d.StorageRoot = storage)))
+            {
+                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
+                screen.OutputOneShotPrefab = new GameObject("line");
+                screen.OutputOneShotPrefab.AddComponent<Text>();
+                screen.ButtonPrefab = new GameObject("button");
+                screen.ButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+                var label = new GameObject("Text");
+                label.AddComponent<Text>();
+                label.transform.SetParent(screen.ButtonPrefab.transform);
+                // The business starts with empty settings; the screen's own request brings the
+                // language the analysis reads (a screen started before it fails every sample HARD).
+                app.Until(() => RenvetecBusiness.Instance.Settings.Language != null, "the settings of the test screen");
+
+                screen.InitOneShotView();
+
+                app.Until(() => screen._outputs.Any(k => k.GetComponent<Text>().text.StartsWith("Final score")), "the score");
+                var lines = screen._outputs.Select(k => k.GetComponent<Text>().text).ToList();
+                lines.ForEach(_output.WriteLine);
+                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", lines);
+                Assert.Equal("Final score : 10/198", lines.Last());
             }
         }
 

@@ -5,6 +5,7 @@ using Assets.Scripts.Business;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.EditMedia;
+using Assets.Scripts.Components.Security;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
@@ -19,14 +20,35 @@ namespace Tests
     {
         private static readonly Guid LongRoad = new Guid("30000000-0000-0000-0000-000000000001");
 
+        // A device that knows its collection and folders: sign-in ends at the main menu.
+        private const string MainMenu = "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,\"LastCollectionUsed\":\"Movies\","
+            + "\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},\"Settings\":{\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}";
+
+        // The configuration stored on the device, and the companion service up to date.
+        private static Action<DeviceStandIn.Device> Configured(string configuration)
+        {
+            return d =>
+            {
+                d.Packages["com.elvenix.zappitiservice"] = "9.0.0";
+                System.IO.Directory.CreateDirectory(AppHarness.DataFolder);
+                System.IO.File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", configuration);
+            };
+        }
+
         // Behind the licence check (as the check would): the menu bar and the media-center
         // controller on the server stand-in, until the controller is idle.
-        private static AppHarness Open()
+        private static AppHarness Open(string configuration = null)
         {
-            var app = new AppHarness();
+            var app = new AppHarness(configuration == null ? null : Configured(configuration));
             // The collection as the data folder has it (a failed run may have changed it).
             AppHarness.Server.Reload();
             app.Until(() => RootController.Instance != null && RenvetecBusiness.Instance != null, "the root");
+            if (configuration != null)
+            {
+                // Past the language choice, the licence check runs: StartApplication stands for it.
+                app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+                UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+            }
             RenvetecBusiness.Instance.Configuration.Ip = "127.0.0.1";
             RenvetecBusiness.Instance.Configuration.Port = 8585;
             app.Root.StartApplication();
@@ -52,14 +74,24 @@ namespace Tests
                 .Select(e => e.GetComponentsInChildren<Text>(true).First(t => t.name == "_label").text).ToArray();
         }
 
+        // The menu key on the focused tile of the movies menu.
+        private static void MenuKey(AppHarness app, CrossBarComponent bar)
+        {
+            Input.HostButton("Options");
+            app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
+            app.Device.Step(0.05f);
+        }
+
         [Fact]
         public void TheBarOnAMovieTileShowsItsOptionsMarksItSeenAndDeletesIt()
         {
-            using (var app = Open())
+            using (var app = Open(MainMenu))
             {
                 var bar = (CrossBarComponent)app.Root.MenuBar;
-                bar.Toogle(MovieTile());
-                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
+                app.UntilShown("Movies");
+                app.Press(KeyCode.Return);
+                app.UntilShown("The Long Road");
+                MenuKey(app, bar);
 
                 Assert.Equal(new[] { "Seen", "Not seen", "Edit", "Download subtitles", "Bonus videos", "Identify",
                     "Change the picture", "Group", "Edit the categories", "Delete" }, ItemLabels(bar));
@@ -68,16 +100,75 @@ namespace Tests
                 bar.OnSubmit();
                 app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["SeenState"] == (int)SeenState.Seen, "the seen state on the server");
                 Assert.False(bar.IsVisible);
+                app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).SeenState == SeenState.Seen, "the tile seen");
 
                 // Up from the first item wraps to the last: Delete, then Yes in its confirm box.
-                bar.Toogle(MovieTile());
-                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
-                app.Device.Step(0.05f);
+                MenuKey(app, bar);
                 app.Press(KeyCode.UpArrow);
                 bar.OnSubmit();
                 app.UntilShown("Yes");
                 app.Press(KeyCode.Return);
                 app.Until(() => AppHarness.Server.FindMedia(LongRoad) == null, "the deletion on the server");
+                app.Until(() => !app.Screen.Contains("The Long Road"), "the tile gone");
+                AppHarness.Server.Reload();
+            }
+        }
+
+        // At the licence check the application does not run yet: no bar, the menu key opens nothing.
+        [Fact]
+        public void TheMenuKeyOpensNothingBeforeTheApplication()
+        {
+            using (var app = new AppHarness(Configured(MainMenu)))
+            {
+                app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+                Input.HostButton("Options");
+                for (var i = 0; i < 10; i++) app.Device.Step(0.05f);
+                Assert.Null(app.Find<Assets.Scripts.Components.ContextMenuComponent>());
+            }
+        }
+
+        private static SlideItemButtonComponent[] SlideItems(CrossBarComponent bar)
+        {
+            return bar.GetComponentsInChildren<SlideItemButtonComponent>(true);
+        }
+
+        // A touch on a slide item: the pointer over its touch button, pressed and released.
+        private static void Touch(AppHarness app, SlideItemButtonComponent item)
+        {
+            item.TouchButton.OnPointerEnter(null);
+            Input.HostMouseButton(0, true);
+            app.Device.Step(0.05f);
+            Input.HostMouseButton(0, false);
+            app.Device.Step(0.05f);
+            app.Device.Step(0.05f);
+        }
+
+        [Fact]
+        public void TheSlideItemsShowThePanelsOptionsAndATouchRunsOne()
+        {
+            using (var app = Open(MainMenu))
+            {
+                var bar = (CrossBarComponent)app.Root.MenuBar;
+                // Touches count only in the view with the focus: the bar takes it from the main menu.
+                app.Until(() => RenvetecController.Instance.LastMenuComponent != null && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the main menu");
+                bar.Toogle(MovieTile());
+                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
+                app.Device.Step(0.05f);
+                Assert.Equal(ItemLabels(bar), SlideItems(bar).Select(i => i.ValueText.text));
+
+                Touch(app, SlideItems(bar).Single(i => i.ValueText.text == "Seen"));
+                app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["SeenState"] == (int)SeenState.Seen, "the seen state on the server");
+                app.Until(() => SlideItems(bar).Length == 0, "the slide items gone with the bar");
+
+                // The display panel, right of the media panel: its toggle switches the setting.
+                bar.Toogle(MovieTile());
+                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
+                app.Device.Step(0.05f);
+                app.Press(KeyCode.RightArrow);
+                app.Until(() => SlideItems(bar).Any(i => i is SlideItemToggleComponent), "the display panel's toggles");
+                app.Device.Step(0.05f);
+                Touch(app, SlideItems(bar).Single(i => i.Context.Label == "ContextMenu.ToggleAutoUseFourCC"));
+                Assert.True(RenvetecBusiness.Instance.Configuration.AutoUseFourCC);
                 AppHarness.Server.Reload();
             }
         }

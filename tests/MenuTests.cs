@@ -1,9 +1,13 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
+using Assets.Scripts.Components;
+using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Menu.Buttons;
 using Assets.Scripts.Components.Security;
+using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using UnityEngine;
 using Xunit;
@@ -19,7 +23,7 @@ namespace Tests
         // A device that already chose its language, saw the helps and knows the media server.
         private const string Configuration = "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,"
             + "\"Ip\":\"127.0.0.1\",\"Port\":8585,\"LastCollectionUsed\":\"Movies\",\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},"
-            + "\"Settings\":{\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}";
+            + "\"Settings\":{\"Language\":\"en-US\",\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}";
 
         /// <summary>Starts the app, then StartApplication as the licence check would; returns how sign-in ended.</summary>
         private static ConnectErrorEnum? SignIn(AppHarness app)
@@ -37,13 +41,13 @@ namespace Tests
             return ended;
         }
 
-        private static AppHarness Start()
+        private static AppHarness Start(string configuration = Configuration)
         {
             return new AppHarness(d =>
             {
                 d.Packages["com.elvenix.zappitiservice"] = "9.0.0";
                 Directory.CreateDirectory(AppHarness.DataFolder);
-                File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", Configuration);
+                File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", configuration);
             });
         }
 
@@ -83,6 +87,66 @@ namespace Tests
                 Assert.DoesNotContain("Movies", app.Screen);
                 Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains("20000000-0000-0000-0000-000000000002"));
             }
+        }
+
+        [Theory]
+        [InlineData("showcase")]
+        [InlineData("GoogleTV")]
+        public void ShowcaseSignInShowsTheModulesAsTilesAndATileOpensItsSynopsis(string variation)
+        {
+            using (var app = Start(Configuration.Replace("\"Portait\"", "\"" + variation + "\"")))
+            {
+                Assert.Equal(ConnectErrorEnum.None, SignIn(app));
+                app.Until(() => ShowcaseMenuComponent.Instance != null && ShowcaseMenuComponent.Instance.GetCurrentSelectedModel() != null, "the showcase");
+                _out.WriteLine(app.Screen);
+                Assert.True(NavigationController.Instance.IsCurrentViewShowcaseMenu());
+                Assert.Null(RenvetecController.Instance.LastMenuComponent);
+                // A module an entry of the top menu (Movies, TV Shows), its items as tiles.
+                var tiles = ShowcaseMenuComponent.Instance.GetComponentsInChildren<ScrollListElementShowcaseModule>();
+                Assert.Equal(new[] { "The Long Road", "Blue Harbour", "Night Train", "Example Show" },
+                    tiles.OrderBy(t => t.GetComponentInParent<ShowcaseModuleComponent>().transform.GetSiblingIndex()).ThenBy(t => t.Index).Select(t => t.DataText.text));
+                Assert.Equal("The Long Road", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
+
+                app.Press(KeyCode.DownArrow);
+                Assert.Equal("Example Show", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
+                app.Press(KeyCode.UpArrow);
+                app.Press(KeyCode.RightArrow);
+                Assert.Equal("Blue Harbour", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
+                app.Press(KeyCode.Return);
+
+                app.Until(() => RenvetecController.Instance.CurrentSynopsis != null, "the synopsis");
+                Assert.Equal("Blue Harbour", RenvetecController.Instance.CurrentSynopsis.Button.Text);
+            }
+        }
+
+        [Fact]
+        public void InChildModeOpeningAMovieTilePlaysIt()
+        {
+            // The Long Road's file on this machine, for the scan the synopsis runs before playing.
+            var video = Path.Combine(Path.GetTempPath(), "menu-tests-long-road.mkv");
+            if (!File.Exists(video))
+                Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=1280x720:r=24 -t 1 -c:v libx264 -preset ultrafast \"" + video + "\"") { UseShellExecute = false }).WaitForExit();
+            try
+            {
+                using (var app = Start(Configuration.Replace("\"SequenceStates\"", "\"ParentalControlPinCode\":\"1234\",\"ParentalControlActive\":true,\"SequenceStates\"")))
+                {
+                    AppHarness.Server.Reload();
+                    AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", video);
+                    SignIn(app);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+
+                    // Only the movies allowed for children; the first one plays at once.
+                    app.UntilShown("Night Train");
+                    Assert.DoesNotContain("Blue Harbour", app.Screen);
+                    app.Press(KeyCode.Return);
+
+                    app.UntilShown("THE LONG ROAD");
+                    app.Until(() => app.Device.VideosPlayed.Count == 1, "the playback");
+                    Assert.Equal(video, app.Device.VideosPlayed[0].Path);
+                }
+            }
+            finally { AppHarness.Server.Reload(); }
         }
 
         [Fact]

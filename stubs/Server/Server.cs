@@ -159,6 +159,11 @@ namespace ServerStandIn
         {
             var request = context.Request;
             var path = request.Path.Value ?? "/";
+            if (Unreachable(request.Host.Host))
+            {
+                context.Abort();
+                return;
+            }
 
             if (HttpMethods.IsPost(request.Method) && path.StartsWith(ApiPrefix, StringComparison.OrdinalIgnoreCase))
             {

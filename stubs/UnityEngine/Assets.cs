@@ -280,7 +280,8 @@ namespace UnityEngine
                     var line = raw.Trim();
                     if (line.Length == 0 || line.StartsWith("#")) continue;
                     // "_field = Other/Prefab" sets a field of the component above to another prefab
-                    // (or its component); "_field = 5" fills an array field with 5 blank children.
+                    // (or its component); "_field = 5" fills an array field with 5 blank children;
+                    // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method.
                     if (line.Contains("=") && last != null)
                     {
                         SetPrefabField(last, line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim());
@@ -328,6 +329,16 @@ namespace UnityEngine
                     if (holder == null || type == null) Debug.LogWarning("Prefab field " + name + ": cannot add " + typeName);
                     else if (holder.GetComponent(type) == null) holder.AddComponent(type);
                 }
+            }
+            else if (field.FieldType == typeof(string))
+                field.SetValue(c, value.Trim('"'));
+            else if (value.StartsWith("@") && field.FieldType == typeof(Events.UnityEvent))
+            {
+                // "_event = @Method": the event calls that method of the root's component that has it.
+                var ev = field.GetValue(c) as Events.UnityEvent ?? new Events.UnityEvent();
+                var target = c.gameObject._components.First(k => k.GetType().GetMethod(value.Substring(1), Type.EmptyTypes) != null);
+                ev.Persistent.Add(new KeyValuePair<Object, string>(target, value.Substring(1)));
+                field.SetValue(c, ev);
             }
             else
                 field.SetValue(c, Load(value, field.FieldType));

@@ -432,6 +432,14 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || v is string || v is decimal) return v;
             if (v is Delegate) return Skip;
             // An event is copied without the listeners added at run time.
+            var unityEvent = v as Events.UnityEvent;
+            if (unityEvent != null)
+            {
+                var copy = (Events.UnityEvent)Activator.CreateInstance(type);
+                foreach (var p in unityEvent.Persistent)
+                    copy.Persistent.Add(new KeyValuePair<Object, string>((Object)CopyValue(p.Key, map, depth), p.Value));
+                return copy;
+            }
             if (v is Events.IEngineEvent) return Activator.CreateInstance(type);
             if (depth > 7) return Skip;
             if (type.IsValueType)

@@ -19,10 +19,14 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
+        /// <summary>Listeners set on a prefab: a method of a component, which Instantiate points at the copy.</summary>
+        internal readonly List<KeyValuePair<UnityEngine.Object, string>> Persistent = new List<KeyValuePair<UnityEngine.Object, string>>();
+
         public void AddListener(UnityAction call) { _listeners.Add(call); }
 
         public void Invoke()
         {
+            foreach (var p in Persistent.ToArray()) p.Key.GetType().GetMethod(p.Value, Type.EmptyTypes).Invoke(p.Key, null);
             foreach (var l in _listeners.ToArray()) l();
         }
     }

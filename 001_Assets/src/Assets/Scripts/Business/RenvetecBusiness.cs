@@ -239,6 +239,15 @@ namespace Assets.Scripts.Business
             {
                 File.WriteAllText(BusinessPath.DeviceLicencePath, licence);
                 DeviceLicenceFile = parsed;
+
+                // The account a valid licence was issued to signs this player in, and is kept for
+                // offline starts.
+                if (IsLicenceValid)
+                {
+                    Configuration.AuthKey = parsed.UserId;
+                    Configuration.CacheAuthKey = parsed.UserId;
+                    SaveConfiguration();
+                }
             }
             catch (Exception ex)
             {

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Controllers.Applications;
+using Assets.Scripts.Helpers;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Assets.Scripts.Components
 {
@@ -24,11 +28,18 @@ namespace Assets.Scripts.Components
         public event Action OnFocusOut;
 
         /// <summary>
+        /// A module: a ShowcaseModuleComponent with its list of tiles.
+        /// </summary>
+        public GameObject ModulePrefab;
+
+        /// <summary>
         /// On while the user reorders the modules; tiles then ignore presses.
         /// </summary>
         [SerializeField] private bool _movingModules;
 
         private ScrollListElementShowcaseModule _lastSelected;
+
+        private readonly List<ScrollListElementShowcaseModule[]> _rows = new List<ScrollListElementShowcaseModule[]>();
 
         private void Awake()
         {
@@ -39,6 +50,54 @@ namespace Assets.Scripts.Components
         {
             if (Instance == this)
                 Instance = null;
+        }
+
+        /// <summary>
+        /// Adds a row of tiles, one a element; a tile opens its item when clicked. Left and right
+        /// lead along the row, up and down to the row above and below.
+        /// </summary>
+        public ShowcaseModuleComponent AddModule(Guid id, IList<ShowcaseModuleElement> elements)
+        {
+            ShowcaseModuleComponent module = GUIHelper.Instanciate<ShowcaseModuleComponent>(ModulePrefab, gameObject);
+            module.Id = id;
+            module.Show(elements);
+            ScrollListElementShowcaseModule[] row = module.GetComponentsInChildren<ScrollListElementShowcaseModule>();
+            foreach (ScrollListElementShowcaseModule tile in row)
+                tile.GetComponent<Button>().onClick.AddListener(tile.Select);
+            if (row.Length > 0)
+                _rows.Add(row);
+
+            for (int r = 0; r < _rows.Count; r++)
+            {
+                for (int i = 0; i < _rows[r].Length; i++)
+                {
+                    _rows[r][i].GetComponent<Button>().navigation = new Navigation
+                    {
+                        mode = Navigation.Mode.Explicit,
+                        selectOnLeft = Tile(r, i - 1),
+                        selectOnRight = Tile(r, i + 1),
+                        selectOnUp = r > 0 ? Tile(r - 1, Math.Min(i, _rows[r - 1].Length - 1)) : null,
+                        selectOnDown = r + 1 < _rows.Count ? Tile(r + 1, Math.Min(i, _rows[r + 1].Length - 1)) : null,
+                    };
+                }
+            }
+            return module;
+        }
+
+        private Button Tile(int row, int index)
+        {
+            return index >= 0 && index < _rows[row].Length ? _rows[row][index].GetComponent<Button>() : null;
+        }
+
+        /// <summary>
+        /// The tile the keyboard selects is the focused one of its list.
+        /// </summary>
+        private void Update()
+        {
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            ScrollListElementShowcaseModule tile = selected != null ? selected.GetComponent<ScrollListElementShowcaseModule>() : null;
+            if (tile != null && tile.ScrollListParent != null)
+                tile.ScrollListParent.SelectedItem = tile;
         }
 
         public override void FadeIn()

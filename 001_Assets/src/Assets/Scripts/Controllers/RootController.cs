@@ -544,7 +544,9 @@ namespace Assets.Scripts.Controllers
 
             UpdateAnimatedBackgroundVisibility();
 
-            Input.GetButtonUp("Options");
+            // The menu key opens the menu bar on the current item, once the application runs.
+            if (Input.GetButtonUp("Options") && MenuBar != null)
+                ShowContextualPopup();
         }
 
         private double? _lastAnimatedBackgroundRequest = null;

@@ -77,6 +77,7 @@ namespace Assets.Scripts.Components.Crossbar
 		{
 
 			DestroyAllElements();
+			GetComponent<SlidePanelComponent>().Init(new MenuBarItem[0]);
 			IsVisible = _canvas.enabled = false;
 			GetComponent<ViewComponent>().FocusOut();
 		}
@@ -270,6 +271,8 @@ namespace Assets.Scripts.Components.Crossbar
 		{
 			_ready = false;
 			DestroyVerticalElements();
+			// The slide panel shows the same options as slide items, for touch.
+			GetComponent<SlidePanelComponent>().Init(_panels[_indexPanel].Items);
 
 			// The first visible item starts in slot 2, the focused slot, so it matches
 			// _indexButtons being 0.

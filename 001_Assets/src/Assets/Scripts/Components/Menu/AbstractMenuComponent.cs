@@ -35,7 +35,10 @@ namespace Assets.Scripts.Components.Menu
 
         public Sprite BackgroundTexture { get; set; }
 
-        public Sprite OverlayImage { get; set; }
+        /// <summary>
+        /// The picture over the background, set on the screen's prefab (a field, so it is filled).
+        /// </summary>
+        public Sprite OverlayImage;
 
         /// <summary>
         /// Shows only the seen buttons.

@@ -10,6 +10,7 @@ using Assets.Scripts.Components.Backstage;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Popups;
+using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models.Popups;
@@ -30,6 +31,7 @@ namespace Assets.Scripts.Controllers.Applications
     {
         private const string MenuViewsPath = "ContextualViews/Menus/";
         private const string DefaultMenuView = "ContextualViews/Menus/Menu";
+        private const string ShowcaseMenuView = "ContextualViews/Menus/Showcase";
         private const string SynopsisView = "ContextualViews/Synopsis/Synopsis";
         private const string SettingsView = "ContextualViews/Settings/Settings";
         private const string TaskListView = "ContextualViews/Tasks/TaskList";
@@ -113,6 +115,13 @@ namespace Assets.Scripts.Controllers.Applications
             {
                 NotifierHelper.Show(LocalizationComponent.TranslateText("LogInPopup.Failed"), NotificationType.Error);
             }
+            else if (RenvetecBusiness.Instance.Settings.MainMenuVariation == MainMenuVariation.showcase.ToString()
+                || RenvetecBusiness.Instance.Settings.MainMenuVariation == MainMenuVariation.GoogleTV.ToString())
+            {
+                // The sign-in loads no menu for these variations: their main menu is the showcase,
+                // whose focus the menu bar's module entries read.
+                StartCoroutine(LoadShowcaseMenu());
+            }
         }
 
         #region Menus
@@ -155,6 +164,43 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             yield return StartCoroutine(LoadMenuCoroutine(entry.Id, MenuType.Menu, false));
+        }
+
+        /// <summary>
+        /// Opens the showcase main menu: a module an entry of the top menu, its items as tiles.
+        /// </summary>
+        public IEnumerator LoadShowcaseMenu()
+        {
+            MenuResult top = null;
+            yield return StartCoroutine(RenvetecClient.GetMenu(Guid.Empty, MenuType.Top, RenvetecBusiness.Instance.IsParentalControlActive, result => top = result));
+
+            ShowcaseMenuComponent showcase = null;
+            if (top != null && top.Menu != null && top.Menu.Buttons != null)
+            {
+                yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<ShowcaseMenuComponent>(ShowcaseMenuView, CanvasScaler != null ? CanvasScaler : Canvas, result => showcase = result));
+            }
+
+            if (showcase == null)
+            {
+                yield break;
+            }
+
+            showcase.Menu = top.Menu;
+            _screens.Add(showcase);
+            foreach (var entry in top.Menu.Buttons)
+            {
+                MenuResult module = null;
+                yield return StartCoroutine(RenvetecClient.GetMenu(entry.Id, MenuType.Menu, RenvetecBusiness.Instance.IsParentalControlActive, result => module = result));
+                if (module != null && module.Menu != null && module.Menu.Buttons != null)
+                {
+                    showcase.AddModule(entry.Id, module.Menu.Buttons.Select(k => new ShowcaseModuleElement { Title = k.Text, Image = k.Icon, Media = k }).ToList());
+                }
+            }
+
+            var first = showcase.GetComponentInChildren<ScrollListElementShowcaseModule>();
+            showcase.GetComponent<ViewComponent>().SelectedElement = first != null ? first.gameObject : null;
+            showcase.FadeIn();
+            showcase.OnFadeInCompleted();
         }
 
         public void ShowTrinnovFolderMenu(Menu menu)

@@ -72,15 +72,16 @@ namespace Assets.Scripts.Helpers.UpdateHelpers
                 yield break;
             }
 
+            // The offer is the question with the UpdatePopupComponent, which shows the player text
+            // and the logo.
             SimpleConfirmPopup confirmPop = null;
-            yield return RootController.Instance.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SimpleConfirmPopup>("ContextualViews/PopupWindows/SimpleConfirmBox", parent, result => confirmPop = result));
+            yield return RootController.Instance.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SimpleConfirmPopup>("ContextualViews/PopupWindows/UpdatePopup", parent, result => confirmPop = result));
             if (confirmPop == null)
             {
                 yield break;
             }
 
             confirmPop.Title.text = "Media Center " + version.Version;
-            confirmPop.Disclaimer.text = LocalizationComponent.TranslateText("Update.UpdatePlayer");
             confirmPop.OnYes = () => RootController.Instance.InstanciateUpdateController(version, this);
             confirmPop.Refresh();
             yield return RootController.Instance.StartCoroutine(confirmPop.WaitForClose());
