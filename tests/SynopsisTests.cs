@@ -58,6 +58,8 @@ namespace Tests
             app.UntilShown("Update the player");
             app.Find<SimpleConfirmPopup>().ClickNo();
             app.Until(() => RenvetecController.Instance != null, "the media center");
+            // The synopsis reads the theme that the sign-in loads.
+            app.Until(() => RenvetecBusiness.Instance.ThemeSettings != null, "the theme");
             var controller = RenvetecController.Instance;
             controller.ShowMedia(new Renvetec.Api.Common.Button { Id = MoviesMenu, Type = Renvetec.Api.Common.ButtonType.Menu });
             app.Until(() => controller.LastMenuComponent != null && controller.LastMenuComponent.Menu.Id == MoviesMenu, "the movies menu");
