@@ -154,20 +154,8 @@ namespace Tests
         // Signed in to the main menu behind the licence check (as the check would).
         private static AppHarness MediaCenter()
         {
-            var app = new AppHarness(device =>
-            {
-                device.Packages["com.elvenix.zappitiservice"] = "9.0.0";
-                Directory.CreateDirectory(AppHarness.DataFolder);
-                File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,"
-                    + "\"Ip\":\"127.0.0.1\",\"Port\":8585,\"LastCollectionUsed\":\"Movies\",\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},"
-                    + "\"Settings\":{\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}");
-            });
-            app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
-            UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
-            app.Root.StartApplication();
-            app.UntilShown("Update the player");
-            app.Press(KeyCode.DownArrow);
-            app.Press(KeyCode.Return);
+            var app = MenuTests.Start();
+            MenuTests.SignIn(app);
             app.UntilShown("TV Shows");
             return app;
         }

@@ -20,30 +20,16 @@ namespace Tests
     {
         private static readonly Guid LongRoad = new Guid("30000000-0000-0000-0000-000000000001");
 
-        // A device that knows its collection and folders: sign-in ends at the main menu.
-        private const string MainMenu = "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,\"LastCollectionUsed\":\"Movies\","
-            + "\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},\"Settings\":{\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}";
-
-        // The configuration stored on the device, and the companion service up to date.
-        private static Action<DeviceStandIn.Device> Configured(string configuration)
-        {
-            return d =>
-            {
-                d.Packages["com.elvenix.zappitiservice"] = "9.0.0";
-                System.IO.Directory.CreateDirectory(AppHarness.DataFolder);
-                System.IO.File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", configuration);
-            };
-        }
-
         // Behind the licence check (as the check would): the menu bar and the media-center
         // controller on the server stand-in, until the controller is idle.
-        private static AppHarness Open(string configuration = null)
+        private static AppHarness Open(bool mainMenu = false)
         {
-            var app = new AppHarness(configuration == null ? null : Configured(configuration));
+            // With a stored configuration (MenuTests'), sign-in ends at the main menu.
+            var app = mainMenu ? MenuTests.Start() : new AppHarness();
             // The collection as the data folder has it (a failed run may have changed it).
             AppHarness.Server.Reload();
             app.Until(() => RootController.Instance != null && RenvetecBusiness.Instance != null, "the root");
-            if (configuration != null)
+            if (mainMenu)
             {
                 // Past the language choice, the licence check runs: StartApplication stands for it.
                 app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
@@ -74,18 +60,25 @@ namespace Tests
                 .Select(e => e.GetComponentsInChildren<Text>(true).First(t => t.name == "_label").text).ToArray();
         }
 
-        // The menu key on the focused tile of the movies menu.
+        // The menu key on the focused tile of the movies menu, once the menu is idle with the focus.
         private static void MenuKey(AppHarness app, CrossBarComponent bar)
         {
+            UntilMenuFocused(app);
             Input.HostButton("Options");
             app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
             app.Device.Step(0.05f);
         }
 
+        private static void UntilMenuFocused(AppHarness app)
+        {
+            app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && RenvetecController.Instance.LastMenuComponent != null
+                && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
+        }
+
         [Fact]
         public void TheBarOnAMovieTileShowsItsOptionsMarksItSeenAndDeletesIt()
         {
-            using (var app = Open(MainMenu))
+            using (var app = Open(true))
             {
                 var bar = (CrossBarComponent)app.Root.MenuBar;
                 app.UntilShown("Movies");
@@ -118,7 +111,7 @@ namespace Tests
         [Fact]
         public void TheMenuKeyOpensNothingBeforeTheApplication()
         {
-            using (var app = new AppHarness(Configured(MainMenu)))
+            using (var app = MenuTests.Start())
             {
                 app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
                 Input.HostButton("Options");
@@ -146,11 +139,11 @@ namespace Tests
         [Fact]
         public void TheSlideItemsShowThePanelsOptionsAndATouchRunsOne()
         {
-            using (var app = Open(MainMenu))
+            using (var app = Open(true))
             {
                 var bar = (CrossBarComponent)app.Root.MenuBar;
                 // Touches count only in the view with the focus: the bar takes it from the main menu.
-                app.Until(() => RenvetecController.Instance.LastMenuComponent != null && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the main menu");
+                UntilMenuFocused(app);
                 bar.Toogle(MovieTile());
                 app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
                 app.Device.Step(0.05f);

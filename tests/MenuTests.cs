@@ -21,12 +21,12 @@ namespace Tests
         public MenuTests(ITestOutputHelper o) { _out = o; }
 
         // A device that already chose its language, saw the helps and knows the media server.
-        private const string Configuration = "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,"
+        internal const string Configuration = "{\"Configuration\":{\"LastCultureUsed\":\"en-US\",\"LastGlobalAlertIndex\":99,"
             + "\"Ip\":\"127.0.0.1\",\"Port\":8585,\"LastCollectionUsed\":\"Movies\",\"SequenceStates\":{\"RemoteHelpers\":true,\"NewMenuInfo\":true}},"
             + "\"Settings\":{\"Language\":\"en-US\",\"Theme\":\"Default\",\"MainMenuVariation\":\"Portait\",\"Folders\":[{\"Path\":\"/storage/movies\"}]}}";
 
         /// <summary>Starts the app, then StartApplication as the licence check would; returns how sign-in ended.</summary>
-        private static ConnectErrorEnum? SignIn(AppHarness app)
+        internal static ConnectErrorEnum? SignIn(AppHarness app)
         {
             app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
             UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
@@ -41,7 +41,7 @@ namespace Tests
             return ended;
         }
 
-        private static AppHarness Start(string configuration = Configuration)
+        internal static AppHarness Start(string configuration = Configuration)
         {
             return new AppHarness(d =>
             {
