@@ -281,10 +281,31 @@ namespace UnityEngine
                     if (line.Length == 0 || line.StartsWith("#")) continue;
                     // "_field = Other/Prefab" sets a field of the component above to another prefab
                     // (or its component); "_field = 5" fills an array field with 5 blank children;
-                    // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method.
+                    // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method,
+                    // "_field = ./Path" sets it to the child at that path (its component of the field's type).
+                    // "> Path/Child: Type, Type" puts a child (made, or the placeholder of that name, moved
+                    // last: the file's order is the hierarchy's, and so the arrows') with these components;
+                    // field lines below it set the child's components first, then the root's.
+                    if (line.StartsWith(">"))
+                    {
+                        var colon = line.IndexOf(':');
+                        var child = PrefabChild(go, (colon < 0 ? line.Substring(1) : line.Substring(1, colon - 1)).Trim());
+                        last = null;
+                        foreach (var typeName in colon < 0 ? new string[0] : line.Substring(colon + 1).Split(','))
+                        {
+                            var childType = typeName.Trim().Length == 0 ? null : FindType(typeName.Trim());
+                            if (childType == null) Debug.LogWarning("Prefab " + path + ": unknown component type " + typeName);
+                            else last = child.GetComponent(childType) ?? child.AddComponent(childType);
+                        }
+                        last = last ?? child.GetComponents<Component>().LastOrDefault(k => !(k is Transform)) ?? child.transform;
+                        continue;
+                    }
                     if (line.Contains("=") && last != null)
                     {
-                        SetPrefabField(last, line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim());
+                        var name = line.Substring(0, line.IndexOf('=')).Trim();
+                        var owner = new[] { last }.Concat(last.gameObject._components).Concat(go._components)
+                            .FirstOrDefault(k => PrefabFieldOf(k, name) != null) ?? last;
+                        SetPrefabField(owner, name, line.Substring(line.IndexOf('=') + 1).Trim());
                         continue;
                     }
                     var type = FindType(line);
@@ -300,11 +321,35 @@ namespace UnityEngine
             finally { Engine.CreatingAsset = prev; }
         }
 
-        private static void SetPrefabField(Component c, string name, string value)
+        private static System.Reflection.FieldInfo PrefabFieldOf(Component c, string name)
         {
             System.Reflection.FieldInfo field = null;
             for (var t = c.GetType(); t != null && field == null; t = t.BaseType)
                 field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            return field;
+        }
+
+        /// <summary>The child at the path under the root, each missing step made blank; the last step is moved last among its siblings.</summary>
+        private static GameObject PrefabChild(GameObject root, string path, bool moveLast = true)
+        {
+            var t = root.transform;
+            foreach (var part in path.Split('/'))
+            {
+                var next = t._children.FirstOrDefault(k => k._gameObject.name == part);
+                if (next == null) next = Engine.NewChild(t._gameObject, part).transform;
+                t = next;
+            }
+            if (moveLast)
+            {
+                t._parent._children.Remove(t);
+                t._parent._children.Add(t);
+            }
+            return t._gameObject;
+        }
+
+        private static void SetPrefabField(Component c, string name, string value)
+        {
+            var field = PrefabFieldOf(c, name);
             int count;
             if (field == null)
                 Debug.LogWarning("Prefab field " + name + " not found on " + c.GetType().Name);
@@ -332,13 +377,25 @@ namespace UnityEngine
             }
             else if (field.FieldType == typeof(string))
                 field.SetValue(c, value.Trim('"'));
-            else if (value.StartsWith("@") && field.FieldType == typeof(Events.UnityEvent))
+            else if (value.StartsWith("@") && typeof(Events.UnityEvent).IsAssignableFrom(field.FieldType))
             {
-                // "_event = @Method": the event calls that method of the root's component that has it.
-                var ev = field.GetValue(c) as Events.UnityEvent ?? new Events.UnityEvent();
-                var target = c.gameObject._components.First(k => k.GetType().GetMethod(value.Substring(1), Type.EmptyTypes) != null);
-                ev.Persistent.Add(new KeyValuePair<Object, string>(target, value.Substring(1)));
+                // "_event = @Method": the event calls that method of the first component that has it,
+                // on the object or its parents up to the root.
+                var ev = field.GetValue(c) as Events.UnityEvent ?? (Events.UnityEvent)Activator.CreateInstance(field.FieldType);
+                Component target = null;
+                for (var t = c.transform; t != null && target == null; t = t._parent)
+                    target = t._gameObject._components.FirstOrDefault(k => k.GetType().GetMethod(value.Substring(1), Type.EmptyTypes) != null);
+                if (target == null) Debug.LogWarning("Prefab event " + name + ": no method " + value);
+                else ev.Persistent.Add(new KeyValuePair<Object, string>(target, value.Substring(1)));
                 field.SetValue(c, ev);
+            }
+            else if (value.StartsWith("./"))
+            {
+                var t = c.transform;
+                while (t._parent != null) t = t._parent;
+                var child = PrefabChild(t._gameObject, value.Substring(2), false);
+                field.SetValue(c, field.FieldType == typeof(GameObject) ? (object)child
+                    : typeof(Transform).IsAssignableFrom(field.FieldType) ? child.transform : child.GetComponent(field.FieldType));
             }
             else
                 field.SetValue(c, Load(value, field.FieldType));

@@ -550,7 +550,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static GameObject NewChild(GameObject owner, string name)
+        internal static GameObject NewChild(GameObject owner, string name)
         {
             var prev = CreatingAsset;
             CreatingAsset = owner._isAsset;
