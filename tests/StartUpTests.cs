@@ -54,6 +54,29 @@ namespace Tests
             app.Until(() => app.Find<LogInComponent>() != null, "the login form");
         }
 
+        // Types into the selected field, as the remote's keyboard does.
+        private static void Type(AppHarness app, string text)
+        {
+            Input.HostType(text);
+            app.Device.Step(0.05f);
+            app.Device.Step(0.05f);
+        }
+
+        private static void Press(AppHarness app, params KeyCode[] keys)
+        {
+            foreach (var key in keys) app.Press(key);
+        }
+
+        // Waits for a login form other than the last one, and returns it once it has the focus.
+        private static LogInComponent NextLoginForm(AppHarness app, LogInComponent last)
+        {
+            LogInComponent login = null;
+            app.Until(() => (login = app.Find<LogInComponent>()) != null && login != last
+                && UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == login.Email.gameObject, "the login form");
+            app.Device.Step(0.05f);
+            return login;
+        }
+
         // A licence document as stored, but issued for another device.
         private static void StoreOtherDevicesFile(DeviceStandIn.Device device)
         {
@@ -74,24 +97,6 @@ namespace Tests
                 Assert.NotNull(app.Find<CheckSecurityComponent>());
                 Assert.False(RenvetecBusiness.Instance.IsLicenceValid);
                 Assert.Contains(AppHarness.Server.ReceivedUrls(), u => u.Contains("GlobalAlert"));
-            }
-        }
-
-        [Fact]
-        public void LoginWithWrongCredentialsIsRefused()
-        {
-            using (var app = new AppHarness())
-            {
-                ToLoginForm(app);
-                var login = app.Find<LogInComponent>();
-                login.Email.text = "someone@example.org";
-                login.Password.text = "wrong";
-
-                login.LogIn();
-
-                app.UntilShown("Wrong e-mail or password.");
-                Assert.Single(AppHarness.Server.Received("Auth"));
-                Assert.False(RenvetecBusiness.Instance.IsLicenceValid);
             }
         }
 
@@ -194,8 +199,11 @@ namespace Tests
             finally { AppHarness.Server.CloudDown = false; File.Delete(Licence); }
         }
 
+        // The login form's keys: the e-mail field is selected; Down leads to the password, then to
+        // the buttons Log in, Create an account, Forgot password and Back.
         [Theory]
         [InlineData("", "", false, 1, "The connection failed.")]
+        [InlineData("someone@example.org", "wrong", false, 1, "Wrong e-mail or password.")]
         [InlineData("user@example.com", "secret", true, 1, "The cloud cannot be reached. Please try again later.")]
         [InlineData("three-tries@example.org", "wrong", false, 3, "Too many wrong codes. Please try again later.")]
         [InlineData("user@example.com", "secret", false, 1, "Your token has been issued.")]
@@ -209,11 +217,12 @@ namespace Tests
                 LogInComponent login = null;
                 for (var i = 0; i < tries; i++)
                 {
-                    var last = login;
-                    app.Until(() => (login = app.Find<LogInComponent>()) != null && login != last, "the login form");
-                    login.Email.text = email;
-                    login.Password.text = password;
-                    login.LogIn();
+                    login = NextLoginForm(app, login);
+                    // A new form keeps what was typed in the last one.
+                    if (i == 0) { Type(app, email); app.Press(KeyCode.DownArrow); Type(app, password); app.Press(KeyCode.DownArrow); }
+                    else Press(app, KeyCode.DownArrow, KeyCode.DownArrow);
+                    Assert.Equal(email, login.Email.text);
+                    app.Press(KeyCode.Return);
                 }
 
                 app.UntilShown(message);
@@ -232,22 +241,46 @@ namespace Tests
             using (var app = new AppHarness())
             {
                 ToLoginForm(app);
-                app.Find<LogInComponent>().CreateAccount();
-                app.Until(() => app.Find<NewAccountComponent>() != null, "the new account form");
-                var form = app.Find<NewAccountComponent>();
-                form.Email.text = Guid.NewGuid().ToString("N") + "@example.org";
-                form.Password.text = "pass";
-                form.Validate();
-                app.Until(() => app.Find<ClufPopupComponent>() != null, "the agreement");
-                app.Find<ClufPopupComponent>().CreateAccount();
+                NextLoginForm(app, null);
+                Press(app, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+                app.UntilShown("First name");
+                Assert.DoesNotContain("Forgot password", app.Screen);
+                var email = Guid.NewGuid().ToString("N") + "@example.org";
+                Type(app, email);
+                app.Press(KeyCode.DownArrow);
+                Type(app, "pass");
+                Press(app, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+                app.UntilShown("Licence agreement");
+                Assert.DoesNotContain("First name", app.Screen);
+                app.Press(KeyCode.Return);
 
                 app.UntilShown("Your account has been created.");
                 app.Until(() => app.Find<SimpleFlexiblePinCodeComponent>() != null, "the validation code");
-                Input.HostType(code + "\n");
+                Type(app, code + "\n");
                 app.UntilShown(notice);
                 app.UntilShown(end);
-                Assert.Single(AppHarness.Server.Received("CreateAccount"));
+                Assert.Contains(email, AppHarness.Server.Received("CreateAccount").Single());
                 Assert.Single(AppHarness.Server.Received("ValidationCode"));
+                Assert.False(RenvetecBusiness.Instance.IsLicenceValid);
+            }
+        }
+
+        [Fact]
+        public void AForgottenPasswordIsSentToTheSupport()
+        {
+            using (var app = new AppHarness())
+            {
+                ToLoginForm(app);
+                var login = NextLoginForm(app, null);
+                Press(app, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+                app.UntilShown("An e-mail will be sent to the support");
+                Assert.DoesNotContain("Create an account", app.Screen);
+                app.Press(KeyCode.Return);
+
+                app.UntilShown("The e-mail has been sent to the support.");
+                app.UntilShown("Create an account");
+                Assert.Single(AppHarness.Server.Received("ContactSupport"));
+                Assert.Equal(login.Email.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
                 Assert.False(RenvetecBusiness.Instance.IsLicenceValid);
             }
         }
@@ -264,9 +297,9 @@ namespace Tests
                 ToLicenceCheck(app);
                 app.UntilShown("The licence of this player is not valid.");
                 app.PressUntilShown(KeyCode.Return, "Activating the token...");
-                var view = app.Find<AddTokenComponent>();
-                view.TokenInput.text = token;
-                view.OnSubmit();
+                app.UntilShown("Account: user@example.com");
+                Type(app, token);
+                Press(app, KeyCode.DownArrow, KeyCode.Return);
 
                 app.UntilShown(message);
                 Assert.Contains(token, AppHarness.Server.Received("ActivateToken").Single());

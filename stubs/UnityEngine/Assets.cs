@@ -282,7 +282,8 @@ namespace UnityEngine
                     // "_field = Other/Prefab" sets a field of the component above to another prefab
                     // (or its component); "_field = 5" fills an array field with 5 blank children;
                     // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method,
-                    // "_field = ./Path" sets it to the child at that path (its component of the field's type).
+                    // "_field = ./Path" sets it to the child at that path (its component of the field's type),
+                    // "_field = None" empties it; both drop the field's blank placeholder child.
                     // "> Path/Child: Type, Type" puts a child (made, or the placeholder of that name, moved
                     // last: the file's order is the hierarchy's, and so the arrows') with these components;
                     // field lines below it set the child's components first, then the root's.
@@ -303,9 +304,11 @@ namespace UnityEngine
                     if (line.Contains("=") && last != null)
                     {
                         var name = line.Substring(0, line.IndexOf('=')).Trim();
+                        var value = line.Substring(line.IndexOf('=') + 1).Trim();
+                        // A quoted value goes to a string field (a Text's, not a same-named field of another type).
                         var owner = new[] { last }.Concat(last.gameObject._components).Concat(go._components)
-                            .FirstOrDefault(k => PrefabFieldOf(k, name) != null) ?? last;
-                        SetPrefabField(owner, name, line.Substring(line.IndexOf('=') + 1).Trim());
+                            .FirstOrDefault(k => PrefabFieldOf(k, name) != null && (!value.StartsWith("\"") || PrefabFieldOf(k, name).FieldType == typeof(string))) ?? last;
+                        SetPrefabField(owner, name, value);
                         continue;
                     }
                     var type = FindType(line);
@@ -389,12 +392,17 @@ namespace UnityEngine
                 else ev.Persistent.Add(new KeyValuePair<Object, string>(target, value.Substring(1)));
                 field.SetValue(c, ev);
             }
-            else if (value.StartsWith("./"))
+            else if (value.StartsWith("./") || value == "None")
             {
+                // "_field = None" empties the field (one the program sets); either way the blank
+                // placeholder child made for the field leaves the view.
                 var t = c.transform;
                 while (t._parent != null) t = t._parent;
-                var child = PrefabChild(t._gameObject, value.Substring(2), false);
-                field.SetValue(c, field.FieldType == typeof(GameObject) ? (object)child
+                var child = value == "None" ? null : PrefabChild(t._gameObject, value.Substring(2), false);
+                var old = field.GetValue(c) as GameObject ?? (field.GetValue(c) as Component)?.gameObject;
+                if (old != null && !ReferenceEquals(old, child) && old.name == name && old.transform._parent == c.transform)
+                    old.transform.SetParent(null, false);
+                field.SetValue(c, child == null ? null : field.FieldType == typeof(GameObject) ? (object)child
                     : typeof(Transform).IsAssignableFrom(field.FieldType) ? child.transform : child.GetComponent(field.FieldType));
             }
             else
