@@ -1,12 +1,10 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
-using Assets.Scripts.Business.Auth;
 using Assets.Scripts.Components.MireVideo;
 using Assets.Scripts.Components.ScreenSaver;
-using Assets.Scripts.Components.Slideshow;
+using Assets.Scripts.Components.Menu.Buttons;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Update;
 using Assets.Scripts.Controllers;
@@ -57,100 +55,178 @@ namespace Tests
             for (var t = 0f; t < seconds; t += 5f) app.Device.Step(5f);
         }
 
-        private static ScreenSaverComponent ScreenSaver(AppHarness app)
+        // Behind the licence check on the stored configuration, with these tiles last in the main menu
+        // (the stand-in keeps them until Reload).
+        private static AppHarness SignedIn(string configuration, params string[] tiles)
         {
-            return app.Root.GetComponentInChildren<ScreenSaverComponent>();
+            var app = MenuTests.Start(configuration);
+            foreach (var tile in tiles)
+                AppHarness.Server.AddButton(new Guid("10000000-0000-0000-0000-000000000001"), tile);
+            MenuTests.SignIn(app);
+            app.UntilShown("TV Shows");
+            return app;
         }
 
-        [Fact]
-        public void IdleShowsTheScreenSaverAndAKeyWakesItWithAnUpdateCheck()
+        private static void UntilMenuFocused(AppHarness app)
         {
-            using (var app = new AppHarness())
-            {
-                ToLicenceCheck(app);
-                StartApplication(app, false);
-                app.Until(() => RenvetecController.Instance != null, "the media center");
-                // The canvas the media center's prefab carries.
-                var canvas = RenvetecController.Instance.Canvas;
-                canvas.AddComponent<Canvas>();
-                var group = canvas.AddComponent<CanvasGroup>();
-                Assert.Equal(630, app.Root.SleepTrigger); // the device's 10 minutes + 30 s
+            app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && RenvetecController.Instance.LastMenuComponent != null
+                && RenvetecController.Instance.LastMenuComponent.IsReady && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
+        }
 
-                Idle(app, 640);
-                Assert.True(app.Root.IsSleeping);
-                Assert.NotNull(ScreenSaver(app));
-                Assert.Equal(0f, group.alpha);
-                AppHarness.Server.ClearReceived();
+        // Return on the tile of that text, once its menu has the focus: the arrows bring the focus to it.
+        private static void Open(AppHarness app, string tile)
+        {
+            app.UntilShown(tile);
+            UntilMenuFocused(app);
+            Func<string> focused = () => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<ActorButtonComponent>().Button.Text;
+            for (var i = 0; i < 10 && focused() != tile; i++) app.Press(KeyCode.RightArrow);
+            Assert.Equal(tile, focused());
+            app.Press(KeyCode.Return);
+        }
 
-                app.Press(KeyCode.Space);
-                app.Until(() => ScreenSaver(app) == null, "the screensaver to leave");
-                Assert.False(app.Root.IsSleeping);
-                Assert.Equal(1f, group.alpha);
-                app.Until(() => AppHarness.Server.ReceivedUrls().Any(u => u.Contains("/Version/List?application=Zappiti")), "the update check");
-            }
+        private static void Back(AppHarness app, string shown, string gone)
+        {
+            UntilMenuFocused(app);
+            app.Press(KeyCode.Escape);
+            app.UntilShown(shown);
+            Assert.DoesNotContain(gone, app.Screen);
+        }
+
+        private static Component Saver(AppHarness app)
+        {
+            return (Component)app.Root.GetComponentInChildren<ScreenSaverComponent>() ?? app.Root.GetComponentInChildren<TradeshowScreenSaverComponent>();
         }
 
         [Theory]
-        [InlineData("frozen", 700f, false)]
-        [InlineData("reset", 1200f, false)]
-        [InlineData("tradeshow", 65f, true)]
-        public void IdleCount(string rule, float seconds, bool sleeping)
+        [InlineData(false)]
+        [InlineData(true)]
+        public void IdleShowsTheScreenSaverOverAHiddenScreenAndAKeyBringsItBack(bool tradeshow)
+        {
+            using (var app = SignedIn(tradeshow ? MenuTests.Configuration.Replace("{\"LastCultureUsed\"", "{\"UseTradeshowScreenSaver\":true,\"LastCultureUsed\"") : MenuTests.Configuration))
+            {
+                Assert.Equal(tradeshow ? 60 : 630, app.Root.SleepTrigger); // tradeshow, or the device's 10 minutes + 30 s
+
+                Idle(app, app.Root.SleepTrigger + 10);
+                Assert.True(app.Root.IsSleeping);
+                Assert.NotNull(Saver(app));
+                Assert.DoesNotContain("TV Shows", app.Screen);
+                var pictures = 0;
+                if (tradeshow)
+                {
+                    // Each picture stays its TimeAlive (10 s), with its fades.
+                    var image = app.Root.GetComponentInChildren<TradeshowScreenSaverComponent>().Image;
+                    var shown = image.sprite;
+                    for (var t = 0f; t < 30f; t += 0.25f)
+                    {
+                        app.Device.Step(0.25f);
+                        if (image.sprite != shown) pictures++;
+                        shown = image.sprite;
+                    }
+                    Assert.InRange(pictures, 2, 3);
+                }
+                AppHarness.Server.ClearReceived();
+
+                app.Press(KeyCode.Space);
+                Assert.False(app.Root.IsSleeping);
+                Assert.Contains("TV Shows", app.Screen);
+                app.Until(() => Saver(app) == null, "the screensaver to leave");
+                app.Until(() => AppHarness.Server.ReceivedUrls().Any(u => u.Contains("/Version/List?application=Zappiti")), "the update check");
+                if (!tradeshow) return;
+
+                // The next sleep shows one screensaver again.
+                Idle(app, 70);
+                Assert.True(app.Root.IsSleeping);
+                Assert.Single(app.Root.GetComponentsInChildren<TradeshowScreenSaverComponent>());
+            }
+        }
+
+        // The companion service's offer forbids the screensaver; a key starts the count again.
+        [Theory]
+        [InlineData("frozen", 700f)]
+        [InlineData("reset", 1200f)]
+        public void IdleCount(string rule, float seconds)
         {
             using (var app = new AppHarness())
             {
-                ToLicenceCheck(app);
-                if (rule == "frozen") NavigationController.Instance.CurrentActiveView.ForbidScreenSaver = true;
-                if (rule == "tradeshow") RenvetecBusiness.Instance.Configuration.UseTradeshowScreenSaver = true;
+                ToLicenceCheck(app, rule == "frozen");
 
                 Idle(app, seconds / 2);
                 if (rule == "reset") app.Press(KeyCode.Space);
                 Idle(app, seconds / 2);
 
-                Assert.Equal(sleeping, app.Root.IsSleeping);
-                if (rule == "tradeshow")
+                Assert.False(app.Root.IsSleeping);
+            }
+        }
+
+        // Return on each tile lists its folders, on a folder its videos, on a video downloads it and
+        // plays it; Escape goes back folder by folder to the main menu.
+        [Fact]
+        public void TestPatternAndTrinnovTilesBrowseDownloadAndPlayTheirVideos()
+        {
+            Directory.CreateDirectory(Common + "MireVideo");
+            Directory.CreateDirectory(Common + "Trinnov");
+            File.WriteAllText(Common + "directOutputConfiguration.xml", "<Config><DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration></Config>");
+            var bars = Common + "MireVideo/bars-1080p.mp4";
+            var demo = Common + "Trinnov/demo-surround.mp4";
+            File.Delete(demo);
+            File.WriteAllText(bars, "cut short"); // 1 KB or less: downloaded again
+            try
+            {
+                using (var app = SignedIn(MenuTests.Configuration,
+                    "{\"Id\":\"40000000-0000-0000-0000-000000000001\",\"Type\":19,\"Text\":\"Test patterns\",\"Icon\":\"menu-mire\"}",
+                    "{\"Id\":\"40000000-0000-0000-0000-000000000002\",\"Type\":21,\"Text\":\"Trinnov\",\"Icon\":\"menu-trinnov\"}"))
                 {
-                    Assert.Equal(60, app.Root.SleepTrigger);
-                    Assert.NotNull(app.Root.GetComponentInChildren<TradeshowScreenSaverComponent>());
-                    Assert.Null(ScreenSaver(app));
+                    AppHarness.Server.WebHostBytesPerSecond = 1000;
+                    Open(app, "Test patterns");
+                    Open(app, "HD");
+
+                    app.Device.FreeSpace = 100;
+                    Open(app, "Colour bars");
+                    app.UntilShown("There is not enough space left on the player.");
+                    app.Device.FreeSpace = -1;
+
+                    ExternalAssetDownloader loader = null;
+                    Open(app, "Colour bars");
+                    app.Until(() => (loader = app.Root.GetComponentInChildren<ExternalAssetDownloader>()) != null, "the download");
+                    app.UntilShown("Cancel");
+                    app.Press(KeyCode.Return);
+                    app.Until(() => loader == null && File.Exists(bars) && !File.Exists(bars + "tmp"), "the cancel");
+
+                    Open(app, "Colour bars");
+                    app.Until(() => (loader = app.Root.GetComponentInChildren<ExternalAssetDownloader>()) != null, "the download");
+                    var progress = loader.GetComponentInChildren<Slider>();
+                    app.Until(() => progress.value > 0f && progress.value < 1f, "the progress");
+                    app.Until(() => app.Device.VideosPlayed.Count == 1, "the test pattern to play");
+                    Assert.Equal(bars, app.Device.VideosPlayed[0].Path);
+                    Assert.Equal(2051, new FileInfo(bars).Length);
+                    Assert.Equal(new[] { 15 }, app.Device.TvSystemsSet); // 1080P @ 24Hz, for 1920x1080 at 24 fps
+                    app.Device.FinishPlayback();
+                    app.Until(() => app.Device.TvSystemsSet.Count == 2, "the TV system to come back");
+                    Assert.Equal(0, app.Device.TvSystemsSet[1]);
+
+                    Back(app, "HD", "Colour bars");
+                    Back(app, "TV Shows", "HD");
+                    app.Until(() => app.Root.GetComponentInChildren<MireVideoComponent>() == null, "the browser to close");
+
+                    Open(app, "Trinnov");
+                    Open(app, "Demos");
+                    Open(app, "Surround demo");
+                    app.Until(() => app.Device.VideosPlayed.Count == 2, "the demo to play");
+                    Assert.Equal(demo, app.Device.VideosPlayed[1].Path);
+                    app.Device.FinishPlayback();
+                    Back(app, "Demos", "Surround demo");
+                    Back(app, "TV Shows", "Demos");
                 }
             }
-        }
-
-        [Fact]
-        public void TestPatternIsDownloadedAgainOverASmallFileAndPlayedInItsTvSystem()
-        {
-            using (var app = new AppHarness())
+            finally
             {
-                ToLicenceCheck(app);
-                StartApplication(app, false);
-                app.Until(() => RenvetecController.Instance != null, "the media center");
-                Directory.CreateDirectory(Common + "MireVideo");
-                File.WriteAllText(Common + "directOutputConfiguration.xml", "<Config><DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration></Config>");
-                var local = Common + "MireVideo/bars-1080p.mp4";
-                File.WriteAllText(local, "cut short");
-
-                var mire = new GameObject("MireVideo").AddComponent<MireVideoComponent>();
-                Func<string, Guid> button = text =>
-                {
-                    app.UntilShown(text);
-                    return RenvetecController.Instance.LastMenuComponent.Menu.Buttons.Single(b => b.Text == text).Id;
-                };
-                mire.StartCoroutine(mire.ShowFolder(button("HD")));
-                mire.StartCoroutine(mire.ShowVideo(button("Colour bars")));
-
-                app.Until(() => app.Device.VideosPlayed.Count == 1, "the test pattern to play");
-                Assert.Equal(local, app.Device.VideosPlayed[0].Path);
-                Assert.Equal(2051, new FileInfo(local).Length);
-                Assert.False(File.Exists(local + "tmp"));
-                Assert.Equal(new[] { 15 }, app.Device.TvSystemsSet); // 1080P @ 24Hz, for 1920x1080 at 24 fps
-                app.Device.FinishPlayback();
-                app.Until(() => app.Device.TvSystemsSet.Count == 2, "the TV system to come back");
-                Assert.Equal(0, app.Device.TvSystemsSet[1]);
+                AppHarness.Server.WebHostBytesPerSecond = 0;
+                AppHarness.Server.Reload();
             }
         }
 
         [Fact]
-        public void UpdateShowsTheChangelogDownloadsAndInstalls()
+        public void UpdateShowsTheChangelogOfItsVersionDownloadsAndInstalls()
         {
             using (var app = new AppHarness())
             {
@@ -158,9 +234,10 @@ namespace Tests
                 StartApplication(app, true);
 
                 app.UntilShown("Search by director");
-                Assert.True(Assets.Scripts.Helpers.UpdateHelpers.UpdateHelper.IsUpdateAvailable());
+                Assert.DoesNotContain("Test patterns in their TV system", app.Screen); // the next version's
+                Assert.Contains(AppHarness.Server.ReceivedUrls(), u => u.Contains("/Changelog?application=video&culture=en-US&version=1.1"));
                 app.UntilShown("Download complete.");
-                app.Root.CanvasGrid.GetComponentInChildren<UpdaterViewComponent>().InstallNow();
+                app.Press(KeyCode.Return);
 
                 var package = AppHarness.DataFolder + "/updates/Zappiti-1.1.0.apk";
                 app.Until(() => app.Device.FilesOpened.Contains(package), "the installer");
@@ -225,89 +302,23 @@ namespace Tests
             }
         }
 
-        // Each transition over a list of pictures: hidden, then shown within its time, as a
-        // slideshow would run it.
-        [Theory]
-        [InlineData("SlideNoTransitionComponent", 0f)]
-        [InlineData("SlideshowSequentialFadeComponent", 2f)]
-        [InlineData("SlideCutOffComponent", 2f)]
-        public void SlidesShowEachPictureWithTheirTransition(string transition, float seconds)
+        // The sign-in deletes the downloaded videos that the remote indexes no longer list, or that
+        // are older than the server's copy.
+        [Fact]
+        public void SignInCleansTheDownloadedVideos()
         {
-            EngineHost.Reset();
-            var go = new GameObject("Slide");
-            go.AddComponent<Image>();
-            go.AddComponent<AspectRatioFitter>();
-            var slide = (AbstractSlideComponent)go.AddComponent(typeof(AbstractSlideComponent).Assembly.GetType("Assets.Scripts.Components.Slideshow." + transition));
-            slide.InitComponent();
-            var pictures = Resources.LoadAll<Sprite>("TradeshowBackgrounds");
-            Assert.Equal(2, pictures.Length);
-
-            foreach (var picture in pictures)
+            var files = new[] { "MireVideo/bars-1080p.mp4", "MireVideo/gone.mp4", "Trinnov/demo-surround.mp4", "Trinnov/gone.mp4" };
+            foreach (var file in files)
             {
-                slide.StartCoroutine(slide.Hide());
-                EngineHost.Run(seconds + 0.5f, 0.25f);
-                Assert.Equal(SlideStateEnum.Hidden, slide.SlideState);
-
-                slide.SetPicture(picture);
-                slide.StartCoroutine(slide.Show());
-                var start = Time.time;
-                while (slide.SlideState != SlideStateEnum.Visible && Time.time - start < 5f) EngineHost.Step(0.25f);
-                Assert.Equal(SlideStateEnum.Visible, slide.SlideState);
-                Assert.InRange(Time.time - start, seconds - 0.3f, seconds + 0.3f);
-                Assert.Same(picture, slide.SlidePicture.sprite);
+                Directory.CreateDirectory(Path.GetDirectoryName(Common + file));
+                File.WriteAllText(Common + file, "video");
             }
-        }
+            File.SetCreationTimeUtc(Common + files[2], new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void DownloadStopsWhenCancelledOrShortOfSpace(bool shortOfSpace)
-        {
-            using (var app = new AppHarness(d => d.FreeSpace = shortOfSpace ? 100 : -1))
+            using (var app = SignedIn(MenuTests.Configuration))
             {
-                var destination = Common + "MireVideo/bars-1080p.mp4";
-                Directory.CreateDirectory(Common + "MireVideo");
-                File.Delete(destination);
-                var downloader = new GameObject("Loader").AddComponent<ExternalAssetDownloader>();
-                var download = downloader.DownloadVideo("https://media-storage.example/mire/hd/bars-1080p.mp4", destination);
-                while (download.MoveNext()) { }
-                if (!shortOfSpace) downloader.CancelDownload();
-
-                for (var i = 0; i < 20; i++) { app.Device.Step(0.05f); System.Threading.Thread.Sleep(20); }
-                Assert.True(downloader.IsCanceled());
-                Assert.False(downloader.WaitUntilDownloadFinished().MoveNext());
-                Assert.False(File.Exists(destination) || File.Exists(destination + "tmp"));
+                Assert.Equal(new[] { true, false, false, false }, files.Select(k => File.Exists(Common + k)));
             }
-        }
-
-        [Theory]
-        [InlineData("MireVideo", "bars-1080p.mp4", false, true)]
-        [InlineData("MireVideo", "bars-1080p.mp4", true, false)]
-        [InlineData("MireVideo", "gone.mp4", false, false)]
-        [InlineData("Trinnov", "demo-surround.mp4", true, false)]
-        [InlineData("Trinnov", "gone.mp4", false, false)]
-        public void CleanUpDeletesStaleAndUnknownFiles(string area, string name, bool older, bool kept)
-        {
-            using (var app = new AppHarness())
-            {
-                var file = Common + area + "/" + name;
-                Directory.CreateDirectory(Common + area);
-                File.WriteAllText(file, "video");
-                if (older) File.SetCreationTimeUtc(file, new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
-                var step = (IAuthStep)Activator.CreateInstance(typeof(AuthSequence).Assembly.GetType("Assets.Scripts.Business.Auth.Steps." + area + "ClearCacheAuthStep"), true);
-                var done = false;
-
-                app.Root.StartCoroutine(Run(step.DoWork(new AuthSequenceContext(RenvetecBusiness.Instance.Configuration)), () => done = true));
-
-                app.Until(() => done, "the clean-up");
-                Assert.Equal(kept, File.Exists(file));
-            }
-        }
-
-        private static IEnumerator Run(IEnumerator work, Action then)
-        {
-            yield return work;
-            then();
         }
     }
 }

@@ -1,5 +1,5 @@
 // Part of the media server stand-in: a run points a media of the collection somewhere else (its
-// file on this machine, for instance) before the application reads it.
+// file on this machine, for instance), or adds a tile to a menu, before the application reads it.
 using System;
 using Newtonsoft.Json.Linq;
 
@@ -13,6 +13,16 @@ namespace ServerStandIn
             _api.State.Read(s =>
             {
                 s.FindMedia(id)[field] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
+                return 0;
+            });
+        }
+
+        /// <summary>Adds the button (its JSON) last in the menu with that id (until Reload).</summary>
+        public void AddButton(Guid menuId, string button)
+        {
+            _api.State.Read(s =>
+            {
+                State.ButtonsArray(s.FindMenu(menuId)).Add(JObject.Parse(button));
                 return 0;
             });
         }

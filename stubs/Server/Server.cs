@@ -65,6 +65,10 @@ namespace ServerStandIn
 
         public string CertificateFolder { get; set; } = DefaultCertificateFolder;
 
+        /// <summary>The rate, in bytes a second, at which the plain hosts send a file, as over a
+        /// slow link (0: at once).</summary>
+        public int WebHostBytesPerSecond { get; set; }
+
         public void Start(string dataFolder)
         {
             if (_app != null)
@@ -220,18 +224,27 @@ namespace ServerStandIn
                 context.Response.StatusCode = 404;
                 return;
             }
-            await WriteAsync(context, file.ContentType, file.Content, file.LastModified);
+            await WriteAsync(context, file.ContentType, file.Content, file.LastModified, WebHostBytesPerSecond);
         }
 
-        private static async Task WriteAsync(HttpContext context, string contentType, byte[] content, DateTimeOffset? lastModified)
+        private static async Task WriteAsync(HttpContext context, string contentType, byte[] content, DateTimeOffset? lastModified, int bytesPerSecond = 0)
         {
             var response = context.Response;
             response.ContentType = contentType;
             response.ContentLength = content.Length;
             if (lastModified.HasValue)
                 response.Headers["Last-Modified"] = lastModified.Value.ToUniversalTime().ToString("r");
-            if (!HttpMethods.IsHead(context.Request.Method))
-                await response.Body.WriteAsync(content, 0, content.Length);
+            if (HttpMethods.IsHead(context.Request.Method))
+                return;
+            // A tenth of the rate every tenth of a second.
+            var chunk = bytesPerSecond > 0 ? Math.Max(1, bytesPerSecond / 10) : content.Length;
+            for (var sent = 0; sent < content.Length; sent += chunk)
+            {
+                if (sent > 0)
+                    await Task.Delay(100);
+                await response.Body.WriteAsync(content, sent, Math.Min(chunk, content.Length - sent));
+                await response.Body.FlushAsync();
+            }
         }
     }
 }

@@ -47,7 +47,9 @@ namespace ServerStandIn
                         Content = Encoding.UTF8.GetBytes("Stand-in package " + query["application"] + " " + query["platform"] + " " + query["version"] + "\n"),
                     };
                 case "/Changelog":
-                    var changelog = _state.Changelog[(string)query["culture"] ?? string.Empty] ?? _state.Changelog["en-US"];
+                    // The changes of that application's version, in the culture asked for (else English).
+                    var release = _state.Changelog[(string)query["application"] ?? string.Empty]?[(string)query["version"] ?? string.Empty];
+                    var changelog = release == null ? null : release[(string)query["culture"] ?? string.Empty] ?? release["en-US"];
                     return changelog == null ? null : Json(changelog);
             }
 

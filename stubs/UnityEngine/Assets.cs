@@ -397,6 +397,9 @@ namespace UnityEngine
                 field.SetValue(c, field.FieldType == typeof(GameObject) ? (object)child
                     : typeof(Transform).IsAssignableFrom(field.FieldType) ? child.transform : child.GetComponent(field.FieldType));
             }
+            else if (field.FieldType.IsPrimitive)
+                // "_field = 5", "_field = 0.5", "_field = true": a number or a flag.
+                field.SetValue(c, Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
             else
                 field.SetValue(c, Load(value, field.FieldType));
         }

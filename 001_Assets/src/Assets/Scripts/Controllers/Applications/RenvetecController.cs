@@ -8,10 +8,12 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Backstage;
 using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Components.MireVideo;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Popups;
 using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Synopsis;
+using Assets.Scripts.Components.Trinnov;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models.Popups;
 using Renvetec.Api.Common;
@@ -37,6 +39,8 @@ namespace Assets.Scripts.Controllers.Applications
         private const string TaskListView = "ContextualViews/Tasks/TaskList";
         private const string QuestionView = "ContextualViews/PopupWindows/SimpleFlexibleQuestionPopup";
         private const string NewMenuInfoSequence = "NewMenuInfo";
+        private const string MireVideoView = "ContextualViews/MireVideo/MireVideo";
+        private const string TrinnovView = "ContextualViews/Trinnov/Trinnov";
 
         public GameObject CanvasContextual;
         public GameObject CanvasScaler;
@@ -52,6 +56,8 @@ namespace Assets.Scripts.Controllers.Applications
         private AuthSequence _authSequence;
         private readonly HashSet<MenuComponent> _groupMenus = new HashSet<MenuComponent>();
         private readonly Dictionary<string, Sprite> _spriteBuffer = new Dictionary<string, Sprite>();
+        private MireVideoComponent _mireVideo;
+        private TrinnovComponent _trinnov;
 
         public static RenvetecController Instance { get; private set; }
 
@@ -348,6 +354,13 @@ namespace Assets.Scripts.Controllers.Applications
 
             FadeOutLastMenu();
 
+            if (view.View != null && (menu.Code == MenuCode.MireVideo || menu.Code == MenuCode.Trinnov))
+            {
+                // Escape goes back to the parent folder, or out of the browser on its first one.
+                view.View.DestroyOnCancel = false;
+                view.View.OnCancel.AddListener(LeaveFolder);
+            }
+
             _screens.Add(view);
             LastMenuComponent = view;
             InGroup = inGroup;
@@ -363,6 +376,24 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             ControllerState = RenvetecControllerState.Idle;
+        }
+
+        private void LeaveFolder()
+        {
+            if (LastMenuComponent.Menu.Code == MenuCode.MireVideo ? _mireVideo.IsOnMainMenu() : _trinnov.IsOnMainMenu())
+            {
+                Destroy(LastMenuComponent.Menu.Code == MenuCode.MireVideo ? _mireVideo.gameObject : _trinnov.gameObject);
+            }
+            else if (LastMenuComponent.Menu.Code == MenuCode.MireVideo)
+            {
+                _mireVideo.SetPathToParent();
+            }
+            else
+            {
+                _trinnov.SetPathToParent();
+            }
+
+            GoToPreviousMenu();
         }
 
         private void StageComponentsOf(int index)
@@ -391,7 +422,28 @@ namespace Assets.Scripts.Controllers.Applications
                 return;
             }
 
-            if (IsMedia(button))
+            var code = LastMenuComponent != null && LastMenuComponent.Menu != null ? LastMenuComponent.Menu.Code : (MenuCode?)null;
+            if (button.Type == ButtonType.Mire)
+            {
+                StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<MireVideoComponent>(MireVideoView, gameObject, result => _mireVideo = result));
+            }
+            else if (button.Type == ButtonType.TrinnovLogo)
+            {
+                StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<TrinnovComponent>(TrinnovView, gameObject, result => _trinnov = result));
+            }
+            else if (code == MenuCode.MireVideo && _mireVideo != null && button.Type != ButtonType.Ignored)
+            {
+                _mireVideo.StartCoroutine(button.Type == ButtonType.Folder ? _mireVideo.ShowFolder(button.Id) : _mireVideo.ShowVideo(button.Id));
+            }
+            else if (code == MenuCode.MireVideo)
+            {
+                FadeInLastMenu();
+            }
+            else if (code == MenuCode.Trinnov && _trinnov != null)
+            {
+                _trinnov.StartCoroutine(button.Type == ButtonType.Directory ? _trinnov.ShowFolder(button.Id) : _trinnov.ShowVideo(button.Id));
+            }
+            else if (IsMedia(button))
             {
                 StartCoroutine(ShowMediaCoroutine(button, null));
             }
