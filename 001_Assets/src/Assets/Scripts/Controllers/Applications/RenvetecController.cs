@@ -356,7 +356,6 @@ namespace Assets.Scripts.Controllers.Applications
 
             if (view.View != null && (menu.Code == MenuCode.MireVideo || menu.Code == MenuCode.Trinnov))
             {
-                // Escape goes back to the parent folder, or out of the browser on its first one.
                 view.View.DestroyOnCancel = false;
                 view.View.OnCancel.AddListener(LeaveFolder);
             }
@@ -378,13 +377,18 @@ namespace Assets.Scripts.Controllers.Applications
             ControllerState = RenvetecControllerState.Idle;
         }
 
+        /// <summary>
+        /// Escape in a test-pattern or Trinnov folder: back to its parent folder, or out of the
+        /// browser to the menu it was opened from.
+        /// </summary>
         private void LeaveFolder()
         {
-            if (LastMenuComponent.Menu.Code == MenuCode.MireVideo ? _mireVideo.IsOnMainMenu() : _trinnov.IsOnMainMenu())
+            var mire = LastMenuComponent.Menu.Code == MenuCode.MireVideo;
+            if (mire ? _mireVideo.IsOnMainMenu() : _trinnov.IsOnMainMenu())
             {
-                Destroy(LastMenuComponent.Menu.Code == MenuCode.MireVideo ? _mireVideo.gameObject : _trinnov.gameObject);
+                Destroy(mire ? _mireVideo.gameObject : _trinnov.gameObject);
             }
-            else if (LastMenuComponent.Menu.Code == MenuCode.MireVideo)
+            else if (mire)
             {
                 _mireVideo.SetPathToParent();
             }
