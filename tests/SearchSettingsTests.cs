@@ -41,34 +41,74 @@ namespace Tests
             app.Until(() => !AuthSequence.Instance.IsRunning, "the end of the sign-in");
         }
 
-        [Fact]
-        public void SearchShowsTheResultsByKindAndOpensATitle()
+        private static void UntilMenuFocused(AppHarness app)
         {
-            using (var app = new AppHarness())
+            app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && RenvetecController.Instance.LastMenuComponent != null
+                && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
+        }
+
+        private static GameObject Selected { get { return NavigationController.Instance.CurrentSelected; } }
+
+        // From the main menu, Up reaches the top bar's search field; the text typed, Return searches.
+        private static SearchRootComponent Search(AppHarness app, string text)
+        {
+            UntilMenuFocused(app);
+            app.UntilShown("TV Shows");
+            app.Press(KeyCode.UpArrow);
+            Assert.Same(StandaloneTopBarComponent.Instance.Search.SearchInput.gameObject, Selected);
+            app.Press(KeyCode.Return);
+            Assert.Empty(AppHarness.Server.Received("Search"));
+            Input.HostType(text);
+            app.Device.Step(0.05f);
+            app.Press(KeyCode.Return);
+            SearchRootComponent search = null;
+            app.Until(() => (search = RenvetecController.Instance.LastMenuComponent as SearchRootComponent) != null && search.IsReady, "the search results");
+            Assert.Contains("\"Text\":\"" + text + "\"", AppHarness.Server.Received("Search").Single());
+            return search;
+        }
+
+        [Fact]
+        public void SearchFromTheMenuShowsTheResultsByKindAndOpensTheChosenOne()
+        {
+            using (var app = MenuTests.Start())
             {
-                StartMediaCenter(app);
-                var bar = new GameObject("TopBar").AddComponent<StandaloneTopBarComponent>();
-                bar.transform.SetParent(app.Root.Canvas.transform, false);
-                bar.Search.SearchInput.Select();
-                Input.HostType("long road");
-                app.Device.Step(0.05f);
+                MenuTests.SignIn(app);
+                var search = Search(app, "e");
+                app.UntilShown("Directors");
+                Assert.Equal(new[] { "Titles", "TV shows", "Episodes", "Actors", "Directors" }, search.GetComponentsInChildren<ResultTabComponent>().Select(k => k.HeaderValue.text));
+                Assert.Equal(new[] { "The Long Road", "Example Show", "Second Step", "Ann Example", "Carl Director" },
+                    new[] { search.TitlesResults, search.TvShowsResults, search.EpisodesResults, search.ActorsResults, search.DirectorsResults }.Select(k => k.Button.Text));
+                Assert.Equal(415.4f, search.LeftContainer.minWidth, 1);
+                Assert.Same(search.TitlesResults.gameObject, Selected);
+
+                app.Press(KeyCode.RightArrow);
+                Assert.Same(search.TvShowsResults.gameObject, Selected);
+                app.Press(KeyCode.DownArrow);
+                Assert.Same(search.ActorsResults.gameObject, Selected);
+                app.Press(KeyCode.RightArrow);
+                app.Press(KeyCode.UpArrow);
+                Assert.Same(search.EpisodesResults.gameObject, Selected);
                 app.Press(KeyCode.Return);
 
-                var search = (SearchRootComponent)null;
-                app.Until(() => (search = RenvetecController.Instance.LastMenuComponent as SearchRootComponent) != null && search.IsReady, "the search results");
-                Assert.Contains("\"Text\":\"long road\"", AppHarness.Server.Received("Search").Single());
-                Assert.Equal("The Long Road", search.TitlesResults.Button.Text);
-                Assert.All(new[] { search.TvShowsResults, search.EpisodesResults, search.ActorsResults, search.DirectorsResults },
-                    k => Assert.False(k.EngineButton.interactable));
-                Assert.Equal(new[] { "Titles", "TV shows", "Episodes", "Actors", "Directors" }, search.GetComponentsInChildren<ResultTabComponent>().Select(k => k.HeaderValue.text));
-                search.Reload();
-                app.Device.Step(0.05f);
-                Assert.Equal(415.4f, search.LeftContainer.minWidth, 1);
-
-                search.TitlesResults.StartCoroutine(search.TitlesResults.OnSelectCouroutine());
                 app.Until(() => RenvetecController.Instance.CurrentSynopsis != null, "the synopsis");
-                Assert.Same(search.TitlesResults.Button, RenvetecController.Instance.CurrentSynopsis.Button);
-                Assert.Contains(search.TitlesResults.Button.Id.ToString(), AppHarness.Server.Received("GetMedia").Last());
+                Assert.Same(search.EpisodesResults.Button, RenvetecController.Instance.CurrentSynopsis.Button);
+                Assert.Contains(search.EpisodesResults.Button.Id.ToString(), AppHarness.Server.Received("GetMedia").Last());
+            }
+        }
+
+        // With no title found, the focus starts on the first kind found; a show opens as a menu.
+        [Fact]
+        public void TheFocusStartsOnTheFirstResultFoundAndAShowOpensItsMenu()
+        {
+            using (var app = MenuTests.Start())
+            {
+                MenuTests.SignIn(app);
+                var search = Search(app, "example");
+                Assert.False(search.TitlesResults.EngineButton.interactable);
+                Assert.Same(search.TvShowsResults.gameObject, Selected);
+                app.Press(KeyCode.Return);
+                app.Until(() => RenvetecController.Instance.LastMenuComponent != search && RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle, "the show's menu");
+                Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains(search.TvShowsResults.Button.Id.ToString()));
             }
         }
 

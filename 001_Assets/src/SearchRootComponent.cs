@@ -192,6 +192,8 @@ public class SearchRootComponent : MenuComponent {
             // around it.
             buttonComponent.SetInteractable(buttonComponent.Button.Id != System.Guid.Empty);
         }
+        // The focus starts on the first result that can be chosen.
+        View.SelectedElement = _buttons.Where(k => k.EngineButton.interactable).Select(k => k.gameObject).FirstOrDefault() ?? View.SelectedElement;
         GetComponent<ViewComponent>().FocusIn();
 
         FadeIn();
@@ -403,6 +405,20 @@ public class SearchRootComponent : MenuComponent {
         foreach (ButtonComponent button in GetComponentsInChildren<ButtonComponent>())
         {
             button.FadeOut();
+        }
+        StartCoroutine(FadeOutCoroutine());
+    }
+
+    // Once the tiles have faded out, the selected one opens its item.
+    private IEnumerator FadeOutCoroutine()
+    {
+        yield return new WaitForSeconds(ActorButtonComponent.AnimationDuration);
+        if (!_isUnloading)
+            yield break;
+
+        foreach (ButtonComponent button in GetComponentsInChildren<ButtonComponent>())
+        {
+            button.OnFadeOutCompleted();
         }
     }
 

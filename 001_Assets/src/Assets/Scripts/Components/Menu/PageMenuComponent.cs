@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components.Menu.Buttons;
 using Assets.Scripts.Components.NavigationHelpers;
+using Assets.Scripts.Components.Standalone;
 using Assets.Scripts.Components.Stage;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models;
@@ -220,7 +221,9 @@ namespace Assets.Scripts.Components.Menu
                 _actors[i].SetNavigation(i % PerPage, ColumnCount, RowCount, position =>
                 {
                     var index = page * PerPage + position;
-                    return index >= 0 && index < _actors.Count ? _actors[index].EngineButton : null;
+                    // Above the first row (and before the first tile) is the top bar's search field.
+                    return index >= 0 && index < _actors.Count ? _actors[index].EngineButton
+                        : index < 0 && StandaloneTopBarComponent.Instance != null ? StandaloneTopBarComponent.Instance.Search.SearchInput : null;
                 }, _actors.Count, page);
             }
         }
