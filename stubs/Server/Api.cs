@@ -74,6 +74,7 @@ namespace ServerStandIn
                 { "ActivateToken", ActivateToken },
                 { "ContactSupport", r => Result(None) },
                 { "SaveDatabaseInCloud", r => Result(None) },
+                { "Share", r => Result(((string)r["Email"] ?? string.Empty).Contains("@") ? None : InvalidParameters) },
             };
         }
 

@@ -351,6 +351,26 @@ namespace UnityEngine
         {
             var field = PrefabFieldOf(c, name);
             int count;
+            if (field != null && value.StartsWith("@") && value.EndsWith(")"))
+            {
+                // "_event = @Method(./Path)": the event calls that one-argument method, on the object
+                // or its parents, with the child at the path (its component of the parameter's type).
+                var open = value.IndexOf('(');
+                var call = c.gameObject.AddComponent<PersistentCall>();
+                call.Method = value.Substring(1, open - 1);
+                for (var t = c.transform; t != null && call.Target == null; t = t._parent)
+                    call.Target = t._gameObject._components.FirstOrDefault(k => k.GetType().GetMethods().Any(m => m.Name == call.Method && m.GetParameters().Length == 1));
+                var root = c.transform;
+                while (root._parent != null) root = root._parent;
+                var argument = PrefabChild(root._gameObject, value.Substring(open + 3, value.Length - open - 4), false);
+                var parameter = call.Target == null ? null : call.Target.GetType().GetMethods().First(m => m.Name == call.Method && m.GetParameters().Length == 1).GetParameters()[0].ParameterType;
+                call.Argument = parameter == typeof(GameObject) ? (Object)argument : parameter == null ? null : argument.GetComponent(parameter);
+                if (call.Target == null || call.Argument == null) Debug.LogWarning("Prefab event " + name + ": no method or argument for " + value);
+                var ev = field.GetValue(c) as Events.UnityEvent ?? (Events.UnityEvent)Activator.CreateInstance(field.FieldType);
+                ev.Persistent.Add(new KeyValuePair<Object, string>(call, "Call"));
+                field.SetValue(c, ev);
+                return;
+            }
             if (field == null)
                 Debug.LogWarning("Prefab field " + name + " not found on " + c.GetType().Name);
             else if (field.FieldType.IsArray && int.TryParse(value, out count))
@@ -412,6 +432,16 @@ namespace UnityEngine
             }
             return null;
         }
+    }
+
+    /// <summary>A prefab's persistent call with an object argument ("@Method(./Path)"): the target's method given the argument.</summary>
+    internal sealed class PersistentCall : MonoBehaviour
+    {
+        internal Component Target;
+        internal string Method;
+        internal Object Argument;
+
+        public void Call() { Target.GetType().GetMethod(Method, new[] { Argument.GetType() }).Invoke(Target, new object[] { Argument }); }
     }
 
     /// <summary>Blank placeholders for missing art.</summary>

@@ -68,5 +68,10 @@ namespace Assets.Scripts.Business
         {
             return Get(Api, Prepare(new SaveDatabaseInCloudRequest() { AuthKey = authKey, Collection = collection }), onResult, 120, false);
         }
+
+        public static IEnumerator Share(Guid authKey, string collection, string email, Action<ErrorCodeResult> onResult)
+        {
+            return Get(Api, Prepare(new ShareRequest() { AuthKey = authKey, Collection = collection, Email = email }), onResult, useCache: false);
+        }
     }
 }

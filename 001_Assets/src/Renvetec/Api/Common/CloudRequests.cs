@@ -67,4 +67,13 @@ namespace Renvetec.Api.Common
 
         public string Collection { get; set; }
     }
+
+    public class ShareRequest : CloudRequest
+    {
+        public Guid AuthKey { get; set; }
+
+        public string Collection { get; set; }
+
+        public string Email { get; set; }
+    }
 }

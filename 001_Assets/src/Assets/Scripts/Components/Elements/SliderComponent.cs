@@ -54,9 +54,9 @@ namespace Assets.Scripts.Components.Elements
             MinValueCaption.text = _sliderUiElement.MinValue.ToString("F");
             MaxValueCaption.text = _sliderUiElement.MaxValue.ToString("F");
 
-            // Typed text is clamped to the slider range by the Slider; text that is not a number
-            // throws in Convert.ToDecimal.
-            Inputfield.onEndEdit.AddListener(val => Slider.value = (float)Convert.ToDecimal(val));
+            // Typed text is clamped to the slider range by the Slider, and the field shows the value
+            // kept; text that is not a number throws in Convert.ToDecimal.
+            Inputfield.onEndEdit.AddListener(val => { Slider.value = (float)Convert.ToDecimal(val); Inputfield.text = Slider.value.ToString("F"); });
             // Writing the field here does not loop back, since onEndEdit fires only when the user
             // finishes editing.
             Slider.onValueChanged.AddListener(val => Inputfield.text = val.ToString("F"));
@@ -66,9 +66,10 @@ namespace Assets.Scripts.Components.Elements
                 Slider.onValueChanged.AddListener(_sliderUiElement.OnValueChanged.Invoke);
             }
 
-            // Set last so the listeners above fire once and the field shows the starting value
-            // with two decimals.
+            // Set last so the listeners above fire once; the field shows the starting value with
+            // two decimals even when the slider already held it.
             Slider.value = _sliderUiElement.Value;
+            Inputfield.text = Slider.value.ToString("F");
         }
 
         public override Selectable MainSelectable => Slider;

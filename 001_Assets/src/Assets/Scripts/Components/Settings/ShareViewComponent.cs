@@ -3,13 +3,16 @@ using System.Collections;
 using Assets.Scripts.Business;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Helpers;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Results;
 using UnityEngine;
 
 namespace Assets.Scripts.Components.Settings
 {
     /// <summary>
-    /// The settings page that shares the collection with another person: a mail to that address,
-    /// written in the player's mail application, names the server and the collection.
+    /// The settings page that shares the collection with another person: the share request goes
+    /// to the cloud, then a mail to that address, written in the player's mail application, names
+    /// the server and the collection.
     /// </summary>
     public class ShareViewComponent : MonoBehaviour
     {
@@ -30,6 +33,14 @@ namespace Assets.Scripts.Components.Settings
             if (email.Length < 3 || !email.Contains("@") || email.Contains(" "))
             {
                 NotifierHelper.Show(LocalizationComponent.TranslateText("Share.InvalidMail"), NotificationType.Error);
+                yield break;
+            }
+
+            ErrorCodeResult result = null;
+            yield return RootController.Instance.StartCoroutine(RenvetecCloudClient.Share(RenvetecBusiness.Instance.AuthKey, RenvetecBusiness.Instance.Collection, email, k => result = k));
+            if (result == null || result.ErrorCode != ErrorCode.None)
+            {
+                NotifierHelper.Show(LocalizationComponent.TranslateText("Share.Failed"), NotificationType.Error);
                 yield break;
             }
 

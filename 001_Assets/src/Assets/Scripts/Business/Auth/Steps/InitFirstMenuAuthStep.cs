@@ -36,6 +36,12 @@ namespace Assets.Scripts.Business.Auth.Steps
             ClientTasksController.ResetTaskController();
             RootController.Instance.ResetLoadingBar();
 
+            // The server and the collection of this session, as the menu bar, the statistics and
+            // the share name them.
+            var configuration = RenvetecBusiness.Instance.Configuration;
+            configuration.ServerName = configuration.Ip;
+            configuration.LastCollectionUsedAlias = configuration.LastCollectionUsed;
+
             Pictures.RenvetecPictureDownloadManager.Instance.ResetManager();
 
             yield return AuthSequence.Instance.StartCoroutine(LoadThemeSettings());
