@@ -183,7 +183,7 @@ namespace Tests
                     app.Device.Step(0.05f);
                     app.Press(KeyCode.DownArrow);
                     app.Press(KeyCode.Return);
-                    app.Until(() => app.Find<AddShareMobileComponent>() == null, "the share closed");
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<AddShareMobileComponent>() == null, "the share closed");
                     if (!address.Contains("@")) app.UntilShown("Please enter a valid e-mail address.");
                 }
                 app.Until(() => app.Device.UrlsOpened.Any(), "the share mail");
