@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
+using Assets.Scripts.Components.Elements;
 using Assets.Scripts.Components.Search;
 using Assets.Scripts.Components.Security;
 using Assets.Scripts.Components.Settings;
@@ -86,14 +87,16 @@ namespace Tests
             }
         }
 
-        // Down until the element named so is selected.
+        // Down until the element of that name, or of the settings row of that ID, is selected.
         private static void DownTo(AppHarness app, string name)
         {
+            Func<bool> there = () => Selected != null && (Selected.name == name || Selected.transform.parent != null
+                && Selected.transform.parent.gameObject.GetComponent<ElementComponent>()?.UiElement.ID == name);
             app.Until(() =>
             {
-                if (Selected != null && Selected.name == name) return true;
+                if (there()) return true;
                 app.Press(KeyCode.DownArrow);
-                return Selected != null && Selected.name == name;
+                return there();
             }, name + " selected");
         }
 
@@ -122,6 +125,7 @@ namespace Tests
                 Func<string> saved = () => File.ReadAllText(AppHarness.DataFolder + "/configuration.dat");
 
                 // The dropdown: its list, Down to Slow, Return.
+                DownTo(app, "SlideshowSpeed");
                 app.Press(KeyCode.Return);
                 app.UntilShown("Fast");
                 app.Press(KeyCode.DownArrow);
@@ -145,12 +149,12 @@ namespace Tests
                 Assert.Contains("\"Bottom\":40", saved());
 
                 // The toggle: Return switches it.
-                DownTo(app, "Toggle");
+                DownTo(app, "RepeatVideo");
                 app.Press(KeyCode.Return);
                 Assert.Contains("\"RepeatVideo\":true", saved());
 
                 // The cache manager: each group's name and size; Return clears the pictures.
-                app.Press(KeyCode.DownArrow);
+                DownTo(app, "Cache");
                 app.Press(KeyCode.Return);
                 app.UntilShown("Animated backgrounds");
                 app.Device.Step(0.05f);
@@ -162,8 +166,7 @@ namespace Tests
                 app.Press(KeyCode.Escape);
 
                 // The remote commands: Up from the save button to the last row's field, a code typed.
-                app.Until(() => Selected != null && Selected.name == "Button", "the cache button again");
-                app.Press(KeyCode.DownArrow);
+                DownTo(app, "RemoteCommands");
                 app.Press(KeyCode.Return);
                 app.UntilShown("VOL_MUTE");
                 app.Press(KeyCode.UpArrow);
@@ -174,7 +177,7 @@ namespace Tests
                 Assert.Contains("KEY_VOLUMEUP", saved());
 
                 // The share: a wrong address is refused, a right one shared with the cloud and mailed.
-                app.Press(KeyCode.DownArrow);
+                DownTo(app, "Share");
                 foreach (var address in new[] { "friend", "friend@example.org" })
                 {
                     app.Press(KeyCode.Return);
