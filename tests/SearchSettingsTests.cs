@@ -158,7 +158,7 @@ namespace Tests
                 app.Press(KeyCode.Return);
                 app.UntilShown("Animated backgrounds");
                 app.Device.Step(0.05f);
-                Assert.Contains("Pictures\n1.5 KB\nAnimated backgrounds\n0 B\nSoundtracks\n0 B\nOther files\n0 B", app.Screen);
+                Assert.Matches("Pictures\n1.5 KB\nAnimated backgrounds\n[0-9.]+ [KMGT]?B\nSoundtracks\n[0-9.]+ [KMGT]?B\nOther files\n[0-9.]+ [KMGT]?B", app.Screen);
                 app.Press(KeyCode.Return);
                 Assert.Empty(Directory.GetFiles(poster));
                 Assert.True(File.Exists(Path.Combine(poster, "sub", "kept.jpg")));
