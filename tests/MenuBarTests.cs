@@ -90,7 +90,7 @@ namespace Tests
                     "Change the picture", "Group", "Edit the categories", "Delete" }, ItemLabels(bar));
                 Assert.Contains("Media", app.Screen);
 
-                bar.OnSubmit();
+                app.Press(KeyCode.Return);
                 app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["SeenState"] == (int)SeenState.Seen, "the seen state on the server");
                 Assert.False(bar.IsVisible);
                 app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).SeenState == SeenState.Seen, "the tile seen");
@@ -98,7 +98,7 @@ namespace Tests
                 // Up from the first item wraps to the last: Delete, then Yes in its confirm box.
                 MenuKey(app, bar);
                 app.Press(KeyCode.UpArrow);
-                bar.OnSubmit();
+                app.Press(KeyCode.Return);
                 app.UntilShown("Yes");
                 app.Press(KeyCode.Return);
                 app.Until(() => AppHarness.Server.FindMedia(LongRoad) == null, "the deletion on the server");

@@ -57,11 +57,11 @@ namespace ServerStandIn
                 { "GroupItem", GroupItem },
                 { "RenameGroup", RenameGroup },
                 { "SetThisAsGroupPicture", SetThisAsGroupPicture },
-                { "SetPictureFromSaga", r => Result(None) },
+                { "SetPictureFromSaga", SetPictureFromSaga },
                 { "DeletePersonalSoundtrack", DeletePersonalSoundtrack },
-                { "DisableModule", r => Result(None) },
-                { "DeleteFromNextModule", r => Result(None) },
-                { "SelectShowcasedModule", r => Result(None) },
+                { "DisableModule", DisableModule },
+                { "DeleteFromNextModule", DeleteFromNextModule },
+                { "SelectShowcasedModule", SelectShowcasedModule },
                 { "EditMedia", EditMedia },
                 // Player remote control (RenvetecRemoteControlClient).
                 { "Press", r => Result(None) },
@@ -110,6 +110,8 @@ namespace ServerStandIn
             if (menu == null)
                 return Result(InvalidParameters);
             var copy = (JObject)menu.DeepClone();
+            foreach (var button in State.ButtonsOf(copy).Where(b => (bool?)b["Disabled"] == true).ToList())
+                button.Remove();
             if ((bool?)request["IsParentalControlActive"] == true)
             {
                 foreach (var button in State.ButtonsOf(copy).ToList())
@@ -378,6 +380,59 @@ namespace ServerStandIn
             var icon = State.ButtonsOf(group).First(b => State.IdOf(b) == id)["Icon"]?.DeepClone();
             foreach (var groupButton in State.FindButtons(State.IdOf(group)))
                 groupButton["Icon"] = icon;
+            return Result(None);
+        }
+
+        /// <summary>The item takes the picture of the group (saga) that holds it.</summary>
+        private JObject SetPictureFromSaga(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var group = GroupHolding(id);
+            if (group == null)
+                return Result(InvalidParameters);
+            var icon = State.FindButtons(State.IdOf(group)).First()["Icon"]?.DeepClone();
+            foreach (var button in State.FindButtons(id))
+                button["Icon"] = icon;
+            return Result(None);
+        }
+
+        /// <summary>The modules: the menus that the first menu's buttons open.</summary>
+        private List<JObject> ModuleButtons(Guid id)
+        {
+            return State.ButtonsOf(State.FindMenu(Guid.Empty)).Where(b => id == Guid.Empty || State.IdOf(b) == id).ToList();
+        }
+
+        /// <summary>A disabled module is left out of the menu's next read.</summary>
+        private JObject DisableModule(JObject request)
+        {
+            var buttons = ModuleButtons(GuidOf(request, "Id"));
+            if (GuidOf(request, "Id") == Guid.Empty || buttons.Count == 0)
+                return Result(InvalidParameters);
+            buttons[0]["Disabled"] = true;
+            return Result(None);
+        }
+
+        /// <summary>The showcased module goes first.</summary>
+        private JObject SelectShowcasedModule(JObject request)
+        {
+            var buttons = ModuleButtons(GuidOf(request, "Id"));
+            if (GuidOf(request, "Id") == Guid.Empty || buttons.Count == 0)
+                return Result(InvalidParameters);
+            buttons[0].Remove();
+            State.ButtonsArray(State.FindMenu(Guid.Empty)).Insert(0, buttons[0]);
+            return Result(None);
+        }
+
+        /// <summary>The item leaves the modules that list it.</summary>
+        private JObject DeleteFromNextModule(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var listed = ModuleButtons(Guid.Empty).Select(b => State.FindMenu(State.IdOf(b))).Where(m => m != null)
+                .SelectMany(m => State.ButtonsOf(m).Where(b => State.IdOf(b) == id)).ToList();
+            if (listed.Count == 0)
+                return Result(InvalidParameters);
+            foreach (var button in listed)
+                button.Remove();
             return Result(None);
         }
 

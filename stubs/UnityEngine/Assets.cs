@@ -377,11 +377,11 @@ namespace UnityEngine
             }
             else if (field.FieldType == typeof(string))
                 field.SetValue(c, value.Trim('"'));
-            else if (value.StartsWith("@") && typeof(Events.UnityEvent).IsAssignableFrom(field.FieldType))
+            else if (value.StartsWith("@") && typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
             {
                 // "_event = @Method": the event calls that method of the first component that has it,
                 // on the object or its parents up to the root.
-                var ev = field.GetValue(c) as Events.UnityEvent ?? (Events.UnityEvent)Activator.CreateInstance(field.FieldType);
+                var ev = field.GetValue(c) as Events.UnityEventBase ?? (Events.UnityEventBase)Activator.CreateInstance(field.FieldType);
                 Component target = null;
                 for (var t = c.transform; t != null && target == null; t = t._parent)
                     target = t._gameObject._components.FirstOrDefault(k => k.GetType().GetMethod(value.Substring(1), Type.EmptyTypes) != null);
@@ -389,6 +389,9 @@ namespace UnityEngine
                 else ev.Persistent.Add(new KeyValuePair<Object, string>(target, value.Substring(1)));
                 field.SetValue(c, ev);
             }
+            else if (field.FieldType == typeof(UI.Navigation))
+                // "_navigation = Explicit": the mode (explicit with no neighbours: the arrows stay).
+                field.SetValue(c, new UI.Navigation { mode = (UI.Navigation.Mode)Enum.Parse(typeof(UI.Navigation.Mode), value) });
             else if (value.StartsWith("./"))
             {
                 var t = c.transform;

@@ -432,10 +432,10 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || v is string || v is decimal) return v;
             if (v is Delegate) return Skip;
             // An event is copied without the listeners added at run time.
-            var unityEvent = v as Events.UnityEvent;
+            var unityEvent = v as Events.UnityEventBase;
             if (unityEvent != null)
             {
-                var copy = (Events.UnityEvent)Activator.CreateInstance(type);
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(type);
                 foreach (var p in unityEvent.Persistent)
                     copy.Persistent.Add(new KeyValuePair<Object, string>((Object)CopyValue(p.Key, map, depth), p.Value));
                 return copy;

@@ -13,26 +13,36 @@ namespace UnityEngine.Events
     {
     }
 
-    /// <summary>A list of listeners called in the order they were added.</summary>
+    /// <summary>What the events share: the listeners set on a prefab, parameterless methods of components.</summary>
     [Serializable]
-    public partial class UnityEvent : IEngineEvent
+    public abstract partial class UnityEventBase : IEngineEvent
     {
-        private readonly List<UnityAction> _listeners = new List<UnityAction>();
-
         /// <summary>Listeners set on a prefab: a method of a component, which Instantiate points at the copy.</summary>
         internal readonly List<KeyValuePair<UnityEngine.Object, string>> Persistent = new List<KeyValuePair<UnityEngine.Object, string>>();
+
+        internal void InvokePersistent()
+        {
+            foreach (var p in Persistent.ToArray()) p.Key.GetType().GetMethod(p.Value, Type.EmptyTypes).Invoke(p.Key, null);
+        }
+    }
+
+    /// <summary>A list of listeners called in the order they were added.</summary>
+    [Serializable]
+    public partial class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
 
         public void Invoke()
         {
-            foreach (var p in Persistent.ToArray()) p.Key.GetType().GetMethod(p.Value, Type.EmptyTypes).Invoke(p.Key, null);
+            InvokePersistent();
             foreach (var l in _listeners.ToArray()) l();
         }
     }
 
     [Serializable]
-    public partial class UnityEvent<T0> : IEngineEvent
+    public partial class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
@@ -40,6 +50,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (var l in _listeners.ToArray()) l(arg0);
         }
     }

@@ -369,7 +369,8 @@ namespace Assets.Scripts.Components
         #region Helpers
 
         /// <summary>
-        /// Cancel on the bar's view closes the bar; the view itself stays.
+        /// Cancel on the bar's view closes the bar; the view itself stays. It closes the next
+        /// frame, so the view getting the focus back does not take the same Escape.
         /// </summary>
         private void HookCancel()
         {
@@ -383,8 +384,14 @@ namespace Assets.Scripts.Components
             view.DestroyOnCancel = false;
             if (view.OnCancel == null)
                 view.OnCancel = new UnityEngine.Events.UnityEvent();
-            view.OnCancel.AddListener(Close);
+            view.OnCancel.AddListener(() => StartCoroutine(CloseNextFrame()));
             _cancelHooked = true;
+        }
+
+        private IEnumerator CloseNextFrame()
+        {
+            yield return null;
+            Close();
         }
 
         private void OpenViewOnSelected(string view)

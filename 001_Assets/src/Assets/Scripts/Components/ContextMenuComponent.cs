@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Assets.Scripts.Components
 {
     /// <summary>
-    /// The context menu of an item: opens the contextual panels of the menu bar for the item it
+    /// The context menu of an item: opens the whole menu bar for the item it
     /// is given (a button, a showcase item, a menu).
     /// </summary>
     public class ContextMenuComponent : MonoBehaviour
@@ -42,7 +42,7 @@ namespace Assets.Scripts.Components
                 return;
             }
 
-            menuBar.Toogle(holder, true);
+            menuBar.Toogle(holder, false);
         }
 
         /// <summary>

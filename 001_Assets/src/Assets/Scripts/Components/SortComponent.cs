@@ -45,6 +45,30 @@ namespace Assets.Scripts.Components
             Popup.SetSelectedKey(key, true);
         }
 
+        /// <summary>
+        /// The buttons in the order of the sort kept for the menu's name; ByPosition, and the
+        /// dates the buttons do not carry, keep the server's order.
+        /// </summary>
+        public IEnumerable<Renvetec.Api.Common.Button> Sort(string menuName, IEnumerable<Renvetec.Api.Common.Button> buttons)
+        {
+            string key;
+            if (menuName == null || !_sortByMenu.TryGetValue(menuName, out key))
+            {
+                return buttons;
+            }
+
+            switch ((SortMethods)Enum.Parse(typeof(SortMethods), key))
+            {
+                case SortMethods.ByNameASC: return buttons.OrderBy(b => b.Text, StringComparer.CurrentCultureIgnoreCase);
+                case SortMethods.ByNameDESC: return buttons.OrderByDescending(b => b.Text, StringComparer.CurrentCultureIgnoreCase);
+                case SortMethods.ByDurationASC: return buttons.OrderBy(b => b.Duration ?? 0);
+                case SortMethods.ByDurationDESC: return buttons.OrderByDescending(b => b.Duration ?? 0);
+                case SortMethods.ByRatingASC: return buttons.OrderBy(b => b.Rating100);
+                case SortMethods.ByRatingDESC: return buttons.OrderByDescending(b => b.Rating100);
+                default: return buttons;
+            }
+        }
+
         private void OnSortChanged(string key)
         {
             if (_menuName == null)

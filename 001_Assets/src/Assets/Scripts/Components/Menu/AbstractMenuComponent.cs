@@ -29,7 +29,8 @@ namespace Assets.Scripts.Components.Menu
         }
 
         /// <summary>
-        /// The menu's buttons as shown: server order, less those the seen filters hide.
+        /// The menu's buttons as shown: server order, less those the seen filters hide, in the
+        /// chosen sort.
         /// </summary>
         public List<Button> CurrentOrdering { get; protected set; } = new List<Button>();
 
@@ -120,6 +121,11 @@ namespace Assets.Scripts.Components.Menu
                 buttons = buttons.Where(b => b.SeenState == SeenState.Seen);
             else if (UnseenFilter && !SeenFilter)
                 buttons = buttons.Where(b => b.SeenState != SeenState.Seen);
+
+            // Then the sort chosen for this menu.
+            var controller = Assets.Scripts.Controllers.Applications.RenvetecController.Instance;
+            if (controller != null && controller.SortComponent != null)
+                buttons = controller.SortComponent.Sort(_menu.Id.ToString(), buttons);
 
             CurrentOrdering = buttons.ToList();
         }

@@ -282,6 +282,8 @@ namespace Assets.Scripts.Controllers.Applications
             Destroy(closed.gameObject);
 
             LastMenuComponent = _screens.OfType<MenuComponent>().LastOrDefault();
+            if (LastMenuComponent != null && LastMenuComponent.Menu != null)
+                InitSort(LastMenuComponent.Menu.Id.ToString(), LastMenuComponent);
             _groupMenus.Remove(closed);
             InGroup = LastMenuComponent != null && _groupMenus.Contains(LastMenuComponent);
             FadeInLastMenu();
@@ -350,6 +352,7 @@ namespace Assets.Scripts.Controllers.Applications
 
             _screens.Add(view);
             LastMenuComponent = view;
+            InitSort(menu.Id.ToString(), view);
             InGroup = inGroup;
             if (inGroup)
             {
