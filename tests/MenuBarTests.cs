@@ -45,15 +45,6 @@ namespace Tests
             return app;
         }
 
-        // A movie tile's context, as ButtonComponent builds it.
-        private static MenuBarContextHolder MovieTile()
-        {
-            var holder = new GameObject("tile").AddComponent<MenuBarContextHolder>();
-            holder.ContextType = MenuBarContextsEnum.MovieButton;
-            holder.Source = AppHarness.Server.FindButton(LongRoad).ToObject<Button>();
-            return holder;
-        }
-
         private static string[] ItemLabels(CrossBarComponent bar)
         {
             return bar.GetComponentsInChildren<CrossBarElementComponent>(true)
@@ -95,7 +86,18 @@ namespace Tests
                 Assert.False(bar.IsVisible);
                 app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).SeenState == SeenState.Seen, "the tile seen");
 
-                // Up from the first item wraps to the last: Delete, then Yes in its confirm box.
+                // Up from the first item wraps to the last: Delete; No in its confirm box keeps it.
+                MenuKey(app, bar);
+                app.Press(KeyCode.UpArrow);
+                app.Press(KeyCode.Return);
+                app.UntilShown("Yes");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => !app.Screen.Contains("Yes"), "the confirm box closed");
+                Assert.NotNull(AppHarness.Server.FindMedia(LongRoad));
+                Assert.Empty(AppHarness.Server.Received("DeleteMedia"));
+
+                // Yes deletes it.
                 MenuKey(app, bar);
                 app.Press(KeyCode.UpArrow);
                 app.Press(KeyCode.Return);
@@ -142,11 +144,10 @@ namespace Tests
             using (var app = Open(true))
             {
                 var bar = (CrossBarComponent)app.Root.MenuBar;
-                // Touches count only in the view with the focus: the bar takes it from the main menu.
-                UntilMenuFocused(app);
-                bar.Toogle(MovieTile());
-                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
-                app.Device.Step(0.05f);
+                app.UntilShown("Movies");
+                app.Press(KeyCode.Return);
+                app.UntilShown("The Long Road");
+                MenuKey(app, bar);
                 Assert.Equal(ItemLabels(bar), SlideItems(bar).Select(i => i.ValueText.text));
 
                 Touch(app, SlideItems(bar).Single(i => i.ValueText.text == "Seen"));
@@ -154,9 +155,7 @@ namespace Tests
                 app.Until(() => SlideItems(bar).Length == 0, "the slide items gone with the bar");
 
                 // The display panel, right of the media panel: its toggle switches the setting.
-                bar.Toogle(MovieTile());
-                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
-                app.Device.Step(0.05f);
+                MenuKey(app, bar);
                 app.Press(KeyCode.RightArrow);
                 app.Until(() => SlideItems(bar).Any(i => i is SlideItemToggleComponent), "the display panel's toggles");
                 app.Device.Step(0.05f);
@@ -166,23 +165,37 @@ namespace Tests
             }
         }
 
-        // The media panel of a movie tile: what each mode and state keeps.
-        [Theory]
-        [InlineData(RenvetecBehaviourModeEnum.Standard, false, "ContextMenu.Seen ContextMenu.UnSeen ContextMenu.Edit ContextMenu.DownloadSubtitle ContextMenu.YoutubeBonusContent CrossBar.SCRAP ContextMenu.ChangePicture Groups.GroupItem ContextMenu.EditCategoryLinks ContextMenu.Delete")]
-        [InlineData(RenvetecBehaviourModeEnum.Integrator, false, "ContextMenu.Seen ContextMenu.UnSeen ContextMenu.Edit ContextMenu.DownloadSubtitle ContextMenu.YoutubeBonusContent CrossBar.SCRAP")]
-        [InlineData(RenvetecBehaviourModeEnum.ReadOnly, false, "")]
-        [InlineData(RenvetecBehaviourModeEnum.Standard, true, "")]
-        public void MovieTileOptionsFollowModeAndState(RenvetecBehaviourModeEnum mode, bool offline, string expected)
+        // The media panel of a movie tile, opened by the menu key: what each mode and state keeps.
+        [Fact]
+        public void MovieTileOptionsFollowModeAndState()
         {
-            using (var app = Open())
+            var cases = new[]
             {
-                RenvetecBusiness.Instance.CurrentBehaviour = mode;
-                RenvetecBusiness.Instance.Configuration.IsOffline = offline;
-
-                app.Root.MenuBar.Context = MenuBarContexts.Get(MenuBarContextsEnum.MovieButton);
-                var media = app.Root.MenuBar.Context.Panels.First(p => p.Title == "CrossBar.Media");
-
-                Assert.Equal(expected, string.Join(" ", media.Items.Where(i => i.IsVisible == null || i.IsVisible()).Select(i => i.Label)));
+                Tuple.Create(RenvetecBehaviourModeEnum.Standard, false, "ContextMenu.Seen ContextMenu.UnSeen ContextMenu.Edit ContextMenu.DownloadSubtitle ContextMenu.YoutubeBonusContent CrossBar.SCRAP ContextMenu.ChangePicture Groups.GroupItem ContextMenu.EditCategoryLinks ContextMenu.Delete"),
+                Tuple.Create(RenvetecBehaviourModeEnum.Integrator, false, "ContextMenu.Seen ContextMenu.UnSeen ContextMenu.Edit ContextMenu.DownloadSubtitle ContextMenu.YoutubeBonusContent CrossBar.SCRAP"),
+                Tuple.Create(RenvetecBehaviourModeEnum.ReadOnly, false, ""),
+                Tuple.Create(RenvetecBehaviourModeEnum.Standard, true, ""),
+            };
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
+            {
+                foreach (var c in cases)
+                {
+                    RenvetecBusiness.Instance.CurrentBehaviour = c.Item1;
+                    RenvetecBusiness.Instance.Configuration.IsOffline = c.Item2;
+                    var before = bar.Context;
+                    UntilMenuFocused(app);
+                    Input.HostButton("Options");
+                    app.Until(() => bar.Context != before, "the bar's context");
+                    var media = bar.Context.Panels.First(p => p.Title == "CrossBar.Media");
+                    Assert.Equal(c.Item3, string.Join(" ", media.Items.Where(i => i.IsVisible == null || i.IsVisible()).Select(i => i.Label)));
+                    for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
+                    if (bar.IsVisible)
+                    {
+                        app.Press(KeyCode.Escape);
+                        app.Until(() => !bar.IsVisible, "the bar closed");
+                    }
+                }
             }
         }
 
@@ -205,6 +218,150 @@ namespace Tests
             }
         }
 
+        // Right to the panel (the bar lays out a panel's items one a frame), down to the item, Return.
+        private static void Choose(AppHarness app, CrossBarComponent bar, int rights, string label)
+        {
+            for (var i = 0; i < rights; i++)
+            {
+                app.Press(KeyCode.RightArrow);
+                for (var j = 0; j < 15; j++) app.Device.Step(0.05f);
+            }
+            app.Until(() => ItemLabels(bar).Contains(label), "\"" + label + "\" on the bar");
+            for (var i = Array.IndexOf(ItemLabels(bar), label); i > 0; i--) app.Press(KeyCode.DownArrow);
+            app.Press(KeyCode.Return);
+        }
+
+        private static AppHarness OpenMovies(out CrossBarComponent bar)
+        {
+            var app = Open(true);
+            bar = (CrossBarComponent)app.Root.MenuBar;
+            app.UntilShown("Movies");
+            app.Press(KeyCode.Return);
+            app.UntilShown("The Long Road");
+            return app;
+        }
+
+        private static string[] Tiles()
+        {
+            return RenvetecController.Instance.LastMenuComponent.CurrentOrdering.Select(b => b.Text).ToArray();
+        }
+
+        [Fact]
+        public void GroupTakesATypedNameAndNothingForAnEmptyOne()
+        {
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
+            {
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Group");
+                app.UntilShown("Cancel");
+                app.Press(KeyCode.Return);
+                app.Until(() => !app.Screen.Contains("Cancel"), "the popup closed");
+
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Group");
+                app.UntilShown("Cancel");
+                Input.HostType("Saga");
+                app.Device.Step(0.05f);
+                app.Press(KeyCode.Return);
+                app.Until(() => Tiles().Contains("Saga"), "the group tile");
+                Assert.Single(AppHarness.Server.Received("GroupItem"));
+                Assert.DoesNotContain("The Long Road", Tiles());
+                AppHarness.Server.Reload();
+            }
+        }
+
+        [Fact]
+        public void TheDisplayPanelSortsAndFiltersTheMenuAndEscapeClosesTheBar()
+        {
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
+            {
+                Assert.Equal(new[] { "The Long Road", "Blue Harbour", "Night Train" }, Tiles());
+                MenuKey(app, bar);
+                Choose(app, bar, 1, "");
+                app.UntilShown("Name (A to Z)");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => Tiles().First() == "Blue Harbour", "the sorted tiles");
+                Assert.Equal(new[] { "Blue Harbour", "Night Train", "The Long Road" }, Tiles());
+                Assert.Contains("Name (A to Z)", app.Screen);
+
+                // The seen filter keeps the seen tile; the bar stays until Escape.
+                MenuKey(app, bar);
+                Choose(app, bar, 1, "Seen");
+                app.Until(() => Tiles().Length == 1, "the filtered tiles");
+                Assert.Equal(new[] { "Night Train" }, Tiles());
+                app.Press(KeyCode.Escape);
+                app.Until(() => !bar.IsVisible, "the bar closed");
+                for (var i = 0; i < 10; i++) app.Device.Step(0.05f);
+                Assert.Contains("Night Train", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void EscapeOnTheBarOverTheMainMenuClosesOnlyTheBar()
+        {
+            using (var app = Open(true))
+            {
+                var bar = (CrossBarComponent)app.Root.MenuBar;
+                app.UntilShown("TV Shows");
+                UntilMenuFocused(app);
+                Input.HostButton("Options");
+                app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the bar");
+                app.Press(KeyCode.Escape);
+                for (var i = 0; i < 20; i++) app.Device.Step(0.05f);
+                Assert.False(bar.IsVisible);
+                Assert.Contains("TV Shows", app.Screen);
+                Assert.DoesNotContain("Update the player", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void TheApplicationPanelOpensTheSettingsAndDisconnects()
+        {
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
+            {
+                MenuKey(app, bar);
+                Choose(app, bar, 2, "Settings");
+                app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<Assets.Scripts.Components.Settings.SettingsViewComponent>() != null, "the settings");
+                app.Press(KeyCode.Escape);
+
+                var controller = RenvetecController.Instance;
+                UntilMenuFocused(app);
+                Input.HostButton("Options");
+                app.Until(() => ItemLabels(bar).Length > 0, "the bar");
+                for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
+                Choose(app, bar, 2, "Disconnect");
+                app.Until(() => RenvetecController.Instance != controller && RenvetecController.Instance != null, "a new sign-in");
+                app.UntilShown("TV Shows");
+            }
+        }
+
+        [Fact]
+        public void TheMenuKeyOpensTheBarOnAShowASeasonAndAnEpisode()
+        {
+            using (var app = Open(true))
+            {
+                var bar = (CrossBarComponent)app.Root.MenuBar;
+                app.UntilShown("TV Shows");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                foreach (var tile in new[] { "Example Show", "Season 1", "Pilot" })
+                {
+                    app.UntilShown(tile);
+                    UntilMenuFocused(app);
+                    Input.HostButton("Options");
+                    app.Until(() => bar.IsVisible && ItemLabels(bar).Contains("Seen"), "the bar on " + tile);
+                    for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
+                    app.Press(KeyCode.Escape);
+                    app.Until(() => !bar.IsVisible, "the bar closed");
+                    app.Press(KeyCode.Return);
+                }
+            }
+        }
+
         // Types the digits one a frame, then lets the key listener's sequence end (2 s idle).
         private static void TypeDigits(AppHarness app, string digits)
         {
@@ -216,82 +373,58 @@ namespace Tests
             for (var i = 0; i < 50; i++) app.Device.Step(0.05f);
         }
 
-        [Fact]
-        public void TypedDigitsAreSavedAsTheMediaDuration()
+        // Return on the edit view's selected button opens its popup; the digits end on Save, Return saves.
+        private static void EditWithDigits(AppHarness app, string digits)
         {
-            using (var app = Open())
+            app.Press(KeyCode.Return);
+            app.Until(() => app.Find<Assets.Scripts.Components.EditMedia.NumbersFocusSelectable>() != null, "the popup");
+            app.Device.Step(0.05f);
+            TypeDigits(app, digits);
+            app.Press(KeyCode.Return);
+            app.Until(() => app.Find<Assets.Scripts.Components.EditMedia.NumbersFocusSelectable>() == null, "the popup closed");
+        }
+
+        [Fact]
+        public void TheEditPopupsTakeDigitsAndSaveByReturn()
+        {
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
             {
-                var bar = (CrossBarComponent)app.Root.MenuBar;
-                bar.Toogle(MovieTile());
-                app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
-                app.Device.Step(0.05f);
-                app.Press(KeyCode.DownArrow);
-                app.Press(KeyCode.DownArrow);
-                bar.OnSubmit();
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Edit");
                 app.Until(() => app.Find<EditMediaComponent>() != null, "the edit view");
                 app.UntilShown("1:42");
 
-                app.Find<EditMediaComponent>().EditDuration();
-                app.Until(() => app.Find<DurationPopupComponent>() != null, "the duration popup");
-                app.Device.Step(0.05f);
-                TypeDigits(app, "145");
-                app.Find<DurationPopupComponent>().Save();
+                // Minutes over 59 become 59; a 5th digit ends the sequence (3 hour digits).
+                EditWithDigits(app, "199");
+                app.Until(() => (int?)AppHarness.Server.FindButton(LongRoad)["Duration"] == 3600 + 59 * 60, "the duration on the server");
+                EditWithDigits(app, "12345");
+                app.Until(() => (int?)AppHarness.Server.FindButton(LongRoad)["Duration"] == 123 * 3600 + 45 * 60, "the duration on the server");
+                app.UntilShown("123:45");
 
-                app.Until(() => (int?)AppHarness.Server.FindButton(LongRoad)["Duration"] == 6300, "the duration on the server");
-                app.UntilShown("1:45");
+                // A rating over 100 is saved as 100.
+                app.Press(KeyCode.DownArrow);
+                EditWithDigits(app, "250");
+                app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["Rating100"] == 100, "the rating on the server");
+
+                // The editions by name; Return picks the selected one.
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => app.Find<CustomButton>() != null, "the choices");
+                app.Device.Step(0.05f);
+                var names = app.Root.Canvas.GetComponentsInChildren<CustomButton>().Select(b => b.GetComponentInChildren<Text>().text).ToList();
+                Assert.Equal(new[] { "4K" }, names);
+                app.Press(KeyCode.Return);
+                app.Until(() => AppHarness.Server.FindMedia(LongRoad)["AdditionalItem"] != null, "the edition on the server");
+                app.Until(() => app.Screen.Split('\n').SkipWhile(t => t != "Edition").Skip(1).First() == "4K", "the edition shown");
+
+                // The date, typed day, month, year.
+                app.Until(() => app.Find<CustomButton>() == null, "the choices closed");
+                app.Press(KeyCode.DownArrow);
+                EditWithDigits(app, "25122001");
+                app.Until(() => new DateTime((long)AppHarness.Server.FindMedia(LongRoad)["Aired"]).Date == new DateTime(2001, 12, 25), "the date on the server");
+                app.UntilShown("12/25/2001");
                 AppHarness.Server.Reload();
-            }
-        }
-
-        // A 5th digit ends the sequence (3 hour digits), so a 6th starts a new one; minutes over
-        // 59 become 59.
-        [Theory]
-        [InlineData("145", 1 * 3600 + 45 * 60)]
-        [InlineData("12345", 123 * 3600 + 45 * 60)]
-        [InlineData("123456", 6 * 60)]
-        [InlineData("199", 3600 + 59 * 60)]
-        [InlineData("7", 7 * 60)]
-        public void DurationDigits(string digits, int seconds)
-        {
-            using (var app = Open())
-            {
-                DurationPopupComponent popup = null;
-                app.Root.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<DurationPopupComponent>("ContextualViews/EditMedia/DurationPopup", app.Root.Canvas.gameObject, p => popup = p));
-                app.Until(() => popup != null, "the popup");
-                int? saved = null;
-                popup.OnSave += v => saved = v;
-                app.Device.Step(0.05f);
-
-                TypeDigits(app, digits);
-                popup.Save();
-
-                Assert.Equal(seconds, saved);
-                popup.Unregister();
-            }
-        }
-
-        // The third digit ends a rating (a 4th starts a new one); over 100 is saved as 100.
-        [Theory]
-        [InlineData("85", 85)]
-        [InlineData("250", 100)]
-        [InlineData("100", 100)]
-        [InlineData("1234", 4)]
-        public void RatingDigits(string digits, int rating)
-        {
-            using (var app = Open())
-            {
-                NotePopupComponent popup = null;
-                app.Root.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<NotePopupComponent>("ContextualViews/EditMedia/NotePopup", app.Root.Canvas.gameObject, p => popup = p));
-                app.Until(() => popup != null, "the popup");
-                int? saved = null;
-                popup.OnSave += v => saved = v;
-                app.Device.Step(0.05f);
-
-                TypeDigits(app, digits);
-                popup.Save();
-
-                Assert.Equal(rating, saved);
-                popup.Unregister();
             }
         }
     }

@@ -79,6 +79,14 @@ namespace Assets.Scripts.Components.NavigationHelpers
             }
         }
 
+        /// <summary>
+        /// A view destroyed while it has the focus (a popup closing itself) gives it back.
+        /// </summary>
+        private void OnDestroy()
+        {
+            FocusOut();
+        }
+
         private void Update()
         {
             NavigationController navigation = NavigationController.Instance;
