@@ -362,6 +362,57 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void IdentifyChangeThePictureDownloadSubtitlesAndEditTheCategories()
+        {
+            var file = AppHarness.DataFolder + "/The Long Road.mkv";
+            using (var app = Open(true))
+            {
+                // The stand-ins: a wrong title on the server, the movie's file on the player.
+                AppHarness.Server.SetButtonField(LongRoad, "Text", "Wrong Title");
+                System.IO.File.WriteAllBytes(file, Enumerable.Range(0, 200000).Select(i => (byte)i).ToArray());
+                AppHarness.Server.SetMediaField(LongRoad, "Path", file);
+                var bar = (CrossBarComponent)app.Root.MenuBar;
+                app.UntilShown("Movies");
+                app.Press(KeyCode.Return);
+                app.UntilShown("Wrong Title");
+
+                // Identify: the server names the movie from its file again.
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Identify");
+                app.Until(() => Tiles().Contains("The Long Road"), "the identified title");
+
+                // The pictures held for the movie; Right and Return picks the background.
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Change the picture");
+                app.UntilShown("background-long-road");
+                Assert.Contains("poster-long-road", app.Screen);
+                app.Press(KeyCode.RightArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => (string)AppHarness.Server.FindButton(LongRoad)["Icon"] == "background-long-road", "the picture on the server");
+                app.Until(() => !app.Screen.Contains("poster-long-road"), "the picker closed");
+
+                // The file's hash, computed on the player, goes to the server.
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Download subtitles");
+                app.UntilShown("The subtitles are downloaded.");
+                Assert.Equal(DeviceStandIn.MediaProbe.OpenSubtitlesHash(file), (string)AppHarness.Server.FindMedia(LongRoad)["SubtitlesHash"]);
+                app.Press(KeyCode.Escape);
+                app.Until(() => !app.Screen.Contains("The subtitles are downloaded."), "the view closed");
+
+                // The categories, typed with commas.
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Edit the categories");
+                app.UntilShown("Cancel");
+                Input.HostType("Drama, Road");
+                app.Device.Step(0.05f);
+                app.Press(KeyCode.Return);
+                app.Until(() => AppHarness.Server.FindMedia(LongRoad)["Categories"] != null, "the categories on the server");
+                Assert.Equal(new[] { "Drama", "Road" }, AppHarness.Server.FindMedia(LongRoad)["Categories"].Select(k => (string)k));
+                AppHarness.Server.Reload();
+            }
+        }
+
         // Types the digits one a frame, then lets the key listener's sequence end (2 s idle).
         private static void TypeDigits(AppHarness app, string digits)
         {

@@ -63,6 +63,12 @@ namespace ServerStandIn
                 { "DeleteFromNextModule", DeleteFromNextModule },
                 { "SelectShowcasedModule", SelectShowcasedModule },
                 { "EditMedia", EditMedia },
+                { "Rescrap", Rescrap },
+                { "GetPictures", GetPictures },
+                { "SetPicture", SetPicture },
+                { "DownloadSubtitles", DownloadSubtitles },
+                { "EditCategoryLinks", EditCategoryLinks },
+                { "EditCategory", EditCategory },
                 // Player remote control (RenvetecRemoteControlClient).
                 { "Press", r => Result(None) },
                 // Cloud (RenvetecCloudClient).
@@ -380,6 +386,71 @@ namespace ServerStandIn
             var icon = State.ButtonsOf(group).First(b => State.IdOf(b) == id)["Icon"]?.DeepClone();
             foreach (var groupButton in State.FindButtons(State.IdOf(group)))
                 groupButton["Icon"] = icon;
+            return Result(None);
+        }
+
+        /// <summary>Identified again from its file: the title is the file's name.</summary>
+        private JObject Rescrap(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var media = State.FindMedia(id);
+            if (media == null || string.IsNullOrEmpty((string)media["Path"]))
+                return Result(InvalidParameters);
+            var title = Path.GetFileNameWithoutExtension((string)media["Path"]);
+            media["Title"] = title;
+            foreach (var button in State.FindButtons(id))
+                button["Text"] = title;
+            return Result(None);
+        }
+
+        /// <summary>The pictures held for the media: its poster and background.</summary>
+        private JObject GetPictures(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null)
+                return Result(InvalidParameters);
+            return Result(None, "Pictures", new[] { (string)media["Poster"], (string)media["Background"] }.Where(k => !string.IsNullOrEmpty(k)).Distinct().ToArray());
+        }
+
+        private JObject SetPicture(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var media = State.FindMedia(id);
+            var picture = (string)request["Picture"];
+            if (media == null || string.IsNullOrEmpty(picture))
+                return Result(InvalidParameters);
+            media["Poster"] = picture;
+            foreach (var button in State.FindButtons(id))
+                button["Icon"] = picture;
+            return Result(None);
+        }
+
+        /// <summary>Keeps the hash of the file whose subtitles were downloaded.</summary>
+        private JObject DownloadSubtitles(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null || string.IsNullOrEmpty((string)request["Hash"]))
+                return Result(InvalidParameters);
+            media["SubtitlesHash"] = (string)request["Hash"];
+            return Result(None);
+        }
+
+        private JObject EditCategoryLinks(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null || !(request["Categories"] is JArray))
+                return Result(InvalidParameters);
+            media["Categories"] = request["Categories"].DeepClone();
+            return Result(None);
+        }
+
+        private JObject EditCategory(JObject request)
+        {
+            var buttons = State.FindButtons(GuidOf(request, "Id")).ToList();
+            if (buttons.Count == 0 || string.IsNullOrWhiteSpace((string)request["Name"]))
+                return Result(InvalidParameters);
+            foreach (var button in buttons)
+                button["Text"] = (string)request["Name"];
             return Result(None);
         }
 

@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Business.MenuBarOptions;
+using Assets.Scripts.Business.Pictures;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Popups;
@@ -25,6 +28,7 @@ namespace Assets.Scripts.Components
     {
         private const string ConfirmBoxView = "ContextualViews/PopupWindows/SimpleConfirmBox";
         private const string InputBoxView = "ContextualViews/PopupWindows/SimpleInputFieldPopup";
+        private const string ImagePickerView = "ContextualViews/PopupWindows/ImagePicker";
 
         public MenuBarContext Context { get; set; }
 
@@ -169,19 +173,46 @@ namespace Assets.Scripts.Components
             OpenViewOnSelected("ContextualViews/EditMedia/EditMedia");
         }
 
+        /// <summary>
+        /// The pictures the server holds for the item, in the image picker; the one picked
+        /// becomes the item's picture.
+        /// </summary>
         public void SetPictureSelected()
         {
-            OpenViewOnSelected("ContextualViews/PopupWindows/ImagePicker");
+            Button button = SelectedButton;
+            Close();
+            if (button == null)
+                return;
+
+            StartCoroutine(PickPicture(button));
         }
 
+        /// <summary>
+        /// Renames the selected category.
+        /// </summary>
         public void EditCategory()
         {
-            OpenViewOnSelected("ContextualViews/CustomCategories/EditCategory");
+            Button button = SelectedButton;
+            Close();
+            if (button == null)
+                return;
+
+            StartCoroutine(AskTextThenRun("CustomCategory.EditCategory", button.Text,
+                name => MenuBarClient.EditCategory(button.Id, name, OnLibraryChanged)));
         }
 
+        /// <summary>
+        /// The item's categories, typed as names separated by commas.
+        /// </summary>
         public void EditCategoryLinks()
         {
-            OpenViewOnSelected("ContextualViews/CustomCategories/EditCategoryLinks");
+            Button button = SelectedButton;
+            Close();
+            if (button == null)
+                return;
+
+            StartCoroutine(AskTextThenRun("ContextMenu.EditCategoryLinks", string.Empty,
+                names => MenuBarClient.EditCategoryLinks(button.Id, names.Split(',').Select(k => k.Trim()).Where(k => k.Length > 0).ToArray(), OnLibraryChanged)));
         }
 
         public void DownloadSubtitleSelected()
@@ -194,9 +225,17 @@ namespace Assets.Scripts.Components
             OpenViewOnSelected("ContextualViews/Youtube/YoutubeBonus");
         }
 
+        /// <summary>
+        /// Asks the server to identify the selected media again.
+        /// </summary>
         public void StartScas()
         {
-            OpenViewOnSelected("ContextualViews/Rescrap/RescrapView");
+            Button button = SelectedButton;
+            Close();
+            if (button == null)
+                return;
+
+            StartCoroutine(MenuBarClient.Rescrap(button.Id, OnLibraryChanged));
         }
 
         #endregion
@@ -442,6 +481,42 @@ namespace Assets.Scripts.Components
             {
                 yield return StartCoroutine(action);
             }
+        }
+
+        private IEnumerator PickPicture(Button button)
+        {
+            GetPicturesResult pictures = null;
+            yield return StartCoroutine(MenuBarClient.GetPictures(button.Id, result => { pictures = result; }));
+            if (!IsSuccess(pictures) || pictures.Pictures == null)
+            {
+                OnLibraryChanged(pictures);
+                yield break;
+            }
+
+            ImagePickerComponent picker = null;
+            yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<ImagePickerComponent>(ImagePickerView, RootController.Instance.Canvas.gameObject, result => { picker = result; }));
+            if (picker == null)
+                yield break;
+
+            var elements = new List<ImagePickerElement>();
+            foreach (string picture in pictures.Pictures)
+            {
+                Sprite sprite = null;
+                yield return StartCoroutine(RenvetecBusiness.Instance.GetSprite(picture, PictureTypeEnum.Poster, 200, 300, result => { sprite = result; }));
+                elements.Add(new ImagePickerElement { Id = picture, IconName = picture, Name = picture, Texture = sprite != null ? sprite.texture : null });
+            }
+
+            string picked = null;
+            picker.OnPicked += element => { picked = element.Id; };
+            picker.Show(elements);
+            // Cancel destroys the picker.
+            while (picked == null && picker != null)
+                yield return null;
+
+            if (picker != null)
+                Destroy(picker.gameObject);
+            if (picked != null)
+                yield return StartCoroutine(MenuBarClient.SetPicture(button.Id, picked, OnLibraryChanged));
         }
 
         private IEnumerator AskTextThenRun(string titleKey, string placeholder, Func<string, IEnumerator> action)

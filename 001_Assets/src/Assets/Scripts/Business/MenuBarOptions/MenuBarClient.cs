@@ -12,6 +12,11 @@ namespace Assets.Scripts.Business.MenuBarOptions
     {
         private static IEnumerator Send<T>(T request, Guid id, Action<ErrorCodeResult> onResult) where T : MenuBarActionRequest
         {
+            return Send<T, ErrorCodeResult>(request, id, onResult);
+        }
+
+        private static IEnumerator Send<T, TResult>(T request, Guid id, Action<TResult> onResult) where T : MenuBarActionRequest where TResult : class
+        {
             request.ApiKey = ApiKey;
             request.AuthKey = RenvetecBusiness.Instance.AuthKey;
             request.Collection = RenvetecBusiness.Instance.Collection;
@@ -77,6 +82,36 @@ namespace Assets.Scripts.Business.MenuBarOptions
         public static IEnumerator SelectShowcasedModule(Guid id, Action<ErrorCodeResult> onResult)
         {
             return Send(new SelectShowcasedModuleRequest(), id, onResult);
+        }
+
+        public static IEnumerator Rescrap(Guid id, Action<ErrorCodeResult> onResult)
+        {
+            return Send(new RescrapRequest(), id, onResult);
+        }
+
+        public static IEnumerator GetPictures(Guid id, Action<GetPicturesResult> onResult)
+        {
+            return Send<GetPicturesRequest, GetPicturesResult>(new GetPicturesRequest(), id, onResult);
+        }
+
+        public static IEnumerator SetPicture(Guid id, string picture, Action<ErrorCodeResult> onResult)
+        {
+            return Send(new SetPictureRequest() { Picture = picture }, id, onResult);
+        }
+
+        public static IEnumerator DownloadSubtitles(Guid id, string hash, Action<ErrorCodeResult> onResult)
+        {
+            return Send(new DownloadSubtitlesRequest() { Hash = hash }, id, onResult);
+        }
+
+        public static IEnumerator EditCategoryLinks(Guid id, string[] categories, Action<ErrorCodeResult> onResult)
+        {
+            return Send(new EditCategoryLinksRequest() { Categories = categories }, id, onResult);
+        }
+
+        public static IEnumerator EditCategory(Guid id, string name, Action<ErrorCodeResult> onResult)
+        {
+            return Send(new EditCategoryRequest() { Name = name }, id, onResult);
         }
     }
 }

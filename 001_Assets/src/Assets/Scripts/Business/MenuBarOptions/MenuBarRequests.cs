@@ -85,4 +85,49 @@ namespace Assets.Scripts.Business.MenuBarOptions
 
         public Renvetec.Api.Common.AdditionalItemType? AdditionalItem { get; set; }
     }
+
+    /// <summary>
+    /// The media is identified again.
+    /// </summary>
+    public class RescrapRequest : MenuBarActionRequest
+    {
+    }
+
+    /// <summary>
+    /// The pictures the server holds for the item (GetPicturesResult).
+    /// </summary>
+    public class GetPicturesRequest : MenuBarActionRequest
+    {
+    }
+
+    public class GetPicturesResult : Renvetec.Api.Common.Results.ErrorCodeResult
+    {
+        public string[] Pictures { get; set; }
+    }
+
+    public class SetPictureRequest : MenuBarActionRequest
+    {
+        public string Picture { get; set; }
+    }
+
+    /// <summary>
+    /// The subtitles of the media file with that OpenSubtitles hash.
+    /// </summary>
+    public class DownloadSubtitlesRequest : MenuBarActionRequest
+    {
+        public string Hash { get; set; }
+    }
+
+    /// <summary>
+    /// The item's categories, by name.
+    /// </summary>
+    public class EditCategoryLinksRequest : MenuBarActionRequest
+    {
+        public string[] Categories { get; set; }
+    }
+
+    public class EditCategoryRequest : MenuBarActionRequest
+    {
+        public string Name { get; set; }
+    }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.ScrollList;
+using Assets.Scripts.Controllers;
 using UnityEngine;
 
 namespace Assets.Scripts.Components.Popups
@@ -33,6 +35,12 @@ namespace Assets.Scripts.Components.Popups
             }
 
             _list.SetModels(rows);
+
+            // The view starts on the first picture.
+            ImagePickerSubElementComponent first = _list.GetComponentInChildren<ImagePickerSubElementComponent>();
+            ViewComponent view = GetComponent<ViewComponent>();
+            if (first != null && view != null && NavigationController.Instance != null)
+                NavigationController.Instance.SetCurentlyActive(view, first.gameObject);
         }
 
         public void Pick(ImagePickerSubElementComponent element)
