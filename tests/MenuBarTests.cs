@@ -86,6 +86,13 @@ namespace Tests
                 Assert.False(bar.IsVisible);
                 app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).SeenState == SeenState.Seen, "the tile seen");
 
+                // Not seen, the second item.
+                MenuKey(app, bar);
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["SeenState"] == (int)SeenState.Unseen, "the unseen state on the server");
+                app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).SeenState == SeenState.Unseen, "the tile not seen");
+
                 // Up from the first item wraps to the last: Delete; No in its confirm box keeps it.
                 MenuKey(app, bar);
                 app.Press(KeyCode.UpArrow);
