@@ -432,12 +432,13 @@ namespace Tests
         }
 
         // Return on the edit view's selected button opens its popup; the digits end on Save, Return saves.
-        private static void EditWithDigits(AppHarness app, string digits)
+        private static void EditWithDigits(AppHarness app, string digits, string shown = null)
         {
             app.Press(KeyCode.Return);
             app.Until(() => app.Find<Assets.Scripts.Components.EditMedia.NumbersFocusSelectable>() != null, "the popup");
             app.Device.Step(0.05f);
             TypeDigits(app, digits);
+            if (shown != null) app.UntilShown(shown);
             app.Press(KeyCode.Return);
             app.Until(() => app.Find<Assets.Scripts.Components.EditMedia.NumbersFocusSelectable>() == null, "the popup closed");
         }
@@ -476,12 +477,12 @@ namespace Tests
                 app.Until(() => AppHarness.Server.FindMedia(LongRoad)["AdditionalItem"] != null, "the edition on the server");
                 app.Until(() => app.Screen.Split('\n').SkipWhile(t => t != "Edition").Skip(1).First() == "4K", "the edition shown");
 
-                // The date, typed day, month, year.
+                // The date, typed day, month, year; the day is capped by the month's length.
                 app.Until(() => app.Find<CustomButton>() == null, "the choices closed");
                 app.Press(KeyCode.DownArrow);
-                EditWithDigits(app, "25122001");
-                app.Until(() => new DateTime((long)AppHarness.Server.FindMedia(LongRoad)["Aired"]).Date == new DateTime(2001, 12, 25), "the date on the server");
-                app.UntilShown("12/25/2001");
+                EditWithDigits(app, "31022021", "February 28, 2021");
+                app.Until(() => new DateTime((long)AppHarness.Server.FindMedia(LongRoad)["Aired"]).Date == new DateTime(2021, 2, 28), "the date on the server");
+                app.UntilShown("2/28/2021");
                 AppHarness.Server.Reload();
             }
         }
