@@ -55,7 +55,14 @@ namespace Tests
         private static void MenuKey(AppHarness app, CrossBarComponent bar)
         {
             UntilMenuFocused(app);
-            Input.HostButton("Options");
+            // The bar opens only on an idle controller: a menu still reloading from the server
+            // refuses it, and the user presses again.
+            app.Until(() =>
+            {
+                Input.HostButton("Options");
+                for (var i = 0; i < 20 && !bar.IsVisible; i++) app.Device.Step(0.05f);
+                return bar.IsVisible;
+            }, "the bar");
             app.Until(() => ItemLabels(bar).Length == 10, "the media panel's items");
             app.Device.Step(0.05f);
         }
@@ -398,6 +405,7 @@ namespace Tests
                 app.Press(KeyCode.Return);
                 app.Until(() => (string)AppHarness.Server.FindButton(LongRoad)["Icon"] == "background-long-road", "the picture on the server");
                 app.Until(() => !app.Screen.Contains("poster-long-road"), "the picker closed");
+                app.Until(() => RenvetecController.Instance.LastMenuComponent.GetButton(LongRoad).Icon == "background-long-road", "the tile's new picture");
 
                 // The file's hash, computed on the player, goes to the server.
                 MenuKey(app, bar);
