@@ -57,12 +57,18 @@ namespace ServerStandIn
                 { "GroupItem", GroupItem },
                 { "RenameGroup", RenameGroup },
                 { "SetThisAsGroupPicture", SetThisAsGroupPicture },
-                { "SetPictureFromSaga", r => Result(None) },
+                { "SetPictureFromSaga", SetPictureFromSaga },
                 { "DeletePersonalSoundtrack", DeletePersonalSoundtrack },
-                { "DisableModule", r => Result(None) },
-                { "DeleteFromNextModule", r => Result(None) },
-                { "SelectShowcasedModule", r => Result(None) },
+                { "DisableModule", DisableModule },
+                { "DeleteFromNextModule", DeleteFromNextModule },
+                { "SelectShowcasedModule", SelectShowcasedModule },
                 { "EditMedia", EditMedia },
+                { "Rescrap", Rescrap },
+                { "GetPictures", GetPictures },
+                { "SetPicture", SetPicture },
+                { "DownloadSubtitles", DownloadSubtitles },
+                { "EditCategoryLinks", EditCategoryLinks },
+                { "EditCategory", EditCategory },
                 // Player remote control (RenvetecRemoteControlClient).
                 { "Press", r => Result(None) },
                 // Cloud (RenvetecCloudClient).
@@ -111,6 +117,8 @@ namespace ServerStandIn
             if (menu == null)
                 return Result(InvalidParameters);
             var copy = (JObject)menu.DeepClone();
+            foreach (var button in State.ButtonsOf(copy).Where(b => (bool?)b["Disabled"] == true).ToList())
+                button.Remove();
             if ((bool?)request["IsParentalControlActive"] == true)
             {
                 foreach (var button in State.ButtonsOf(copy).ToList())
@@ -379,6 +387,124 @@ namespace ServerStandIn
             var icon = State.ButtonsOf(group).First(b => State.IdOf(b) == id)["Icon"]?.DeepClone();
             foreach (var groupButton in State.FindButtons(State.IdOf(group)))
                 groupButton["Icon"] = icon;
+            return Result(None);
+        }
+
+        /// <summary>Identified again from its file: the title is the file's name.</summary>
+        private JObject Rescrap(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var media = State.FindMedia(id);
+            if (media == null || string.IsNullOrEmpty((string)media["Path"]))
+                return Result(InvalidParameters);
+            var title = Path.GetFileNameWithoutExtension((string)media["Path"]);
+            media["Title"] = title;
+            foreach (var button in State.FindButtons(id))
+                button["Text"] = title;
+            return Result(None);
+        }
+
+        /// <summary>The pictures held for the media: its poster and background.</summary>
+        private JObject GetPictures(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null)
+                return Result(InvalidParameters);
+            return Result(None, "Pictures", new[] { (string)media["Poster"], (string)media["Background"] }.Where(k => !string.IsNullOrEmpty(k)).Distinct().ToArray());
+        }
+
+        private JObject SetPicture(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var media = State.FindMedia(id);
+            var picture = (string)request["Picture"];
+            if (media == null || string.IsNullOrEmpty(picture))
+                return Result(InvalidParameters);
+            media["Poster"] = picture;
+            foreach (var button in State.FindButtons(id))
+                button["Icon"] = picture;
+            return Result(None);
+        }
+
+        /// <summary>Keeps the hash of the file whose subtitles were downloaded.</summary>
+        private JObject DownloadSubtitles(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null || string.IsNullOrEmpty((string)request["Hash"]))
+                return Result(InvalidParameters);
+            media["SubtitlesHash"] = (string)request["Hash"];
+            return Result(None);
+        }
+
+        private JObject EditCategoryLinks(JObject request)
+        {
+            var media = State.FindMedia(GuidOf(request, "Id"));
+            if (media == null || !(request["Categories"] is JArray))
+                return Result(InvalidParameters);
+            media["Categories"] = request["Categories"].DeepClone();
+            return Result(None);
+        }
+
+        private JObject EditCategory(JObject request)
+        {
+            var buttons = State.FindButtons(GuidOf(request, "Id")).ToList();
+            if (buttons.Count == 0 || string.IsNullOrWhiteSpace((string)request["Name"]))
+                return Result(InvalidParameters);
+            foreach (var button in buttons)
+                button["Text"] = (string)request["Name"];
+            return Result(None);
+        }
+
+        /// <summary>The item takes the picture of the group (saga) that holds it.</summary>
+        private JObject SetPictureFromSaga(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var group = GroupHolding(id);
+            if (group == null)
+                return Result(InvalidParameters);
+            var icon = State.FindButtons(State.IdOf(group)).First()["Icon"]?.DeepClone();
+            foreach (var button in State.FindButtons(id))
+                button["Icon"] = icon;
+            return Result(None);
+        }
+
+        /// <summary>The modules: the menus that the first menu's buttons open.</summary>
+        private List<JObject> ModuleButtons(Guid id)
+        {
+            return State.ButtonsOf(State.FindMenu(Guid.Empty)).Where(b => id == Guid.Empty || State.IdOf(b) == id).ToList();
+        }
+
+        /// <summary>A disabled module is left out of the menu's next read.</summary>
+        private JObject DisableModule(JObject request)
+        {
+            var buttons = ModuleButtons(GuidOf(request, "Id"));
+            if (GuidOf(request, "Id") == Guid.Empty || buttons.Count == 0)
+                return Result(InvalidParameters);
+            buttons[0]["Disabled"] = true;
+            return Result(None);
+        }
+
+        /// <summary>The showcased module goes first.</summary>
+        private JObject SelectShowcasedModule(JObject request)
+        {
+            var buttons = ModuleButtons(GuidOf(request, "Id"));
+            if (GuidOf(request, "Id") == Guid.Empty || buttons.Count == 0)
+                return Result(InvalidParameters);
+            buttons[0].Remove();
+            State.ButtonsArray(State.FindMenu(Guid.Empty)).Insert(0, buttons[0]);
+            return Result(None);
+        }
+
+        /// <summary>The item leaves the modules that list it.</summary>
+        private JObject DeleteFromNextModule(JObject request)
+        {
+            var id = GuidOf(request, "Id");
+            var listed = ModuleButtons(Guid.Empty).Select(b => State.FindMenu(State.IdOf(b))).Where(m => m != null)
+                .SelectMany(m => State.ButtonsOf(m).Where(b => State.IdOf(b) == id)).ToList();
+            if (listed.Count == 0)
+                return Result(InvalidParameters);
+            foreach (var button in listed)
+                button.Remove();
             return Result(None);
         }
 
