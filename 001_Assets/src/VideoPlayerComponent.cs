@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
+using Assets.Scripts.Business;
+using Assets.Scripts.Components;
+using Assets.Scripts.Helpers;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Wraps a Unity VideoPlayer that streams a URL into a screen-sized render texture shown on an
@@ -40,6 +44,7 @@ public class VideoPlayerComponent : MonoBehaviour
     private void Start()
     {
         _videoPlayer.seekCompleted += OnSeekCompleted;
+        _videoPlayer.errorReceived += OnErrorReceived;
     }
 
     /// <summary>
@@ -143,5 +148,14 @@ public class VideoPlayerComponent : MonoBehaviour
     private void OnSeekCompleted(VideoPlayer source)
     {
         IsSeeking = false;
+    }
+
+    /// <summary>
+    /// A URL or file that cannot be opened is told, and the wait for its preparation ends.
+    /// </summary>
+    private void OnErrorReceived(VideoPlayer source, string message)
+    {
+        StopAllCoroutines();
+        NotifierHelper.Show(LocalizationComponent.TranslateText("Messages.ErrorMissingMedia", _url), NotificationType.Error);
     }
 }

@@ -282,7 +282,8 @@ namespace UnityEngine
                     // "_field = Other/Prefab" sets a field of the component above to another prefab
                     // (or its component); "_field = 5" fills an array field with 5 blank children;
                     // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method,
-                    // "_field = ./Path" sets it to the child at that path (its component of the field's type).
+                    // "_field = ./Path" sets it to the child at that path (its component of the field's type);
+                    // "_field = null" leaves a reference the code sets empty.
                     // "> Path/Child: Type, Type" puts a child (made, or the placeholder of that name, moved
                     // last: the file's order is the hierarchy's, and so the arrows') with these components;
                     // field lines below it set the child's components first, then the root's.
@@ -374,6 +375,13 @@ namespace UnityEngine
                     if (holder == null || type == null) Debug.LogWarning("Prefab field " + name + ": cannot add " + typeName);
                     else if (holder.GetComponent(type) == null) holder.AddComponent(type);
                 }
+            }
+            else if (value == "null")
+            {
+                // "_field = null": a reference the code sets at run time stays empty (no blank child).
+                var blank = field.GetValue(c) as Component;
+                if (blank != null) Engine.DestroyNow(blank.gameObject);
+                field.SetValue(c, null);
             }
             else if (field.FieldType == typeof(string))
                 field.SetValue(c, value.Trim('"'));

@@ -189,9 +189,17 @@ namespace Assets.Scripts.Components
             OpenViewOnSelected("ContextualViews/Subtitles/DownloadSubtitles");
         }
 
+        /// <summary>
+        /// The bonus videos of the selected title: its bonus category on the media server.
+        /// </summary>
         public void ShowYoutubeBonus()
         {
-            OpenViewOnSelected("ContextualViews/Youtube/YoutubeBonus");
+            Button button = SelectedButton;
+            Close();
+            if (button == null)
+                return;
+
+            RenvetecController.Instance.ShowMedia(new Button { Id = button.Id, Type = ButtonType.BonusCategory, Text = button.Text });
         }
 
         public void StartScas()

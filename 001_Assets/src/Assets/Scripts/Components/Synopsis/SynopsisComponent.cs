@@ -1282,6 +1282,8 @@ namespace Assets.Scripts.Components.Synopsis
             }
 
             RefreshTechnicalInfos();
+            // The refresh shows the technical info's subtitles only: add the files beside the media again.
+            StartCoroutine(CheckLocalSubtitles());
             RefreshButton();
 
             // The in-progress flag is cleared before the logos are rebuilt, which releases any

@@ -316,14 +316,14 @@ namespace Assets.Scripts.Components.Synopsis
             if (!RenvetecBusiness.Instance.Settings.SeenStateAuto) yield break;
             if (!RenvetecBusiness.Instance.IsInternetActive) yield break;
 
-            // Compare values
+            // Watched to the end: seen; stopped past 10 %: started.
             if (this.HasBeenFullyWatched(startTime, percent))
             {
-                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Unseen));
+                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Seen));
             }
             else if (percent > 10)
             {
-                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Seen));
+                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Ongoing));
             }
         }
 

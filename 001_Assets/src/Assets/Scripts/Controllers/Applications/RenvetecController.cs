@@ -33,6 +33,7 @@ namespace Assets.Scripts.Controllers.Applications
         private const string DefaultMenuView = "ContextualViews/Menus/Menu";
         private const string ShowcaseMenuView = "ContextualViews/Menus/Showcase";
         private const string SynopsisView = "ContextualViews/Synopsis/Synopsis";
+        private const string VideoPlayerView = "ContextualViews/VideoPlayer/VideoPlayer";
         private const string SettingsView = "ContextualViews/Settings/Settings";
         private const string TaskListView = "ContextualViews/Tasks/TaskList";
         private const string QuestionView = "ContextualViews/PopupWindows/SimpleFlexibleQuestionPopup";
@@ -391,7 +392,11 @@ namespace Assets.Scripts.Controllers.Applications
                 return;
             }
 
-            if (IsMedia(button))
+            if (button.Type == ButtonType.BonusVideo)
+            {
+                StartCoroutine(PlayInApplicationCoroutine(button));
+            }
+            else if (IsMedia(button))
             {
                 StartCoroutine(ShowMediaCoroutine(button, null));
             }
@@ -774,6 +779,31 @@ namespace Assets.Scripts.Controllers.Applications
         #endregion
 
         #region Player
+
+        /// <summary>
+        /// Plays the media of a bonus video (its file or URL) in the application's own player, over
+        /// the menu.
+        /// </summary>
+        private IEnumerator PlayInApplicationCoroutine(Button button)
+        {
+            GetMediaResult mediaResult = null;
+            yield return StartCoroutine(RenvetecClient.GetMedia(button.Id, result => mediaResult = result));
+
+            if (mediaResult == null || mediaResult.Media == null)
+            {
+                NotifierHelper.Show(LocalizationComponent.TranslateText("Messages.ErrorMissingMedia", button.Text), NotificationType.Error);
+                yield break;
+            }
+
+            // Under the root canvas: the player hides the media center's children while it plays.
+            yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<VideoControlComponent>(VideoPlayerView, RootController.Instance.Canvas.gameObject, player =>
+            {
+                if (player != null)
+                {
+                    player.InitVideoAndPlay(mediaResult.Media.Title, mediaResult.Media.Path);
+                }
+            }));
+        }
 
         /// <summary>
         /// Keeps the player awake while a video plays here: a key press every 30 seconds.
