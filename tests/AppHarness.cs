@@ -36,6 +36,8 @@ namespace Tests
             typeof(RenvetecBusiness).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(AuthSequence).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(Assets.Scripts.Controllers.Applications.RenvetecController).GetProperty("Instance").SetValue(null, null);
+            // ... with no player of the network chosen yet ...
+            typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, null);
             // ... and with no video playing (a test may end while one plays).
             Assets.Scripts.Business.Services.StartVideo.StartVideoService.UiMediaPath = null;
             Assets.Scripts.Business.Services.StartVideo.StartVideoService.UnityIsPaused = false;

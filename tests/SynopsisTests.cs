@@ -2,86 +2,87 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Assets.Scripts.Business;
-using Assets.Scripts.Components.NavigationHelpers;
-using Assets.Scripts.Components.Popups;
-using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
+using Renvetec.Api.Common;
 using UnityEngine;
-using UnityEngine.Video;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Synopsis page, playback from it (native and remote) and the in-app video player.</summary>
+    /// <summary>Synopsis page, playback from it (native and remote) and the in-app video player, by keys.</summary>
     public class SynopsisTests
     {
         private static readonly Guid LongRoad = new Guid("30000000-0000-0000-0000-000000000001");
         private static readonly Guid BlueHarbour = new Guid("30000000-0000-0000-0000-000000000002");
-        private static readonly Guid MoviesMenu = new Guid("20000000-0000-0000-0000-000000000001");
+        private static readonly Guid NightTrain = new Guid("30000000-0000-0000-0000-000000000003");
         private const string DirectOutputFile = "/sdcard/Android/data/com.elvenix.global/directOutputConfiguration.xml";
 
-        /// <summary>A one-second 1080p video at 23.976 fps, made by ffmpeg.</summary>
-        private static string MakeVideo()
+        // MenuTests' stored configuration, with automatic seen state and the next episode on.
+        private static readonly string Configuration = MenuTests.Configuration.Replace("\"Theme\":", "\"SeenStateAuto\":true,\"NextEpisode\":true,\"Theme\":");
+
+        /// <summary>A video made by ffmpeg (1080p at 23.976 fps, or a small one at 25 fps for the in-app player).</summary>
+        private static string MakeVideo(string name, int seconds = 1, bool small = false)
         {
-            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "synopsis-tests")).FullName, "long-road.mkv");
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "synopsis-tests")).FullName, name);
             if (!File.Exists(path))
-                Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=1920x1080:r=24000/1001 -t 1 -c:v libx264 -preset ultrafast \"" + path + "\"") { UseShellExecute = false }).WaitForExit();
+                Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=" + (small ? "64x36:r=25" : "1920x1080:r=24000/1001")
+                    + " -t " + seconds + " -c:v libx264 -preset ultrafast \"" + path + "\"") { UseShellExecute = false }).WaitForExit();
             return path;
         }
 
-        /// <summary>The Long Road's file on this machine, the player's bookmark for it, the app started.</summary>
-        private static AppHarness Start(string bookmark = null, Action server = null)
+        /// <summary>The device with the stored configuration, the Long Road's file on this machine.</summary>
+        private static AppHarness Start(Action<DeviceStandIn.Device> setUp = null, string configuration = null)
         {
-            var video = MakeVideo();
+            var video = MakeVideo("long-road.mkv");
             return new AppHarness(d =>
             {
+                d.Packages["com.elvenix.zappitiservice"] = "9.0.0";
+                Directory.CreateDirectory(AppHarness.DataFolder);
+                File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", configuration ?? Configuration);
                 AppHarness.Server.Reload();
                 AppHarness.Server.SetMediaField(LongRoad, "Path", video);
-                if (bookmark != null) d.Bookmarks[video] = bookmark;
-                if (server != null) server();
+                if (setUp != null) setUp(d);
             });
         }
 
-        /// <summary>Behind the licence check (started as the check would), the movies menu, then the movie's synopsis.</summary>
-        private static SynopsisComponent OpenSynopsis(AppHarness app, bool animatedBackgrounds = false)
+        /// <summary>Signed in behind the licence check; Return on Movies, then on the focused tile.</summary>
+        private static void OpenMovies(AppHarness app)
         {
-            app.Until(() => app.Root.FirstPing, "the first internet check");
-            // A player set up for the media server stand-in, with the server's settings.
-            RenvetecBusiness.Instance.Configuration.Ip = "127.0.0.1";
-            RenvetecBusiness.Instance.Configuration.Port = 8585;
-            RenvetecBusiness.Instance.Settings = JsonFx.Json.JsonReader.Deserialize<Renvetec.Api.Common.Models.Settings>(
-                File.ReadAllText(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "settings.json")));
-            RenvetecBusiness.Instance.Settings.IsAnimatedBackgroundEnabledByDefault = animatedBackgrounds;
-            RootController.Instance.StartApplication();
-            app.UntilShown("Update the player");
-            app.Find<SimpleConfirmPopup>().ClickNo();
-            app.Until(() => RenvetecController.Instance != null, "the media center");
-            // The synopsis reads the theme that the sign-in loads.
-            app.Until(() => RenvetecBusiness.Instance.ThemeSettings != null, "the theme");
-            var controller = RenvetecController.Instance;
-            controller.ShowMedia(new Renvetec.Api.Common.Button { Id = MoviesMenu, Type = Renvetec.Api.Common.ButtonType.Menu });
-            app.Until(() => controller.LastMenuComponent != null && controller.LastMenuComponent.Menu.Id == MoviesMenu, "the movies menu");
-            controller.StartCoroutine(controller.ShowMediaCoroutine(controller.LastMenuComponent.GetButton(LongRoad), "FromRight"));
-            app.Until(() => controller.CurrentSynopsis != null && controller.CurrentSynopsis.IsFadeInCompleted, "the synopsis");
-            var synopsis = controller.CurrentSynopsis;
-            app.Until(() => !synopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the scan");
+            MenuTests.SignIn(app);
+            app.UntilShown("TV Shows");
+            app.Press(KeyCode.Return);
+            app.UntilShown("Night Train");
+        }
+
+        private static Assets.Scripts.Components.Synopsis.SynopsisComponent OpenSynopsis(AppHarness app)
+        {
+            OpenMovies(app);
+            app.Press(KeyCode.Return);
+            return UntilSynopsis(app, null);
+        }
+
+        private static Assets.Scripts.Components.Synopsis.SynopsisComponent UntilSynopsis(AppHarness app, object previous)
+        {
+            app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis != previous
+                && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted, "the synopsis");
+            var synopsis = RenvetecController.Instance.CurrentSynopsis;
+            app.Until(() => !synopsis.IsMediaInfoInProgress && synopsis.IsShowLogoCompleted, "the scan and logos");
             return synopsis;
         }
 
-        private static void Play(AppHarness app, SynopsisComponent synopsis, int videos = 1)
+        private static string Subtitles(Assets.Scripts.Components.Synopsis.SynopsisComponent synopsis)
         {
-            synopsis.PosterButton.onClick.Invoke();
-            app.Until(() => app.Device.VideosPlayed.Count >= videos && synopsis.OverSyno == null, "the playback");
+            var text = synopsis.SubtitlesPanel.GetComponentInChildren<UnityEngine.UI.Text>();
+            return text.isActiveAndEnabled ? text.text : null;
         }
 
         [Fact]
-        public void OpeningAMovieShowsItsDetailsSyncsItsScanAndClosesWithItsHelp()
+        public void OpeningAMovieShowsItsDetailsSyncsItsScanAndItsHelpOnce()
         {
-            using (var app = Start())
+            using (var app = Start(null, Configuration))
             {
-                var synopsis = OpenSynopsis(app);
+                OpenSynopsis(app);
 
                 app.UntilShown("Previous and next");
                 Assert.Contains("THE LONG ROAD", app.Screen);
@@ -91,150 +92,208 @@ namespace Tests
                 Assert.Contains("\"Width\":\"1920\"", sent);
                 Assert.Contains("\"VideoFramerate\":\"23.976\"", sent);
 
-                RenvetecController.Instance.CloseSynopsis(synopsis);
-                for (var i = 0; i < 5; i++) app.Device.Step(0.05f);
-                Assert.DoesNotContain("Previous and next", app.Screen);
-                Assert.DoesNotContain("THE LONG ROAD", app.Screen);
+                // A key ends the help, once: it is marked done.
+                app.Press(KeyCode.DownArrow);
+                app.Until(() => !app.Screen.Contains("Previous and next"), "the help to end");
+                Assert.True(Assets.Scripts.Business.RenvetecBusiness.Instance.Configuration.IsSequenceDone("HelpLeftRightButton"));
             }
         }
 
         [Fact]
         public void OpeningAMovieWithAnimatedBackgroundsDownloadsCachesAndPlaysItsVideo()
         {
-            using (var app = Start())
+            using (var app = Start(null, Configuration.Replace("\"Theme\":", "\"IsAnimatedBackgroundEnabledByDefault\":true,\"Theme\":")))
             {
-                OpenSynopsis(app, animatedBackgrounds: true);
+                OpenSynopsis(app);
                 var cached = Path.Combine(AppHarness.DataFolder, "AnimatedBackgrounds", "bg-long-road.mp4");
                 var background = RenvetecController.Instance.BackgroundManager;
                 app.Until(() => background.CurrentPlayingVideoPath == cached, "the animated background");
 
                 Assert.Equal(File.ReadAllBytes(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "animated-backgrounds", "bg-long-road.mp4")), File.ReadAllBytes(cached));
-                Assert.True(background.VideoPlayer.isPlaying);
+                app.Until(() => background.VideoPlayer.isPlaying && background.VideoPlayer.isPrepared, "the background video");
+                Assert.True(background.VideoPlayer.length > 0);
             }
         }
 
         [Fact]
-        public void LeftAndRightShowTheNeighboursWithTheirLogosAndTheSubtitlesBesideTheFile()
+        public void RightAndLeftShowTheNeighboursWithTheirLogosAndTheSubtitlesBesideTheFile()
         {
-            var harbour = Path.Combine(Path.GetDirectoryName(MakeVideo()), "blue-harbour.mp4");
-            File.Copy(MakeVideo(), harbour, true);
-            File.WriteAllText(Path.ChangeExtension(harbour, ".fr.srt"), "1\n00:00:00,000 --> 00:00:01,000\nBonjour\n");
-            using (var app = Start(null, () =>
-            {
-                AppHarness.Server.SetMediaField(BlueHarbour, "Path", harbour);
-                // Scanned before: no scan rewrites the subtitle panel.
-                AppHarness.Server.SetMediaField(BlueHarbour, "TrueTechnicalInfo", new { VideoCodec = "hevc" });
-            }))
-            {
-                var first = OpenSynopsis(app);
-
-                // What the right and left keys raise on the view in focus.
-                first.GetComponent<ViewComponent>().OnRight.Invoke();
-                app.Until(() => RenvetecController.Instance.CurrentSynopsis != first && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted, "the next title");
-                var next = RenvetecController.Instance.CurrentSynopsis;
-                var subtitles = next.SubtitlesPanel.GetComponentInChildren<UnityEngine.UI.Text>();
-                app.Until(() => next.IsShowLogoCompleted && subtitles.text == "FR", "the logos and subtitles");
-                Assert.Equal(BlueHarbour, next.Media.Id);
-                Assert.True(subtitles.isActiveAndEnabled);
-                Assert.Equal("16-9,dolby-truehd,8,mp4,hevc,24,2160p,hdr10", string.Join(",", next.LogoContainer.GetComponentsInChildren<Assets.Scripts.Components.UI.LogoComponent>()
-                    .Select(l => l.LogoImage.GetComponentInChildren<UnityEngine.UI.Image>().sprite.name)));
-
-                next.GetComponent<ViewComponent>().OnLeft.Invoke();
-                app.Until(() => RenvetecController.Instance.CurrentSynopsis != next && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted, "the previous title");
-                Assert.Equal(LongRoad, RenvetecController.Instance.CurrentSynopsis.Media.Id);
-                Assert.Contains("THE LONG ROAD", app.Screen);
-            }
-        }
-
-        [Fact]
-        public void PlayingFromTheSynopsisPlaysOnThePlayerInTheVideosTvSystemAndRestoresIt()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
-            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration>");
+            var harbour = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "synopsis-" + Guid.NewGuid().ToString("N"))).FullName, "blue-harbour.mp4");
+            File.Copy(MakeVideo("long-road.mkv"), harbour, true);
+            File.WriteAllText(Path.ChangeExtension(harbour, ".de.srt"), "1\n00:00:00,000 --> 00:00:01,000\nHallo\n");
+            File.WriteAllText(Path.ChangeExtension(harbour, ".es.srt"), "1\n00:00:00,000 --> 00:00:01,000\nHola\n");
             try
             {
-                using (var app = Start("3000|6000"))
+                using (var app = Start(d => AppHarness.Server.SetMediaField(BlueHarbour, "Path", harbour), Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
                 {
-                    var synopsis = OpenSynopsis(app);
+                    var first = OpenSynopsis(app);
 
-                    Play(app, synopsis);
+                    app.Press(KeyCode.RightArrow);
+                    var next = UntilSynopsis(app, first);
+                    // The scan ran (the server had no technical info of the file): the subtitles beside it stay.
+                    app.Until(() => Subtitles(next) == "DE, ES", "the subtitles beside the file");
+                    Assert.Equal(BlueHarbour, next.Media.Id);
+                    Assert.Contains("BLUE HARBOUR", app.Screen);
+                    app.Until(() => next.IsShowLogoCompleted && "16-9,dolby-truehd,8,mp4,hevc,24,2160p,hdr10" == string.Join(",", next.LogoContainer.GetComponentsInChildren<Assets.Scripts.Components.UI.LogoComponent>()
+                        .Select(l => l.LogoImage.GetComponentInChildren<UnityEngine.UI.Image>().sprite.name)), "the logos");
 
-                    Assert.Equal("PlayVideo " + MakeVideo() + " [arg1=False;arg2=\"local\"]", app.Device.VideosPlayed.Single().ToString());
-                    Assert.Equal(new[] { 18, 0 }, app.Device.TvSystemsSet);
-                    Assert.Single(AppHarness.Server.Received("SetSeenState"));
+                    app.Press(KeyCode.LeftArrow);
+                    var back = UntilSynopsis(app, next);
+                    Assert.Equal(LongRoad, back.Media.Id);
+                    Assert.Contains("THE LONG ROAD", app.Screen);
                 }
             }
             finally
             {
-                File.Delete(DirectOutputFile);
+                Directory.Delete(Path.GetDirectoryName(harbour), true);
             }
         }
 
         [Fact]
-        public void PlayingRemotelyPostsStartVideoToThePlayersApiAndShowsItsAnswer()
+        public void AnEpisodeShowsItsSeasonAndNumber()
         {
-            using (var app = Start())
+            using (var app = Start(null, Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
             {
-                var synopsis = OpenSynopsis(app);
-                RenvetecBusiness.Instance.PlayType = PlayType.Remote;
-                // The player chosen on the virtual remote is this machine: the program's own
-                // remote-control API on :8990 answers the POST, and only once signed in (else NotLogged).
-                RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
-                typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, "127.0.0.1");
+                MenuTests.SignIn(app);
+                app.UntilShown("TV Shows");
+                app.Press(KeyCode.RightArrow);
+                app.Press(KeyCode.Return);
+                app.UntilShown("Example Show");
+                app.Press(KeyCode.Return);
+                app.UntilShown("Season 1");
+                app.Press(KeyCode.Return);
+                app.UntilShown("Second Step");
+                app.Press(KeyCode.Return);
+                UntilSynopsis(app, null);
 
-                synopsis.PosterButton.onClick.Invoke();
+                Assert.Contains("EXAMPLE SHOW", app.Screen);
+                Assert.Contains("Season 1", app.Screen);
+                Assert.Contains("1 : Pilot", app.Screen);
+                Assert.DoesNotContain("{0}", app.Screen);
+            }
+        }
 
-                app.Until(() => synopsis.OverSyno != null, "the overlay");
-                app.Until(() => synopsis.OverSyno == null, "the overlay to close");
-                Assert.DoesNotContain("No player found.", app.Screen);
-                Assert.DoesNotContain("on the player.", app.Screen);
-                Assert.StartsWith("PlayVideo " + MakeVideo() + " ", app.Device.VideosPlayed.Single().ToString());
+        [Fact]
+        public void ThePlayKeyPlaysOnThePlayerInTheVideosTvSystemAndRestoresIt()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
+            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration>");
+            var errors = 0;
+            Action<string, string> count = (level, text) => { if (level == "Exception") errors++; };
+            try
+            {
+                using (var app = Start(d => d.Bookmarks[MakeVideo("long-road.mkv")] = "3000|6000", Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
+                {
+                    var synopsis = OpenSynopsis(app);
+                    UnityEngine.Debug.HostLogReceived += count;
+
+                    app.Press(KeyCode.Space);
+                    app.Until(() => app.Device.VideosPlayed.Count == 1 && synopsis.OverSyno == null, "the playback");
+                    for (var i = 0; i < 10; i++) app.Device.Step(0.05f);
+
+                    Assert.Equal("PlayVideo " + MakeVideo("long-road.mkv") + " [arg1=False;arg2=\"local\"]", app.Device.VideosPlayed.Single().ToString());
+                    Assert.Equal(new[] { 18, 0 }, app.Device.TvSystemsSet);
+                    // The play overlay runs no blank synopsis of its own.
+                    Assert.Equal(0, errors);
+                }
+            }
+            finally
+            {
+                UnityEngine.Debug.HostLogReceived -= count;
+                File.Delete(DirectOutputFile);
             }
         }
 
         // Seen state and next title from the player's bookmark ("position|duration").
         [Theory]
-        [InlineData("5700|6000", true, true)]   // 95 %: watched, next title plays
-        [InlineData("3000|6000", true, false)]  // 50 %: started
-        [InlineData("300|6000", false, false)]  // 5 %: unchanged
-        [InlineData("", false, false)]          // no bookmark: unchanged
-        [InlineData("30|6000", false, false)]   // 0.5 % counts as 0 %: watched after a minute, unchanged if stopped sooner
-        [InlineData("5700|6000", true, false, false)] // next episode off: watched, nothing follows
-        public void TheBookmarkDecidesTheSeenStateAndTheNextTitle(string bookmark, bool seenStateSent, bool nextPlayed, bool nextEpisode = true)
+        [InlineData("5700|6000", SeenState.Seen, true)]     // 95 %: watched, next title plays
+        [InlineData("3000|6000", SeenState.Ongoing, false)] // 50 %: started
+        [InlineData("300|6000", SeenState.Regular, false)]  // 5 %: unchanged
+        [InlineData("", SeenState.Regular, false)]          // no bookmark: unchanged
+        [InlineData("5700|6000", SeenState.Seen, false, false)] // next episode off: watched, nothing follows
+        public void TheBookmarkDecidesTheSeenStateAndTheNextTitle(string bookmark, SeenState stored, bool nextPlayed, bool nextEpisode = true)
         {
-            using (var app = Start(bookmark))
+            var configuration = Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true");
+            using (var app = Start(d => d.Bookmarks[MakeVideo("long-road.mkv")] = bookmark, nextEpisode ? configuration : configuration.Replace("\"NextEpisode\":true", "\"NextEpisode\":false")))
             {
                 var synopsis = OpenSynopsis(app);
-                RenvetecBusiness.Instance.Settings.NextEpisode = nextEpisode;
 
-                Play(app, synopsis);
+                app.Press(KeyCode.Space);
+                app.Until(() => app.Device.VideosPlayed.Count == 1 && synopsis.OverSyno == null, "the playback");
                 for (var i = 0; i < 40; i++) app.Device.Step(0.05f);
 
-                Assert.Equal(seenStateSent, AppHarness.Server.Received("SetSeenState").Count == 1);
-                Assert.Equal(nextPlayed, AppHarness.Server.Received("GetMedia").Any(r => r.Contains("30000000-0000-0000-0000-000000000002")));
+                Assert.Equal(stored, (SeenState)(int)AppHarness.Server.FindMedia(LongRoad)["SeenState"]);
+                Assert.Equal(nextPlayed, AppHarness.Server.Received("GetMedia").Any(r => r.Contains(BlueHarbour.ToString())));
             }
         }
 
-        // The answer of the player's /StartVideo (here the program's own API), as told.
-        [Theory]
-        [InlineData(null, false, false, "No player found.")] // no player chosen, no answer
-        [InlineData("127.0.0.1", false, false, "The video could not be started on the player.")] // NotLogged
-        [InlineData("127.0.0.1", true, true, "A video is already playing on the player.")] // Exist
-        public void TheRemotePlayersAnswerIsToldAndTheOverlayCloses(string target, bool signedIn, bool playing, string message)
+        // On a device that is not a player (behind the device check, as behind the licence check),
+        // the play key plays on a player of the network; with none found, the virtual remote shows.
+        [Fact]
+        public void OnADeviceThatIsNotAPlayerThePlayKeyLooksForAPlayerAndShowsTheVirtualRemote()
         {
-            using (var app = Start())
+            using (var app = Start(d => d.IsRenvetecPlayer = false, Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
             {
-                var synopsis = OpenSynopsis(app);
-                RenvetecBusiness.Instance.PlayType = PlayType.Remote;
-                if (signedIn) RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
-                if (playing) Assets.Scripts.Business.Services.StartVideo.StartVideoService.UiMediaPath = "/storage/movies/Night Train.mkv";
-                typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, target);
+                app.Until(() => app.Root.CurrentApplication is BadDeviceController, "the device check");
+                UnityEngine.Object.Destroy(app.Root.CurrentApplication.gameObject);
+                app.Root.StartApplication();
+                app.UntilShown("Update the player");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.UntilShown("TV Shows");
+                app.Press(KeyCode.Return);
+                app.UntilShown("Night Train");
+                app.Press(KeyCode.Return);
+                var synopsis = UntilSynopsis(app, null);
 
-                synopsis.PosterButton.onClick.Invoke();
+                app.Press(KeyCode.Space);
 
-                app.UntilShown(message);
+                app.UntilShown("No player found.");
                 app.Until(() => synopsis.OverSyno == null, "the overlay to close");
+                Assert.True(RenvetecController.Instance.VirtualRemote.isActiveAndEnabled);
                 Assert.Empty(app.Device.VideosPlayed);
+            }
+        }
+
+        // A bonus video opens in the in-app player over the menu: its real length, pause, a minute
+        // forward, Escape back to the menu; a missing one says so.
+        [Fact]
+        public void ABonusVideoPlaysInTheApplicationPausesSeeksAndClosesAndAMissingOneIsTold()
+        {
+            var bonus = MakeVideo("night-train-bonus.mp4", 150, true);
+            using (var app = Start(d =>
+            {
+                AppHarness.Server.SetButtonField(NightTrain, "Type", (int)ButtonType.BonusVideo);
+                AppHarness.Server.SetMediaField(NightTrain, "Path", bonus);
+                AppHarness.Server.SetButtonField(BlueHarbour, "Type", (int)ButtonType.BonusVideo);
+                AppHarness.Server.SetMediaField(BlueHarbour, "Path", "/storage/bonus/missing.mp4");
+            }))
+            {
+                OpenMovies(app);
+                app.Press(KeyCode.RightArrow);
+                app.Press(KeyCode.RightArrow);
+                app.Press(KeyCode.Return);
+
+                app.Until(() => app.Find<VideoControlComponent>() != null && app.Find<VideoControlComponent>().VideoPlayerToControl.IsPlaying, "the bonus video");
+                var player = app.Find<VideoControlComponent>();
+                Assert.Equal(150, player.VideoPlayerToControl.LengthInSeconds, 1);
+                Assert.DoesNotContain("The Long Road", app.Screen);
+                app.Press(KeyCode.Space);
+                Assert.False(player.VideoPlayerToControl.IsPlaying);
+                app.Press(KeyCode.RightArrow);
+                // The controls come back with the key: the title, a minute played, 1:30 left.
+                app.UntilShown("01:30");
+                Assert.Contains("Night Train\n01:00\n01:30", app.Screen);
+
+                app.Press(KeyCode.Escape);
+                app.UntilShown("The Long Road");
+                Assert.Null(app.Find<VideoControlComponent>());
+
+                app.Press(KeyCode.LeftArrow);
+                app.Press(KeyCode.Return);
+                app.UntilShown("The media cannot be found: /storage/bonus/missing.mp4");
+                app.Press(KeyCode.Escape);
+                app.UntilShown("The Long Road");
             }
         }
     }

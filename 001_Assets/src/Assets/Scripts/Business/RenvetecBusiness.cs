@@ -65,8 +65,9 @@ namespace Assets.Scripts.Business
 
         /// <summary>
         /// Starts a new session of the media center: the theme of the previous session and the
-        /// typed log-in are dropped, and playback goes back to native. The configuration, the
-        /// settings, the licence and the internet state are kept.
+        /// typed log-in are dropped, and playback goes back to native on a player, or to a player of
+        /// the network on any other device. The configuration, the settings, the licence and the
+        /// internet state are kept.
         /// </summary>
         public static void Reset()
         {
@@ -76,7 +77,7 @@ namespace Assets.Scripts.Business
             _instance.ThemeSettings = null;
             _instance.LastTypedEmail = null;
             _instance.LastTypedPassword = null;
-            _instance.PlayType = PlayType.Natif;
+            _instance.PlayType = new RenvetecPluginFirmwareBridge().IsRenvetecPlayer() ? PlayType.Natif : PlayType.Remote;
         }
 
         #region Configuration and settings

@@ -2,6 +2,7 @@ namespace Assets.Scripts.Components.Synopsis
 {
     using Assets.Scripts.API;
     using Assets.Scripts.Business;
+    using Assets.Scripts.Business.NetworkAnalyses;
     using Assets.Scripts.Controllers;
     using Assets.Scripts.Controllers.Applications;
     using Assets.Scripts.Components.NavigationHelpers;
@@ -118,10 +119,23 @@ namespace Assets.Scripts.Components.Synopsis
 
         private IEnumerator PlayRemote()
         {
-            // With no remote target set, startVideoResult stays null and the user is told no
-            // player was found.
+            // With no remote target set, the first player answering on the network becomes the
+            // target (as the shares list them); with none, startVideoResult stays null and the user
+            // is told no player was found.
             AbstractPlayerHelper playerHelper = PlayerHelperFactory.Create();
             StartVideoExResult startVideoResult = null;
+
+            if (string.IsNullOrEmpty(RenvetecRemoteControlClient.Target))
+            {
+                var network = new ZmcNetworkAnalyse();
+                network.StartBroadcast();
+                yield return new WaitForSeconds(3);
+                var player = network.PlayerDiscovered.FirstOrDefault();
+                if (player != null)
+                {
+                    RenvetecRemoteControlClient.Target = new System.Net.IPAddress(player.Ip).ToString();
+                }
+            }
 
             if (!string.IsNullOrEmpty(RenvetecRemoteControlClient.Target))
             {
