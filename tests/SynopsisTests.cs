@@ -110,8 +110,9 @@ namespace Tests
                 app.Until(() => background.CurrentPlayingVideoPath == cached, "the animated background");
 
                 Assert.Equal(File.ReadAllBytes(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "animated-backgrounds", "bg-long-road.mp4")), File.ReadAllBytes(cached));
-                app.Until(() => background.VideoPlayer.isPlaying && background.VideoPlayer.isPrepared, "the background video");
-                Assert.True(background.VideoPlayer.length > 0);
+                // Played with the file's own length (one second): playing still, or played to its end.
+                app.Until(() => background.VideoPlayer.isPrepared && (background.VideoPlayer.isPlaying || background.VideoPlayer.frame > 0), "the background video");
+                Assert.Equal(1.0, background.VideoPlayer.length, 2);
             }
         }
 
