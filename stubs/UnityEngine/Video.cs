@@ -39,7 +39,6 @@ namespace UnityEngine.Video
         [NonSerialized] private float _volume = 1f;
 
         public event EventHandler seekCompleted;
-        public event EventHandler prepareCompleted;
         public event ErrorEventHandler errorReceived;
 
         public bool playOnAwake { get; set; } = true;
@@ -117,8 +116,6 @@ namespace UnityEngine.Video
                 _frameRate = probe.FrameRate;
                 _audioTracks = probe.AudioTracks;
                 _prepared = true;
-                var h = prepareCompleted;
-                if (h != null) h(this);
                 return;
             }
             if (_seekPending)
