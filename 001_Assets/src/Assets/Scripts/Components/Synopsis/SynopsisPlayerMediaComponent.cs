@@ -2,6 +2,7 @@ namespace Assets.Scripts.Components.Synopsis
 {
     using Assets.Scripts.API;
     using Assets.Scripts.Business;
+    using Assets.Scripts.Business.NetworkAnalyses;
     using Assets.Scripts.Controllers;
     using Assets.Scripts.Controllers.Applications;
     using Assets.Scripts.Components.NavigationHelpers;
@@ -118,10 +119,23 @@ namespace Assets.Scripts.Components.Synopsis
 
         private IEnumerator PlayRemote()
         {
-            // With no remote target set, startVideoResult stays null and the user is told no
-            // player was found.
+            // With no remote target set, the first player answering on the network becomes the
+            // target (as the shares list them); with none, startVideoResult stays null and the user
+            // is told no player was found.
             AbstractPlayerHelper playerHelper = PlayerHelperFactory.Create();
             StartVideoExResult startVideoResult = null;
+
+            if (string.IsNullOrEmpty(RenvetecRemoteControlClient.Target))
+            {
+                var network = new ZmcNetworkAnalyse();
+                network.StartBroadcast();
+                yield return new WaitForSeconds(3);
+                var player = network.PlayerDiscovered.FirstOrDefault();
+                if (player != null)
+                {
+                    RenvetecRemoteControlClient.Target = new System.Net.IPAddress(player.Ip).ToString();
+                }
+            }
 
             if (!string.IsNullOrEmpty(RenvetecRemoteControlClient.Target))
             {
@@ -316,14 +330,14 @@ namespace Assets.Scripts.Components.Synopsis
             if (!RenvetecBusiness.Instance.Settings.SeenStateAuto) yield break;
             if (!RenvetecBusiness.Instance.IsInternetActive) yield break;
 
-            // Compare values
+            // Watched to the end: seen; stopped past 10 %: started.
             if (this.HasBeenFullyWatched(startTime, percent))
             {
-                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Unseen));
+                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Seen));
             }
             else if (percent > 10)
             {
-                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Seen));
+                yield return this.StartCoroutine(RenvetecController.Instance.ChangeSeenStateCoroutine(LastVideoPlayedInfo.VideoButton, SeenState.Ongoing));
             }
         }
 
