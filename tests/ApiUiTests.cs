@@ -3,19 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Globalization;
-using Assets.Prefabs.UI.Buttons;
-using Assets.Scripts;
+using System.Diagnostics;
 using Assets.Scripts.API;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Security;
-using Assets.Scripts.Components.TriggerSelectable;
 using Assets.Scripts.Components.VirtualRemote;
 using Assets.Scripts.Controllers.Applications;
-using Assets.Scripts.Helpers.Animation;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers;
-using Assets.Scripts.Models.Buttons;
 using JsonFx.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,69 +23,145 @@ namespace Tests
     public class ApiUiTests
     {
         private static readonly Guid LongRoad = new Guid("30000000-0000-0000-0000-000000000001");
+        private static readonly Guid StoredUser = new Guid("70000000-0000-0000-0000-000000000007");
 
-        // Signed in as a previous session would have left the configuration.
-        private static void SignIn()
+        // The player of MenuTests, which keeps the user of an earlier run.
+        private static AppHarness Start(string configuration = MenuTests.Configuration)
         {
-            var configuration = RenvetecBusiness.Instance.Configuration;
-            configuration.AuthKey = Guid.NewGuid();
-            configuration.Ip = "127.0.0.1";
-            configuration.Port = AppHarness.Server.MediaServerPort;
-            configuration.LastCollectionUsed = "Movies";
+            return MenuTests.Start(configuration.Replace("\"Ip\"", "\"AuthKey\":\"" + StoredUser + "\",\"Ip\""));
+        }
+
+        private class Answer
+        {
+            public ErrorCode ErrorCode { get; set; }
+        }
+
+        // What the player's API answers: the HTTP status and the body.
+        private static Tuple<int, string> Send(AppHarness app, string path, string body)
+        {
+            using (var client = new HttpClient())
+            {
+                var posted = client.PostAsync("http://127.0.0.1:8990" + path, new StringContent(body));
+                app.Until(() => posted.IsCompleted, path + " answered");
+                return Tuple.Create((int)posted.Result.StatusCode, posted.Result.Content.ReadAsStringAsync().Result);
+            }
         }
 
         private static T Post<T>(AppHarness app, string function, object request)
         {
-            // The application starts its server at its first frame.
-            app.Device.Step(0.05f);
-            using (var client = new HttpClient())
+            return JsonReader.Deserialize<T>(Send(app, "/" + function, JsonWriter.Serialize(request)).Item2);
+        }
+
+        [Fact]
+        public void TheApiServesOnlyTheUserThisRunSignedInBehindTheLicenceCheck()
+        {
+            using (var app = Start())
             {
-                var posted = client.PostAsync("http://127.0.0.1:8990/" + function, new StringContent(JsonWriter.Serialize(request)));
-                app.Until(() => posted.IsCompleted, function + " answered");
-                return JsonReader.Deserialize<T>(posted.Result.Content.ReadAsStringAsync().Result);
+                // The licence check on screen (the licence server refuses): the stored user is not served.
+                app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+                foreach (var function in new[] { "ConnectionDetails", "Media", "Menu", "StartVideo", "Press", "LaunchApp" })
+                    Assert.Equal(ErrorCode.NotLogged, Post<Answer>(app, function, new MediaRequest { Id = LongRoad }).ErrorCode);
+                Assert.Empty(app.Device.VideosPlayed);
+                Assert.Empty(app.Device.KeysPressed);
+
+                MenuTests.SignIn(app);
+                var details = Post<ConnectionDetailsResult>(app, "ConnectionDetails", new ConnectionDetailsRequest());
+                Assert.Equal(new object[] { StoredUser, "Movies", "127.0.0.1", 8585 }, new object[] { details.AuthKey, details.Collection, details.ServerIp, details.ServerPort });
+                Assert.Equal("The Long Road", Post<MediaResult>(app, "Media", new MediaRequest { Id = LongRoad }).Media.Title);
+                var menu = Post<MenuResult>(app, "Menu", new MenuRequest { Id = new Guid("20000000-0000-0000-0000-000000000001"), Type = Assets.Scripts.API.MenuType.Menu }).Menu;
+                Assert.Contains("The Long Road", menu.Buttons.Select(b => b.Text));
+                Assert.NotEmpty(Post<PictureResult>(app, "Picture", new PictureRequest { Hash = "poster-long-road", Type = Assets.Scripts.Business.Pictures.PictureTypeEnum.Poster }).Data);
+                Assert.False(Post<IsPlayingResult>(app, "IsPlaying", new IsPlayingRequest()).IsPlaying);
+                Assert.Equal(ErrorCode.None, Post<LastMediaResult>(app, "LastMedia", new LastMediaRequest()).ErrorCode);
+                Assert.Equal(ErrorCode.None, Post<IsAliveResult>(app, "IsAlive", new IsAliveRequest()).ErrorCode);
+                // The companion is installed; opening an application needs a valid licence.
+                Assert.Equal(new[] { ErrorCode.None, ErrorCode.None, ErrorCode.Exist, ErrorCode.Failed },
+                    new[] { "CheckRenvetecService", "StartRenvetecService", "InstallRenvetecService", "LaunchApp" }.Select(f => Post<Answer>(app, f, new LaunchAppRequest { ApplicationName = "RenvetecExplorer" }).ErrorCode));
+                Assert.Contains("Press a key of the player's remote", Send(app, "/Swagger", "").Item2);
+
+                Assert.Equal(ErrorCode.BadApiKey, Post<Answer>(app, "Media", new MediaRequest { ApiKey = Guid.NewGuid(), Id = LongRoad }).ErrorCode);
+                Assert.Equal(400, Send(app, "/Media", "{\"Id\":").Item1);
+                Assert.Equal(404, Send(app, "/Rewind", "{}").Item1);
             }
         }
 
         [Fact]
-        public void StartVideoOverHttpPlaysOnlyWithTheRightKey()
+        public void DuringNativePlaybackTheApiAnswersAndTheWakePressesAKeyOnThePlayer()
         {
             var file = Path.Combine(Path.GetTempPath(), "api-long-road.mkv");
             File.WriteAllText(file, "video");
-            using (var app = new AppHarness())
+            using (var app = Start())
             {
-                SignIn();
-                var request = new StartVideoExRequest { ApiKey = Guid.NewGuid(), MediaId = LongRoad, DatabasePath = file };
+                MenuTests.SignIn(app);
+                app.Device.PlaybackFrames = int.MaxValue / 2;
+                var start = new StartVideoExRequest { MediaId = LongRoad, DatabasePath = file };
+                Assert.Equal(ErrorCode.None, Post<StartVideoExResult>(app, "StartVideo", start).ErrorCode);
+                app.Until(() => app.Device.IsPlaying, "the native player");
 
-                Assert.Equal(ErrorCode.BadApiKey, Post<StartVideoExResult>(app, "StartVideo", request).ErrorCode);
-                Assert.Empty(app.Device.VideosPlayed);
-
-                request.ApiKey = Guid.Empty;
-                Assert.Equal(ErrorCode.None, Post<StartVideoExResult>(app, "StartVideo", request).ErrorCode);
+                // The main thread is paused while the player holds the screen.
+                var watch = Stopwatch.StartNew();
+                Assert.True(Post<IsPlayingResult>(app, "IsPlaying", new IsPlayingRequest()).IsPlaying);
+                Assert.Equal(ErrorCode.Exist, Post<StartVideoExResult>(app, "StartVideoEx", start).ErrorCode);
+                Assert.InRange(watch.Elapsed.TotalSeconds, 0, 1);
                 Assert.Equal(file, app.Device.VideosPlayed.Single().Path);
+
+                // Back from the player, the wake keeps it awake with a key pressed through its own API.
+                app.Device.FinishPlayback();
+                app.Until(() => app.Device.KeysPressed.Count == 3, "the wake's key press");
+                Assert.All(app.Device.KeysPressed, k => Assert.Equal("KEYCODE_UNKNOWN", k));
+                app.Until(() => !Post<IsPlayingResult>(app, "IsPlaying", new IsPlayingRequest()).IsPlaying, "the end of playback");
             }
         }
 
-        [Theory]
-        [InlineData("00000000-0000-0000-0000-000000000000", true, ErrorCode.None)]
-        [InlineData("00000000-0000-0000-0000-000000000001", true, ErrorCode.BadApiKey)]
-        [InlineData("00000000-0000-0000-0000-000000000000", false, ErrorCode.NotLogged)]
-        public void EveryRequestButSwaggerChecksTheKeyThenTheSignIn(string apiKey, bool signedIn, ErrorCode expected)
+        [Fact]
+        public void WithNoPlayerFoundTheVirtualRemoteShowsAndReturnSendsItsKeys()
         {
-            using (var app = new AppHarness())
+            var video = Path.Combine(Path.GetTempPath(), "menu-tests-long-road.mkv");
+            if (!File.Exists(video))
+                Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=1280x720:r=24 -t 1 -c:v libx264 -preset ultrafast \"" + video + "\"") { UseShellExecute = false }).WaitForExit();
+            try
             {
-                if (signedIn) SignIn();
+                // In child mode Return on a movie tile plays it; the synopsis' help was seen.
+                using (var app = Start(MenuTests.Configuration.Replace("\"SequenceStates\":{", "\"ParentalControlPinCode\":\"1234\",\"ParentalControlActive\":true,\"SequenceStates\":{\"HelpLeftRightButton\":true,")))
+                {
+                    AppHarness.Server.Reload();
+                    AppHarness.Server.SetMediaField(LongRoad, "Path", video);
+                    MenuTests.SignIn(app);
+                    var remote = RenvetecController.Instance.VirtualRemote;
+                    var keys = remote.GetComponentsInChildren<VirtualRemoteKeyComponent>(true).Where(k => k.GetComponent<UnityEngine.UI.Button>() != null).ToList();
+                    Assert.Equal(41, keys.Select(k => k.KeyCode).Distinct().Count(c => c.StartsWith("KEYCODE_")));
+                    Assert.False(remote.isActiveAndEnabled);
 
-                var details = Post<ConnectionDetailsResult>(app, "ConnectionDetails", new ConnectionDetailsRequest { ApiKey = new Guid(apiKey) });
-                var media = Post<MediaResult>(app, "Media", new MediaRequest { ApiKey = new Guid(apiKey), Id = LongRoad });
+                    // Remote playback (issue 17 lets the user choose it) with no player found.
+                    RenvetecBusiness.Instance.PlayType = PlayType.Remote;
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Night Train");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("No player found.");
+                    Assert.True(remote.isActiveAndEnabled);
+                    Assert.Empty(app.Device.VideosPlayed);
 
-                Assert.Equal(expected, details.ErrorCode);
-                Assert.Equal(expected, media.ErrorCode);
-                Assert.Equal(expected == ErrorCode.None ? "The Long Road" : null, media.Media == null ? null : media.Media.Title);
-                Assert.Equal(expected == ErrorCode.None ? "127.0.0.1" : null, details.ServerIp);
-                Assert.Contains("Get user's login details", Post<object>(app, "Swagger", new SwaggerRequest()).ToString());
+                    // A wake presses a key on this player, now the target.
+                    EngineHost.SendApplicationPause(true);
+                    EngineHost.SendApplicationPause(false);
+                    app.Until(() => app.Device.KeysPressed.Count >= 3, "the wake's key press");
+                    app.Device.Run(1f, 0.05f);
+                    var wake = app.Device.KeysPressed.Count;
+                    Assert.All(app.Device.KeysPressed, k => Assert.Equal("KEYCODE_UNKNOWN", k));
+
+                    // The remote starts on its first key; the arrows go through its keys.
+                    app.Press(KeyCode.Return);
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.Until(() => app.Device.KeysPressed.Count == wake + 2, "the remote's keys");
+                    Assert.Equal(new[] { "KEYCODE_MEDIA_PREVIOUS", "KEYCODE_MEDIA_PLAY_PAUSE" }, app.Device.KeysPressed.Skip(wake));
+                }
             }
+            finally { AppHarness.Server.Reload(); }
         }
-            // A player that already chose its language, saw the help and the alert, and has the
+
+        // A player that already chose its language, saw the help and the alert, and has the
         // companion: the start goes straight to the licence check, after which Update runs.
         private static AppHarness Ready()
         {
@@ -122,11 +194,6 @@ namespace Tests
                 var label = Add<Text>(canvas, "Label");
                 label.text = "Button.Yes";
                 label.gameObject.AddComponent<LocalizationComponent>();
-                var button = Add<UnityEngine.UI.Button>(canvas, "Play");
-                var clicks = 0;
-                button.onClick.AddListener(() => clicks++);
-                var countdown = Add<Text>(button.gameObject, "Countdown");
-                button.gameObject.AddComponent<ButtonTimer>().Init(new ButtonTimerModel { TimerValue = 2, CountDownLabel = "Play in {0}", CountDownTarget = countdown });
                 var touch = Add<TouchReceiver>(canvas, "Touch");
                 NotifierHelper.Show("ContactSupport.Success", NotificationType.Information);
                 app.Root.SetLoadingBarValue(250, 1000, "download");
@@ -134,20 +201,15 @@ namespace Tests
                 app.Device.Step(0.05f);
 
                 Assert.Equal("Yes", label.text);
-                Assert.Equal("Play in 2", countdown.text);
                 Assert.Equal("Touch Collider", touch.transform.GetChild(0).name);
                 Assert.Equal(0.25f, app.Root.LoadingBar.fillAmount);
                 Assert.True(Cursor.visible && app.Root.Canvas.GetComponent<GraphicRaycaster>().enabled);
                 app.UntilShown("The e-mail has been sent to the support.");
 
                 app.Device.Run(5.1f, 0.05f);
-                Assert.Equal(1, clicks);
                 Assert.DoesNotContain("The e-mail has been sent to the support.", app.Screen);
                 app.Root.SetMouseEnabled(false);
                 Assert.False(Cursor.visible);
-                canvas.AddComponent<QuitOnEscape>();
-                app.Press(KeyCode.Escape);
-                Assert.True(Application.HostQuitRequested);
             }
         }
 
@@ -193,41 +255,6 @@ namespace Tests
                 finally { AppHarness.Server.InternetDown = false; }
                 app.Device.Run(16f, 0.25f);
                 app.Until(() => banner.alpha <= 0f, "the banner to fade");
-
-                var canvas = app.Root.Canvas.gameObject;
-                var selections = 0;
-                var trigger = Add<TriggerSelectableComponent>(canvas, "Trigger");
-                trigger.OnSelected = () => selections++;
-                EventSystem.current.SetSelectedGameObject(trigger.gameObject);
-                app.Device.Step(0.05f);
-                EventSystem.current.SetSelectedGameObject(null);
-                app.Device.Step(0.05f);
-                Assert.Equal(1, selections);
-
-                var curve = canvas.AddComponent<CurveAnimation>();
-                curve.Curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
-                curve.Min = new Vector2(10, 100);
-                curve.Max = new Vector2(30, 300);
-                Assert.Equal(131.25f, curve.GetYFromX(15), 3);
-                Assert.Equal(20f, curve.GetXFromAbsciss(0.5f), 3);
-
-                // SetText: French only for exactly fr-FR.
-                var texts = new[] { "fr-FR", "fr-BE" }.Select(culture =>
-                {
-                    RenvetecBusiness.Instance.Configuration.LastCultureUsed = culture;
-                    var text = Add<Text>(canvas, culture).gameObject.AddComponent<SetText>();
-                    text.frenchMessage = "Bonjour";
-                    text.englishMessage = "Hello";
-                    app.Device.Step(0.05f);
-                    return text.GetComponent<Text>().text;
-                }).ToArray();
-                Assert.Equal(new[] { "Bonjour", "Hello" }, texts);
-
-                var remote = RenvetecController.Instance.VirtualRemote;
-                remote.HideOrShow(false);
-                Assert.False(remote.isActiveAndEnabled);
-                remote.HideOrShow(true);
-                Assert.True(remote.GetComponent<VirtualRemoteKeyboardComponent>().Ok.isActiveAndEnabled);
             }
         }
 

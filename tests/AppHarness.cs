@@ -39,6 +39,8 @@ namespace Tests
             // ... and with no video playing (a test may end while one plays).
             Assets.Scripts.Business.Services.StartVideo.StartVideoService.UiMediaPath = null;
             Assets.Scripts.Business.Services.StartVideo.StartVideoService.UnityIsPaused = false;
+            // ... and with no player chosen for the remote.
+            typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, null);
             // The folders stay: the application creates them once per process.
             if (Directory.Exists(DataFolder))
                 foreach (var file in Directory.GetFiles(DataFolder, "*", SearchOption.AllDirectories))

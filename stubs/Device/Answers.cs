@@ -121,6 +121,7 @@ namespace DeviceStandIn
                 case "VideoPlaylist": Played(c, S(c, 2)); r = true; return true;
                 case "GetBookmark": r = Bookmark(S(c, 0)); return true;
                 case "MountIso": lock (_lock) IsosMounted.Add(S(c, 0)); return true;
+                case "PressKey": lock (_lock) for (var i = 0; i < Convert.ToInt32(c.Args[1]); i++) KeysPressed.Add(S(c, 0)); return true;
                 case "SetIsPlaying":
                 case "UMountIso":
                 case "SetRepeatMusicMode":

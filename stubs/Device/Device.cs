@@ -103,6 +103,8 @@ namespace DeviceStandIn
         public readonly List<PlayedVideo> VideosPlayed = new List<PlayedVideo>();
         public readonly List<int> TvSystemsSet = new List<int>();
         public readonly List<string> UrlsOpened = new List<string>();
+        /// <summary>The player's keys pressed through the firmware (its key code names), once per press.</summary>
+        public readonly List<string> KeysPressed = new List<string>();
         /// <summary>Files given to Android's OpenFile (the updater's installers).</summary>
         public readonly List<string> FilesOpened = new List<string>();
         public readonly List<string> ImagesShown = new List<string>();

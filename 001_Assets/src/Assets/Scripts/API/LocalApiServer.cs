@@ -23,9 +23,10 @@ namespace Assets.Scripts.API
     /// <summary>
     /// The remote-control API of this player, on port 8990 of every interface: a POST to
     /// /{Function} with the JSON of {Function}Request is answered with the JSON of
-    /// {Function}Result. /StartVideo takes the fields of StartVideoExRequest, as
-    /// AbstractPlayerHelper.PlayRemote posts them. The listener threads hand each call to this
-    /// component, which answers it on the main thread.
+    /// {Function}Result (the last segment of the path is the function, so /api/1.2/Press as
+    /// RenvetecRemoteControlClient posts it is Press). /StartVideo takes the fields of
+    /// StartVideoExRequest, as AbstractPlayerHelper.PlayRemote posts them. The listener threads
+    /// hand each call that needs the main thread to this component, which answers it there.
     /// </summary>
     public class LocalApiServer : MonoBehaviour
     {
@@ -144,9 +145,19 @@ namespace Assets.Scripts.API
                     if (request != null)
                     {
                         var call = new ApiCall { Function = function, Request = request };
-                        lock (Lock)
+                        // Refusals and the answers that must come while the native player pauses
+                        // the main thread are given here; the others wait for the main thread.
+                        call.Result = Refusal(call) ?? AnswerNow(call);
+                        if (call.Result == null)
                         {
-                            Calls.Enqueue(call);
+                            lock (Lock)
+                            {
+                                Calls.Enqueue(call);
+                            }
+                        }
+                        else
+                        {
+                            call.Done.Set();
                         }
 
                         if (call.Done.Wait(AnswerTimeoutMilliseconds) && call.Result != null)
@@ -241,25 +252,56 @@ namespace Assets.Scripts.API
             return result;
         }
 
-        private IEnumerator Handle(ApiCall call)
+        /// <summary>
+        /// Every request but Swagger carries the key the clients send, and needs the user that this
+        /// run signed in, behind the licence check; null when the request may be answered.
+        /// </summary>
+        private static object Refusal(ApiCall call)
         {
-            // Every request but Swagger carries the key the clients send, and needs a signed-in user.
-            if (call.Function != "Swagger")
+            if (call.Function == "Swagger")
             {
-                var apiKey = (Guid)call.Request.GetType().GetProperty("ApiKey").GetValue(call.Request, null);
-                if (apiKey != AbstractZappitiClient.GetApiKey())
-                {
-                    call.Result = Failure(call.Function, ErrorCode.BadApiKey);
-                    yield break;
-                }
-
-                if (RenvetecBusiness.Instance.AuthKey == Guid.Empty)
-                {
-                    call.Result = Failure(call.Function, ErrorCode.NotLogged);
-                    yield break;
-                }
+                return null;
             }
 
+            var apiKey = (Guid)call.Request.GetType().GetProperty("ApiKey").GetValue(call.Request, null);
+            if (apiKey != AbstractZappitiClient.GetApiKey())
+            {
+                return Failure(call.Function, ErrorCode.BadApiKey);
+            }
+
+            var controller = RenvetecController.Instance;
+            if (controller == null || !controller.IsSignedIn || RenvetecBusiness.Instance.AuthKey == Guid.Empty)
+            {
+                return Failure(call.Function, ErrorCode.NotLogged);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// On the listener thread: whether a video plays, a start refused while one plays, and a
+        /// key press handed to the player and counted as user activity. Null for the others.
+        /// </summary>
+        private static object AnswerNow(ApiCall call)
+        {
+            switch (call.Function)
+            {
+                case "IsPlaying":
+                    return new IsPlayingResult { IsPlaying = StartVideoService.UiMediaPath != null };
+                case "StartVideo":
+                case "StartVideoEx":
+                    return StartVideoService.UiMediaPath != null ? new StartVideoExResult { ErrorCode = ErrorCode.Exist } : null;
+                case "Press":
+                    var press = (PressRequest)call.Request;
+                    new RenvetecPluginFirmwareBridge().PressKey(press.Key, press.Count);
+                    RootController.Instance.CountUserActivity();
+                    return new PressResult();
+                default:
+                    return null;
+            }
+        }
+
+        private IEnumerator Handle(ApiCall call)
+        {
             var configuration = RenvetecBusiness.Instance.Configuration;
             switch (call.Function)
             {
@@ -268,9 +310,6 @@ namespace Assets.Scripts.API
                     break;
                 case "IsAlive":
                     call.Result = new IsAliveResult();
-                    break;
-                case "IsPlaying":
-                    call.Result = new IsPlayingResult { IsPlaying = StartVideoService.UiMediaPath != null };
                     break;
                 case "LastMedia":
                     call.Result = new LastMediaResult { Media = ApiHelper.Convert(LastVideoPlayedInfo.Media) };

@@ -252,6 +252,14 @@ namespace Assets.Scripts.Business
             Invoke("SetIsPlaying", isPlaying);
         }
 
+        /// <summary>
+        /// Presses the key of that Android key code name count times, as the player's remote would.
+        /// </summary>
+        public void PressKey(string keyCode, int count)
+        {
+            Invoke("PressKey", keyCode, count);
+        }
+
         public void MountIso(string isoPath)
         {
             Invoke("MountIso", isoPath);

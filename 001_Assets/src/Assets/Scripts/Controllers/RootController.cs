@@ -63,6 +63,7 @@ namespace Assets.Scripts.Controllers
         private static RootController _instance;
         private Queue<IEnumerator> _coroutineQueue;
         private float _inactivityTime = 0;
+        private volatile bool _userActivity;
 
         private string _whom = "";
         private float? _pressed = null;
@@ -592,8 +593,9 @@ namespace Assets.Scripts.Controllers
             // Any key press resets the idle time; if the screensaver is up, the wake callback runs
             // before the state moves to Awaking, and the screen itself is removed later by
             // ShowSleepingScreen.
-            if (Input.anyKeyDown)
+            if (Input.anyKeyDown || _userActivity)
             {
+                _userActivity = false;
                 _inactivityTime = 0;
                 if (_sleepState == SleepState.Sleeping)
                 {
@@ -1389,6 +1391,15 @@ namespace Assets.Scripts.Controllers
             };
             confirmPop.Refresh();
             yield return StartCoroutine(confirmPop.WaitForClose());
+        }
+
+        /// <summary>
+        /// A key pressed on this player through the remote-control API: counted at the next frame
+        /// as a key of the remote would be. May be called from any thread.
+        /// </summary>
+        public void CountUserActivity()
+        {
+            _userActivity = true;
         }
 
         /// <summary>

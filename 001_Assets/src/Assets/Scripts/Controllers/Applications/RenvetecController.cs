@@ -69,6 +69,11 @@ namespace Assets.Scripts.Controllers.Applications
 
         public RenvetecControllerState ControllerState { get; private set; }
 
+        /// <summary>
+        /// True once this controller's sign-in has ended without error.
+        /// </summary>
+        public bool IsSignedIn { get; private set; }
+
         public SoundtrackHelper SoundtrackHelper { get; private set; }
 
         /// <summary>
@@ -111,6 +116,7 @@ namespace Assets.Scripts.Controllers.Applications
 
         private void OnSignInEnded(ConnectErrorEnum error)
         {
+            IsSignedIn = error == ConnectErrorEnum.None;
             if (error != ConnectErrorEnum.None)
             {
                 NotifierHelper.Show(LocalizationComponent.TranslateText("LogInPopup.Failed"), NotificationType.Error);

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.API
+{
+    public class PressResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+    }
+}
