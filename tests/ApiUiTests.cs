@@ -82,6 +82,13 @@ namespace Tests
                 Assert.Equal(ErrorCode.BadApiKey, Post<Answer>(app, "Media", new MediaRequest { ApiKey = Guid.NewGuid(), Id = LongRoad }).ErrorCode);
                 Assert.Equal(400, Send(app, "/Media", "{\"Id\":").Item1);
                 Assert.Equal(404, Send(app, "/Rewind", "{}").Item1);
+
+                // A key pressed on this player from another's remote goes to the player and counts as activity.
+                for (var t = 0; t < 400; t += 5) app.Device.Step(5f);
+                Assert.Equal(ErrorCode.None, Post<Answer>(app, "Press", new PressRequest { Key = "KEYCODE_DPAD_UP", Count = 1 }).ErrorCode);
+                for (var t = 0; t < 400; t += 5) app.Device.Step(5f);
+                Assert.False(app.Root.IsSleeping);
+                Assert.Equal(new[] { "KEYCODE_DPAD_UP" }, app.Device.KeysPressed);
             }
         }
 
