@@ -45,7 +45,7 @@ namespace Tests
         }
 
         /// <summary>Behind the licence check (started as the check would), the movies menu, then the movie's synopsis.</summary>
-        private static SynopsisComponent OpenSynopsis(AppHarness app, bool animatedBackgrounds = false)
+        private static SynopsisComponent OpenSynopsis(AppHarness app, bool animatedBackgrounds = false, bool signedIn = false)
         {
             app.Until(() => app.Root.FirstPing, "the first internet check");
             // A player set up for the media server stand-in, with the server's settings.
@@ -54,6 +54,12 @@ namespace Tests
             RenvetecBusiness.Instance.Settings = JsonFx.Json.JsonReader.Deserialize<Renvetec.Api.Common.Models.Settings>(
                 File.ReadAllText(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "settings.json")));
             RenvetecBusiness.Instance.Settings.IsAnimatedBackgroundEnabledByDefault = animatedBackgrounds;
+            if (signedIn)
+            {
+                // A stored user who saw the new menus: the sign-in runs to its end.
+                RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
+                RenvetecBusiness.Instance.Configuration.UpdateSequenceState("NewMenuInfo", true);
+            }
             RootController.Instance.StartApplication();
             app.UntilShown("Update the player");
             app.Find<SimpleConfirmPopup>().ClickNo();
@@ -61,6 +67,7 @@ namespace Tests
             // The synopsis reads the theme that the sign-in loads.
             app.Until(() => RenvetecBusiness.Instance.ThemeSettings != null, "the theme");
             var controller = RenvetecController.Instance;
+            if (signedIn) app.Until(() => controller.IsSignedIn, "the end of sign-in");
             controller.ShowMedia(new Renvetec.Api.Common.Button { Id = MoviesMenu, Type = Renvetec.Api.Common.ButtonType.Menu });
             app.Until(() => controller.LastMenuComponent != null && controller.LastMenuComponent.Menu.Id == MoviesMenu, "the movies menu");
             controller.StartCoroutine(controller.ShowMediaCoroutine(controller.LastMenuComponent.GetButton(LongRoad), "FromRight"));
@@ -175,11 +182,10 @@ namespace Tests
         {
             using (var app = Start())
             {
-                var synopsis = OpenSynopsis(app);
-                RenvetecBusiness.Instance.PlayType = PlayType.Remote;
                 // The player chosen on the virtual remote is this machine: the program's own
                 // remote-control API on :8990 answers the POST, and only once signed in (else NotLogged).
-                RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
+                var synopsis = OpenSynopsis(app, signedIn: true);
+                RenvetecBusiness.Instance.PlayType = PlayType.Remote;
                 typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, "127.0.0.1");
 
                 synopsis.PosterButton.onClick.Invoke();
@@ -224,9 +230,8 @@ namespace Tests
         {
             using (var app = Start())
             {
-                var synopsis = OpenSynopsis(app);
+                var synopsis = OpenSynopsis(app, signedIn: signedIn);
                 RenvetecBusiness.Instance.PlayType = PlayType.Remote;
-                if (signedIn) RenvetecBusiness.Instance.Configuration.AuthKey = Guid.NewGuid();
                 if (playing) Assets.Scripts.Business.Services.StartVideo.StartVideoService.UiMediaPath = "/storage/movies/Night Train.mkv";
                 typeof(RenvetecBusiness).Assembly.GetType("Assets.Scripts.Business.RenvetecRemoteControlClient").GetProperty("Target").SetValue(null, target);
 
