@@ -90,6 +90,27 @@ namespace Assets.Scripts.API
             }
         }
 
+        /// <summary>
+        /// The answer to the call, or null at the timeout. A start is answered once the player is
+        /// asked to play, as the native player then pauses the main thread.
+        /// </summary>
+        private static object Wait(ApiCall call)
+        {
+            for (var waited = 0; waited < AnswerTimeoutMilliseconds; waited += 50)
+            {
+                if (call.Done.Wait(50))
+                {
+                    return call.Result;
+                }
+
+                if (call.Request is StartVideoExRequest && StartVideoService.UiMediaPath != null)
+                {
+                    return new StartVideoExResult();
+                }
+            }
+            return null;
+        }
+
         private static Type RequestType(string function)
         {
             // StartVideo is posted with the fields of StartVideoExRequest.
@@ -160,9 +181,10 @@ namespace Assets.Scripts.API
                             call.Done.Set();
                         }
 
-                        if (call.Done.Wait(AnswerTimeoutMilliseconds) && call.Result != null)
+                        var result = Wait(call);
+                        if (result != null)
                         {
-                            json = JsonWriter.Serialize(call.Result);
+                            json = JsonWriter.Serialize(result);
                         }
                         else
                         {
