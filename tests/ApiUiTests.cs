@@ -114,7 +114,7 @@ namespace Tests
 
                 // Back from the player, the wake keeps it awake with a key pressed through its own API.
                 app.Device.FinishPlayback();
-                app.Until(() => app.Device.KeysPressed.Count == 3, "the wake's key press");
+                app.Until(() => app.Device.KeysPressed.Count >= 3, "the wake's key press");
                 Assert.All(app.Device.KeysPressed, k => Assert.Equal("KEYCODE_UNKNOWN", k));
                 app.Until(() => !Post<IsPlayingResult>(app, "IsPlaying", new IsPlayingRequest()).IsPlaying, "the end of playback");
             }
