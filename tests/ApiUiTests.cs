@@ -14,7 +14,6 @@ using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers;
 using JsonFx.Json;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
