@@ -100,7 +100,7 @@ namespace Tests
                 app.Until(() => ShowcaseMenuComponent.Instance != null && ShowcaseMenuComponent.Instance.GetCurrentSelectedModel() != null, "the showcase");
                 _out.WriteLine(app.Screen);
                 Assert.True(NavigationController.Instance.IsCurrentViewShowcaseMenu());
-                Assert.Null(RenvetecController.Instance.LastMenuComponent);
+                Assert.Same(ShowcaseMenuComponent.Instance, RenvetecController.Instance.LastMenuComponent);
                 // A module an entry of the top menu (Movies, TV Shows), its items as tiles.
                 var tiles = ShowcaseMenuComponent.Instance.GetComponentsInChildren<ScrollListElementShowcaseModule>();
                 Assert.Equal(new[] { "The Long Road", "Blue Harbour", "Night Train", "Example Show" },
@@ -168,27 +168,96 @@ namespace Tests
             }
         }
 
-        // 4 columns, 2 rows a page, 11 tiles: page 0 holds tiles 0-7, page 1 tiles 8-10.
-        [Theory]
-        [InlineData(0, 1, 5)]   // page 0, top row: the tile below
-        [InlineData(0, 5, 9)]   // page 0, last row: on to page 1
-        [InlineData(0, 7, 10)]  // page 0, last row, no tile below: the last tile
-        [InlineData(1, 0, 10)]  // page 1, last row: the last tile, counted on the page
-        [InlineData(1, 2, 10)]
-        public void DownGoesToTheTileBelowOrTheLastOne(int page, int position, int expected)
+        /// <summary>The stand-in's collection, its movies 12 and a folder the server does not have; the folder path.</summary>
+        internal static string TwelveMoviesAndAFolder()
         {
-            EngineHost.Reset();
-            var tiles = Enumerable.Range(0, 11).Select(i => new GameObject("Tile" + i).AddComponent<ActorButtonComponent>()).ToList();
-            var buttons = tiles.Select(t => t.gameObject.AddComponent<UnityEngine.UI.Button>()).ToList();
-            Func<int, UnityEngine.UI.Selectable> select = p =>
+            var folder = Path.Combine(Path.GetTempPath(), "menu-tests-collection");
+            foreach (var file in Directory.GetFiles(ServerStandIn.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
             {
-                var index = page * 8 + p;
-                return index >= 0 && index < 11 ? buttons[index] : null;
-            };
+                var copy = Path.Combine(folder, Path.GetRelativePath(ServerStandIn.Server.DefaultDataFolder, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            var menus = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(folder, "menus.json")));
+            var movies = (Newtonsoft.Json.Linq.JArray)menus[1]["Buttons"];
+            for (var i = 4; i <= 12; i++)
+                movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "30000000-0000-0000-0000-0000000001" + i.ToString("00"), Type = 1, Text = "Movie " + i.ToString("00"), Icon = "poster-movie-" + i.ToString("00") }));
+            movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "40000000-0000-0000-0000-000000000001", Type = 24, Text = "Lost Folder" }));
+            File.WriteAllText(Path.Combine(folder, "menus.json"), menus.ToString());
+            return folder;
+        }
 
-            tiles[page * 8 + position].SetNavigation(position, 4, 2, select, 11, page);
+        private static string Focused()
+        {
+            return UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<ActorButtonComponent>().Button.Text;
+        }
 
-            Assert.Same(buttons[expected], tiles[page * 8 + position].EngineButton.navigation.selectOnDown);
+        private static void Press(AppHarness app, KeyCode key, int times)
+        {
+            for (var i = 0; i < times; i++) app.Press(key);
+        }
+
+        [Fact]
+        public void ArrowsReachEveryTileAcrossPagesAndEscapeComesBackToTheTileItLeft()
+        {
+            try
+            {
+                // The help on the synopsis' arrows already seen.
+                using (var app = Start(Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
+                {
+                    AppHarness.Server.Reload(TwelveMoviesAndAFolder());
+                    SignIn(app);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Night Train");
+                    // Five columns, two rows a page: the eleventh tile is on the second page, its poster asked for.
+                    app.Until(() => AppHarness.Server.ReceivedUrls().Any(u => u.EndsWith("/poster-movie-11")), "the posters of the second page");
+                    Assert.DoesNotContain("Movie 11", app.Screen);
+
+                    Press(app, KeyCode.RightArrow, 9);
+                    Assert.Equal("Movie 10", Focused());
+                    app.Press(KeyCode.DownArrow);
+                    Assert.Equal("Lost Folder", Focused());
+                    Assert.Contains("Movie 11", app.Screen);
+                    Assert.DoesNotContain("Night Train", app.Screen);
+
+                    // The folder the server does not have: it says so, and the focus stays.
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The action failed.");
+                    app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle, "the menu");
+                    Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains("40000000-0000-0000-0000-000000000001"));
+                    Assert.Equal("Lost Folder", Focused());
+
+                    Press(app, KeyCode.LeftArrow, 10);
+                    Assert.Equal("Night Train", Focused());
+                    Assert.Contains("Night Train", app.Screen);
+                    app.Press(KeyCode.Return);
+                    app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted, "the synopsis");
+                    app.Press(KeyCode.Escape);
+                    app.Until(() => RenvetecController.Instance.CurrentSynopsis == null, "the menu again");
+                    app.UntilShown("Night Train");
+                    Assert.Equal("Night Train", Focused());
+
+                    // Back to the main menu, on the tile it left; there Escape stays.
+                    app.Press(KeyCode.Escape);
+                    app.UntilShown("TV Shows");
+                    Assert.Equal("Movies", Focused());
+                    app.Press(KeyCode.RightArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Example Show");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Season 1");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Second Step");
+                    Press(app, KeyCode.Escape, 3);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Escape);
+                    for (var i = 0; i < 10; i++) app.Device.Step(0.05f);
+                    Assert.Contains("Movies", app.Screen);
+                    Assert.Equal("TV Shows", Focused());
+                }
+            }
+            finally { AppHarness.Server.Reload(ServerStandIn.Server.DefaultDataFolder); }
         }
     }
 }

@@ -4,10 +4,10 @@ namespace ServerStandIn
 {
     public partial class Server
     {
-        /// <summary>Forgets every change the requests made and reads the data folder again.</summary>
-        public void Reload()
+        /// <summary>Forgets every change the requests made and reads the data folder (or another one) again.</summary>
+        public void Reload(string dataFolder = null)
         {
-            var state = new State(_api.State.DataFolder);
+            var state = new State(dataFolder ?? _api.State.DataFolder);
             _api = new Api(state);
             _hosts = new WebHosts(state);
         }

@@ -281,7 +281,7 @@ namespace UnityEngine
                     if (line.Length == 0 || line.StartsWith("#")) continue;
                     // "_field = Other/Prefab" sets a field of the component above to another prefab
                     // (or its component); "_field = 5" fills an array field with 5 blank children;
-                    // "_text = \"x\"" sets a text, "_event = @Method" wires an event to a method,
+                    // "_text = \"x\"" sets a text, "_flag = false" a bool or number, "_event = @Method" wires an event to a method,
                     // "_field = ./Path" sets it to the child at that path (its component of the field's type).
                     // "> Path/Child: Type, Type" puts a child (made, or the placeholder of that name, moved
                     // last: the file's order is the hierarchy's, and so the arrows') with these components;
@@ -377,6 +377,8 @@ namespace UnityEngine
             }
             else if (field.FieldType == typeof(string))
                 field.SetValue(c, value.Trim('"'));
+            else if (field.FieldType.IsPrimitive)
+                field.SetValue(c, Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
             else if (value.StartsWith("@") && typeof(Events.UnityEvent).IsAssignableFrom(field.FieldType))
             {
                 // "_event = @Method": the event calls that method of the first component that has it,

@@ -35,6 +35,8 @@ namespace Assets.Scripts.Components.Menu
 
         public Sprite BackgroundTexture { get; set; }
 
+        public Assets.Scripts.Components.NavigationHelpers.ViewComponent View { get; set; }
+
         /// <summary>
         /// The picture over the background, set on the screen's prefab (a field, so it is filled).
         /// </summary>
@@ -63,6 +65,14 @@ namespace Assets.Scripts.Components.Menu
         public virtual bool IsNextMenu()
         {
             return false;
+        }
+
+        /// <summary>
+        /// Cancel on the screen (wired by its view): back to the screen under it.
+        /// </summary>
+        public void GoToPreviousMenu()
+        {
+            Assets.Scripts.Controllers.Applications.RenvetecController.Instance.GoToPreviousMenu();
         }
 
         public abstract void FadeIn();

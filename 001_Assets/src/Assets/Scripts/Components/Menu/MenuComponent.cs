@@ -35,8 +35,6 @@ namespace Assets.Scripts.Components.Menu
 
         public bool IsReady { get; set; }
 
-        public ViewComponent View { get; set; }
-
         /// <summary>
         /// The kind of menu asked for when it is read again from the server.
         /// </summary>

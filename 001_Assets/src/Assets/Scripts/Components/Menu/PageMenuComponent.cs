@@ -74,7 +74,8 @@ namespace Assets.Scripts.Components.Menu
         public override void OnFadeInCompleted()
         {
             IsReady = true;
-            var focus = _actors.FirstOrDefault(k => k == ActorButtonComponent.LastFocused) ?? _actors.FirstOrDefault();
+            // Back on this menu, the tile it left keeps the focus.
+            var focus = _actors.FirstOrDefault(k => k.gameObject == _focused) ?? _actors.FirstOrDefault(k => k == ActorButtonComponent.LastFocused) ?? _actors.FirstOrDefault();
             if (focus != null && View != null)
                 View.SelectedElement = focus.gameObject;
             if (focus != null && EventSystem.current != null)
@@ -203,9 +204,11 @@ namespace Assets.Scripts.Components.Menu
             if (page == _page)
                 return;
 
+            // The lines of the other pages stay active, only unseen, so that the arrows reach
+            // their tiles and their posters load.
             _page = page;
             for (var i = 0; i < _lines.Count; i++)
-                _lines[i].gameObject.SetActive(i / RowCount == page);
+                (_lines[i].GetComponent<CanvasGroup>() ?? _lines[i].gameObject.AddComponent<CanvasGroup>()).alpha = i / RowCount == page ? 1f : 0f;
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Components.NavigationHelpers
         /// </summary>
         public bool DestroyOnCancel = true;
 
-        public UnityEvent OnCancel { get; set; } = new UnityEvent();
+        public UnityEvent OnCancel = new UnityEvent();
 
         public UnityEvent OnLeft = new UnityEvent();
 

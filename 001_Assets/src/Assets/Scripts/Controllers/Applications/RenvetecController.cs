@@ -56,9 +56,9 @@ namespace Assets.Scripts.Controllers.Applications
         public static RenvetecController Instance { get; private set; }
 
         /// <summary>
-        /// The menu shown last (under any synopsis).
+        /// The menu shown last (under any synopsis): a menu, or the showcase main menu.
         /// </summary>
-        public MenuComponent LastMenuComponent { get; private set; }
+        public AbstractMenuComponent LastMenuComponent { get; private set; }
 
         public SynopsisComponent CurrentSynopsis { get; private set; }
 
@@ -187,6 +187,7 @@ namespace Assets.Scripts.Controllers.Applications
 
             showcase.Menu = top.Menu;
             _screens.Add(showcase);
+            LastMenuComponent = showcase;
             foreach (var entry in top.Menu.Buttons)
             {
                 MenuResult module = null;
@@ -198,7 +199,8 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             var first = showcase.GetComponentInChildren<ScrollListElementShowcaseModule>();
-            showcase.GetComponent<ViewComponent>().SelectedElement = first != null ? first.gameObject : null;
+            showcase.View = showcase.GetComponent<ViewComponent>();
+            showcase.View.SelectedElement = first != null ? first.gameObject : null;
             showcase.FadeIn();
             showcase.OnFadeInCompleted();
         }
@@ -281,9 +283,9 @@ namespace Assets.Scripts.Controllers.Applications
             _screens.Remove(closed);
             Destroy(closed.gameObject);
 
-            LastMenuComponent = _screens.OfType<MenuComponent>().LastOrDefault();
-            _groupMenus.Remove(closed);
-            InGroup = LastMenuComponent != null && _groupMenus.Contains(LastMenuComponent);
+            LastMenuComponent = _screens.LastOrDefault(k => !(k is SynopsisComponent));
+            _groupMenus.Remove(closed as MenuComponent);
+            InGroup = LastMenuComponent != null && _groupMenus.Contains(LastMenuComponent as MenuComponent);
             FadeInLastMenu();
         }
 
@@ -301,6 +303,7 @@ namespace Assets.Scripts.Controllers.Applications
 
             if (menuResult == null || menuResult.Menu == null)
             {
+                NotifierHelper.Show(LocalizationComponent.TranslateText("Messages.ActionFailed"), NotificationType.Error);
                 ControllerState = RenvetecControllerState.Idle;
                 FadeInLastMenu();
                 yield break;
@@ -543,9 +546,10 @@ namespace Assets.Scripts.Controllers.Applications
 
             button.SeenState = seenState;
 
-            if (LastMenuComponent != null)
+            var menu = LastMenuComponent as MenuComponent;
+            if (menu != null)
             {
-                LastMenuComponent.RefreshButton(button);
+                menu.RefreshButton(button);
             }
 
             if (CurrentSynopsis != null && CurrentSynopsis.Media != null && CurrentSynopsis.Media.Id == button.Id)
