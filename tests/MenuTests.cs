@@ -94,6 +94,9 @@ namespace Tests
         [InlineData("GoogleTV")]
         public void ShowcaseSignInShowsTheModulesAsTilesAndATileOpensItsSynopsis(string variation)
         {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Action<string, string> onLog = (level, text) => { if (level == "Exception") exceptions.Add(text); };
+            UnityEngine.Debug.HostLogReceived += onLog;
             using (var app = Start(Configuration.Replace("\"Portait\"", "\"" + variation + "\"")))
             {
                 Assert.Equal(ConnectErrorEnum.None, SignIn(app));
@@ -116,7 +119,16 @@ namespace Tests
 
                 app.Until(() => RenvetecController.Instance.CurrentSynopsis != null, "the synopsis");
                 Assert.Equal("Blue Harbour", RenvetecController.Instance.CurrentSynopsis.Button.Text);
+
+                // Escape closes it, back on the tile it left.
+                app.Until(() => RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted, "the synopsis shown");
+                app.Press(KeyCode.Escape);
+                app.Until(() => RenvetecController.Instance.CurrentSynopsis == null && NavigationController.Instance.IsCurrentViewShowcaseMenu(), "the showcase");
+                app.Press(KeyCode.RightArrow);
+                Assert.Equal("Night Train", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
             }
+            UnityEngine.Debug.HostLogReceived -= onLog;
+            Assert.DoesNotContain(exceptions, e => e.StartsWith("System.NullReferenceException"));
         }
 
         [Fact]

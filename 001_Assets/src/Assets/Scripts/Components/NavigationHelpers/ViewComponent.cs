@@ -54,6 +54,9 @@ namespace Assets.Scripts.Components.NavigationHelpers
             {
                 _previousView = navigation.CurrentActiveView;
                 _previousSelected = navigation.CurrentSelected;
+                // The view losing the focus keeps its selection for its next FocusIn.
+                if (_previousView != null && _previousSelected != null)
+                    _previousView.SelectedElement = _previousSelected;
             }
 
             navigation.SetCurentlyActive(this, SelectedElement);
