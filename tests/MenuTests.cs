@@ -271,5 +271,87 @@ namespace Tests
             }
             finally { AppHarness.Server.Reload(ServerStandIn.Server.DefaultDataFolder); }
         }
+
+        [Fact]
+        public void ChildModeIsSwitchedOnWithAChosenCodeAndOffOnlyWithIt()
+        {
+            try
+            {
+                using (var app = Start(Configuration.Replace("\"SequenceStates\"", "\"ParentalControlPinCode\":\"1234\",\"SequenceStates\"")))
+                {
+                    SignIn(app);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Blue Harbour");
+                    // The bar's Application panel by the arrows; its Child mode item touched; a code typed by digits.
+                    Action<string> childMode = label =>
+                    {
+                        app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu");
+                        Input.HostButton("Options");
+                        app.UntilShown("Delete");
+                        app.PressUntilShown(KeyCode.RightArrow, label);
+                        var item = app.Root.MenuBar.GetComponentsInChildren<SlideItemButtonComponent>().Single(i => i.ValueText.text == label);
+                        item.TouchButton.OnPointerEnter(null);
+                        Input.HostMouseButton(0, true);
+                        app.Device.Step(0.05f);
+                        Input.HostMouseButton(0, false);
+                        app.Device.Step(0.05f);
+                    };
+                    childMode("Child mode");
+                    app.UntilShown("Choose a parental code");
+                    Input.HostType("2468\n");
+                    app.Until(() => AppHarness.Server.Received("Menu").Count(r => r.Contains("\"IsParentalControlActive\":true")) == 1, "the menu read for children");
+                    app.Until(() => !app.Screen.Contains("Blue Harbour"), "the movies for children");
+                    Assert.True(RenvetecBusiness.Instance.IsParentalControlActive);
+                    Assert.Contains("\"ParentalControlPinCode\":\"2468\"", File.ReadAllText(AppHarness.DataFolder + "/configuration.dat"));
+
+                    childMode("Leave child mode");
+                    app.UntilShown("Type the parental code");
+                    Input.HostType("1234\n");
+                    app.UntilShown("Wrong parental code.");
+                    Assert.True(RenvetecBusiness.Instance.IsParentalControlActive);
+                    Input.HostType("2468\n");
+                    app.UntilShown("Blue Harbour");
+                    Assert.False(RenvetecBusiness.Instance.IsParentalControlActive);
+                    Assert.DoesNotContain("Type the parental code", app.Screen);
+                }
+            }
+            finally { AppHarness.Server.Reload(); }
+        }
+
+        [Fact]
+        public void AScanRunningOnTheServerShowsAsATaskAtSignIn()
+        {
+            try
+            {
+                using (var app = Start())
+                {
+                    // A scan started on the server (by its own interface) before this sign-in.
+                    using (var http = new System.Net.Http.HttpClient())
+                        http.PostAsync("http://127.0.0.1:8585/api/1.2/StartScan", new System.Net.Http.StringContent("{}")).Result.EnsureSuccessStatusCode();
+                    SignIn(app);
+                    app.UntilShown("The media server is running tasks");
+                    app.Until(() => RenvetecController.Instance.CurrentState != null && RenvetecController.Instance.CurrentState.TaskCount == 1, "the task read by the state watcher");
+                }
+            }
+            finally { AppHarness.Server.Reload(); }
+        }
+
+        [Fact]
+        public void TheSettingsShowTheCollectionsCountsFromTheServer()
+        {
+            // No folder yet: the sign-in opens the settings.
+            using (var app = Start(Configuration.Replace("\"Folders\":[{\"Path\":\"/storage/movies\"}]", "\"Folders\":[]")))
+            {
+                app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+                UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+                app.Root.StartApplication();
+                app.UntilShown("Update the player");
+                app.Press(KeyCode.DownArrow);
+                app.Press(KeyCode.Return);
+                app.Until(() => app.Screen.Contains("Movies\n3\nTV shows\n1\nSeasons\n1\nEpisodes\n2\nSagas\n0\n4K movies\n1\n3D movies\n0"), "the counts");
+                Assert.Single(AppHarness.Server.Received("GetCollectionStats"));
+            }
+        }
     }
 }

@@ -22,6 +22,8 @@ namespace ServerStandIn
 
         private const int MenuCodeSearch = 4;
 
+        private const int ScanSecondsPerMedia = 5;
+
         private static readonly long AnimatedBackgroundTicks = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
 
         private readonly Dictionary<string, Func<JObject, JObject>> _functions;
@@ -33,7 +35,7 @@ namespace ServerStandIn
             {
                 // Media server (RenvetecClient).
                 { "Menu", Menu },
-                { "GetState", r => Result(None, "Date", DateTime.UtcNow.Ticks, "TaskCount", 0) },
+                { "GetState", r => Result(None, "Date", DateTime.UtcNow.Ticks, "TaskCount", State.ScanEnds.Count(k => k > DateTime.UtcNow)) },
                 { "GetSettings", r => Result(None, "Settings", State.Settings.DeepClone()) },
                 { "GetCollectionStats", CollectionStats },
                 { "ShareFolder", ShareFolder },
@@ -49,7 +51,7 @@ namespace ServerStandIn
                 { "GetMedia", GetMedia },
                 { "SetSeenState", SetSeenState },
                 { "Search", Search },
-                { "StartScan", r => Result(None) },
+                { "StartScan", StartScan },
                 // Media server, menu bar actions (MenuBarClient).
                 { "DeleteMedia", DeleteMedia },
                 { "DeleteGroup", DeleteGroup },
@@ -120,6 +122,13 @@ namespace ServerStandIn
                 }
             }
             return Result(None, "Menu", copy);
+        }
+
+        /// <summary>A scan is a task of the server for ScanSecondsPerMedia a media of the collection.</summary>
+        private JObject StartScan(JObject request)
+        {
+            State.ScanEnds.Add(DateTime.UtcNow.AddSeconds(ScanSecondsPerMedia * Math.Max(1, State.Media.Count)));
+            return Result(None);
         }
 
         private JObject CollectionStats(JObject request)

@@ -44,6 +44,9 @@ namespace ServerStandIn
 
         public JObject Changelog { get; }
 
+        /// <summary>When each scan started ends: a running scan is a task of the server.</summary>
+        public List<DateTime> ScanEnds { get; } = new List<DateTime>();
+
         /// <summary>Failed tries per login, validation code or token activation.</summary>
         public Dictionary<string, int> Failures { get; } = new Dictionary<string, int>();
 

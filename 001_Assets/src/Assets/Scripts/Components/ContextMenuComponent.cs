@@ -42,7 +42,7 @@ namespace Assets.Scripts.Components
                 return;
             }
 
-            menuBar.Toogle(holder, true);
+            menuBar.Toogle(holder, false);
         }
 
         /// <summary>
