@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Components.NavigationHelpers;
 using Renvetec.Api.Common;
 using UnityEngine;
 using Button = Renvetec.Api.Common.Button;
@@ -35,7 +36,7 @@ namespace Assets.Scripts.Components.Menu
 
         public Sprite BackgroundTexture { get; set; }
 
-        public Assets.Scripts.Components.NavigationHelpers.ViewComponent View { get; set; }
+        public ViewComponent View { get; set; }
 
         /// <summary>
         /// The picture over the background, set on the screen's prefab (a field, so it is filled).

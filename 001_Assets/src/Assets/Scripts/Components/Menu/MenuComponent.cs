@@ -1,7 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components.Menu.Buttons;
-using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Stage;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
