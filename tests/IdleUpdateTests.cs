@@ -70,7 +70,7 @@ namespace Tests
         private static void UntilMenuFocused(AppHarness app)
         {
             app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && RenvetecController.Instance.LastMenuComponent != null
-                && RenvetecController.Instance.LastMenuComponent.IsReady && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
+                && ((Assets.Scripts.Components.Menu.MenuComponent)RenvetecController.Instance.LastMenuComponent).IsReady && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
         }
 
         // Return on the tile of that text, once its menu has the focus: the arrows bring the focus to it.

@@ -104,7 +104,9 @@ namespace DeviceStandIn
         public readonly List<int> TvSystemsSet = new List<int>();
         public readonly List<string> UrlsOpened = new List<string>();
         /// <summary>The player's keys pressed through the firmware (its key code names), once per press.</summary>
-        public readonly List<string> KeysPressed = new List<string>();
+        /// (a copy: the remote-control API presses them from its own thread).
+        public List<string> KeysPressed { get { lock (_lock) return _keysPressed.ToList(); } }
+        private readonly List<string> _keysPressed = new List<string>();
         /// <summary>Files given to Android's OpenFile (the updater's installers).</summary>
         public readonly List<string> FilesOpened = new List<string>();
         public readonly List<string> ImagesShown = new List<string>();

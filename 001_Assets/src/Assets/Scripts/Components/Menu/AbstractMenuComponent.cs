@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Components.NavigationHelpers;
 using Renvetec.Api.Common;
 using UnityEngine;
 using Button = Renvetec.Api.Common.Button;
@@ -36,6 +37,8 @@ namespace Assets.Scripts.Components.Menu
 
         public Sprite BackgroundTexture { get; set; }
 
+        public ViewComponent View { get; set; }
+
         /// <summary>
         /// The picture over the background, set on the screen's prefab (a field, so it is filled).
         /// </summary>
@@ -64,6 +67,14 @@ namespace Assets.Scripts.Components.Menu
         public virtual bool IsNextMenu()
         {
             return false;
+        }
+
+        /// <summary>
+        /// Cancel on the screen (wired by its view): back to the screen under it.
+        /// </summary>
+        public void GoToPreviousMenu()
+        {
+            Assets.Scripts.Controllers.Applications.RenvetecController.Instance.GoToPreviousMenu();
         }
 
         public abstract void FadeIn();

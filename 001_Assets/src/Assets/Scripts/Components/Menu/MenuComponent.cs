@@ -1,7 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components.Menu.Buttons;
-using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Stage;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
@@ -34,8 +33,6 @@ namespace Assets.Scripts.Components.Menu
         protected bool _isUnloading;
 
         public bool IsReady { get; set; }
-
-        public ViewComponent View { get; set; }
 
         /// <summary>
         /// The kind of menu asked for when it is read again from the server.

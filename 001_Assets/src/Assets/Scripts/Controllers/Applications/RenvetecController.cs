@@ -63,9 +63,9 @@ namespace Assets.Scripts.Controllers.Applications
         public static RenvetecController Instance { get; private set; }
 
         /// <summary>
-        /// The menu shown last (under any synopsis).
+        /// The menu shown last (under any synopsis): a menu, or the showcase main menu.
         /// </summary>
-        public MenuComponent LastMenuComponent { get; private set; }
+        public AbstractMenuComponent LastMenuComponent { get; private set; }
 
         public SynopsisComponent CurrentSynopsis { get; private set; }
 
@@ -200,6 +200,7 @@ namespace Assets.Scripts.Controllers.Applications
 
             showcase.Menu = top.Menu;
             _screens.Add(showcase);
+            LastMenuComponent = showcase;
             foreach (var entry in top.Menu.Buttons)
             {
                 MenuResult module = null;
@@ -211,7 +212,8 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             var first = showcase.GetComponentInChildren<ScrollListElementShowcaseModule>();
-            showcase.GetComponent<ViewComponent>().SelectedElement = first != null ? first.gameObject : null;
+            showcase.View = showcase.GetComponent<ViewComponent>();
+            showcase.View.SelectedElement = first != null ? first.gameObject : null;
             showcase.FadeIn();
             showcase.OnFadeInCompleted();
         }
@@ -294,11 +296,12 @@ namespace Assets.Scripts.Controllers.Applications
             _screens.Remove(closed);
             Destroy(closed.gameObject);
 
-            LastMenuComponent = _screens.OfType<MenuComponent>().LastOrDefault();
-            if (LastMenuComponent != null && LastMenuComponent.Menu != null)
-                InitSort(LastMenuComponent.Menu.Id.ToString(), LastMenuComponent);
-            _groupMenus.Remove(closed);
-            InGroup = LastMenuComponent != null && _groupMenus.Contains(LastMenuComponent);
+            LastMenuComponent = _screens.LastOrDefault(k => !(k is SynopsisComponent));
+            var lastMenu = LastMenuComponent as MenuComponent;
+            if (lastMenu != null && lastMenu.Menu != null)
+                InitSort(lastMenu.Menu.Id.ToString(), lastMenu);
+            _groupMenus.Remove(closed as MenuComponent);
+            InGroup = lastMenu != null && _groupMenus.Contains(lastMenu);
             FadeInLastMenu();
         }
 
@@ -316,6 +319,7 @@ namespace Assets.Scripts.Controllers.Applications
 
             if (menuResult == null || menuResult.Menu == null)
             {
+                NotifierHelper.Show(LocalizationComponent.TranslateText("Messages.ActionFailed"), NotificationType.Error);
                 ControllerState = RenvetecControllerState.Idle;
                 FadeInLastMenu();
                 yield break;
@@ -613,9 +617,10 @@ namespace Assets.Scripts.Controllers.Applications
 
             button.SeenState = seenState;
 
-            if (LastMenuComponent != null)
+            var menu = LastMenuComponent as MenuComponent;
+            if (menu != null)
             {
-                LastMenuComponent.RefreshButton(button);
+                menu.RefreshButton(button);
             }
 
             if (CurrentSynopsis != null && CurrentSynopsis.Media != null && CurrentSynopsis.Media.Id == button.Id)
