@@ -8,6 +8,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
+using Assets.Scripts.Components.FolderMobile;
+using Assets.Scripts.Components.Security;
+using Assets.Scripts.Helpers;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.AnalyseHelpers;
@@ -130,6 +133,145 @@ namespace Tests
                 Assert.Equal(new[] { @"\\NAS12\Movies\film.mkv" }, files.FilesWithPath);
                 Assert.Equal(new[] { @"\\NAS12\Movies\Kids\Cartoons" }, inner.Folders.Select(k => k.Path).ToArray());
                 Assert.Equal(new[] { @"\\NAS12\Movies\Kids\toon.mp4" }, innerFiles.FilesWithPath);
+            }
+        }
+
+        /// <summary>The texts of the selected element, or of its row (the nearest parent showing a text).</summary>
+        private static bool Selected(string text)
+        {
+            var selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+            for (var t = selected == null ? null : selected.transform; t != null; t = t.parent)
+            {
+                var texts = t.GetComponentsInChildren<Text>();
+                if (texts.Length > 0) return texts.Any(k => k.text == text);
+            }
+            return false;
+        }
+
+        private static void PressUntilSelected(AppHarness app, KeyCode key, string text)
+        {
+            app.Until(() =>
+            {
+                if (Selected(text)) return true;
+                app.Press(key);
+                return false;
+            }, "\"" + text + "\" selected");
+        }
+
+        private static void Type(AppHarness app, string text)
+        {
+            Input.HostType(text);
+            app.Device.Step(0.05f);
+        }
+
+        /// <summary>The player's drives: a folder of this machine at /mnt/media_rw (private to the test's mount namespace).</summary>
+        private static void PlayerDrive(string folder)
+        {
+            Directory.CreateDirectory("/mnt/media_rw");
+            Process.Start("mount", "-t tmpfs tmpfs /mnt/media_rw").WaitForExit();
+            Directory.CreateDirectory("/mnt/media_rw/" + folder);
+        }
+
+        [Fact]
+        public void WithNoLibraryFolderTheSignInOpensTheSettingsWhereFoldersOfTheDrivesAndOfAShareBehindItsLoginAreAdded()
+        {
+            var storage = NewFolder();
+            Directory.CreateDirectory(storage + "/Movies/Kids");
+            Directory.CreateDirectory(storage + "/Music");
+            PlayerDrive("USB1/Films");
+            try
+            {
+                using (var app = MenuTests.Start(MenuTests.Configuration.Replace("{\"Path\":\"/storage/movies\"}", "")))
+                {
+                    app.Device.StorageRoot = storage;
+                    app.Device.Servers.Add("NAS7");
+                    app.Device.UsbDrives.Add("/mnt/media_rw/USB1|MYDISK");
+                    app.Device.SmbLogins["bob"] = CryptoHelper.Encrypt("secret", "ENCRYPTION_KEY_PLACEHOLDER");
+                    ConnectErrorEnum? ended = null;
+                    app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+                    UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+                    AuthSequence.Instance.OnSequenceEnded += e => ended = e;
+                    app.Root.StartApplication();
+                    app.UntilShown("Update the player");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+
+                    // The settings open; their media folders row opens the folder selection.
+                    app.UntilShown("Media folders");
+                    PressUntilSelected(app, KeyCode.DownArrow, "Media folders");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Local Drives");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("MYDISK");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Films");
+                    app.Press(KeyCode.Return);
+                    // A folder of the player, shared on the network for the server.
+                    PressUntilSelected(app, KeyCode.DownArrow, "Choose this folder");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Is the folder for this player only");
+                    PressUntilSelected(app, KeyCode.DownArrow, "Network");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Share this folder on the network");
+                    app.Press(KeyCode.Return);
+                    app.Until(() => RenvetecBusiness.Instance.Settings.Folders.Length == 1, "the shared folder");
+                    Assert.Equal(new[] { "/mnt/media_rw/USB1/Films|MYDISK" }, app.Device.FoldersShared);
+
+                    // The servers of the network, and a device added by its address.
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>() == null, "the folder selection to close");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Renvetec Share Drives");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("NAS7");
+                    PressUntilSelected(app, KeyCode.DownArrow, "Add a device");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Address");
+                    Type(app, "nas-office");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "Films");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("NAS-OFFICE");
+                    Assert.Equal("Films", RenvetecBusiness.Instance.Configuration.GetCredential("nas-office").SharedFolder);
+
+                    // The server asks for a login: a wrong password is refused, the right one lists its shares.
+                    PressUntilSelected(app, KeyCode.UpArrow, "NAS7");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Password");
+                    Type(app, "bob");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "wrong");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The login was refused.");
+                    Type(app, "bob");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "secret");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Music");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Kids");
+                    app.Press(KeyCode.Return);
+                    PressUntilSelected(app, KeyCode.DownArrow, "Choose this folder");
+                    app.Press(KeyCode.Return);
+
+                    // Back from the settings, the sign-in ends at the main menu.
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>() == null, "the folder selection to close");
+                    app.Press(KeyCode.Escape);
+                    app.Until(() => ended != null, "the end of sign-in");
+                    app.UntilShown("TV Shows");
+                    var saved = File.ReadAllText(AppHarness.DataFolder + "/configuration.dat");
+                    _output.WriteLine(saved);
+                    Assert.Equal(new[] { @"\\renvetec-player\MYDISK", @"\\NAS7\Movies\Kids" }, RenvetecBusiness.Instance.Settings.Folders.Select(k => k.Path));
+                    Assert.Equal("bob", RenvetecBusiness.Instance.Settings.Folders[1].UserName);
+                    Assert.Contains(@"NAS7\\Movies\\Kids", saved);
+                }
+            }
+            finally
+            {
+                Process.Start("umount", "/mnt/media_rw").WaitForExit();
             }
         }
 
@@ -405,7 +547,8 @@ namespace Tests
         [InlineData(1920, 25, 1080, "Ignore1080i", "1080P @ 50Hz")]
         [InlineData(1920, 29, 1080, "", "1080I @ 59Hz")]
         [InlineData(1440, 30, 1080, "", "1080P @ 60Hz")]
-        [InlineData(1920, 59, 1080, "", "1080I @ 59Hz")]
+        [InlineData(1920, 29, 1080, "Ignore1080i", "1080P @ 59Hz")]
+        [InlineData(1920, 59, 1080, "", "1080P @ 59Hz")]
         // 720: low rates doubled, film rates up to 1080.
         [InlineData(1280, 25, 720, "", "720P @ 50Hz")]
         [InlineData(1280, 24, 720, "", "1080P @ 24Hz")]

@@ -37,8 +37,8 @@ namespace ServerStandIn
                 { "GetSettings", r => Result(None, "Settings", State.Settings.DeepClone()) },
                 { "GetCollectionStats", CollectionStats },
                 { "ShareFolder", ShareFolder },
-                { "SetTechnicalInfo", SetTechnicalInfo },
-                { "ForceTechnicalInfo", SetTechnicalInfo },
+                { "SetTechnicalInfo", r => SetTechnicalInfo(r, true) },
+                { "ForceTechnicalInfo", r => SetTechnicalInfo(r, false) },
                 { "GetTrueMediaInfo", GetTrueMediaInfo },
                 { "GetAnimatedBackgroundInfo", GetAnimatedBackgroundInfo },
                 { "GetAnimatedBackground", GetAnimatedBackground },
@@ -147,13 +147,16 @@ namespace ServerStandIn
             return Result(None, "UncPath", "\\\\127.0.0.1\\" + name, "Host", "127.0.0.1");
         }
 
-        private JObject SetTechnicalInfo(JObject request)
+        /// <summary>Keeps the technical info sent; a scan's (not a forced edit's) is also what GetTrueMediaInfo answers.</summary>
+        private JObject SetTechnicalInfo(JObject request, bool scanned)
         {
             var media = State.FindMedia(GuidOf(request, "MediaId"));
             var info = request["TechnicalInfo"] as JObject;
             if (media == null || info == null)
                 return Result(InvalidParameters);
             media["TechnicalInfo"] = info.DeepClone();
+            if (scanned)
+                media["TrueTechnicalInfo"] = info.DeepClone();
             foreach (var button in State.FindButtons(State.IdOf(media)))
             {
                 button["Container"] = info["Container"]?.DeepClone();
@@ -167,7 +170,8 @@ namespace ServerStandIn
             var media = State.FindMedia(GuidOf(request, "MediaId"));
             if (media == null)
                 return Result(InvalidParameters);
-            var info = media["TrueTechnicalInfo"] as JObject ?? media["TechnicalInfo"] as JObject;
+            // Only what a scan sent: the catalogue's TechnicalInfo is no media info of the file.
+            var info = media["TrueTechnicalInfo"] as JObject;
             return Result(None, "TechnicalInfo", info?.DeepClone());
         }
 

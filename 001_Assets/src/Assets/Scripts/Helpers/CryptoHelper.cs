@@ -45,5 +45,35 @@ namespace Assets.Scripts.Helpers
                 return string.Empty;
             }
         }
+
+        /// <summary>
+        /// The stored password encryption that Decrypt reverses; the IV is taken from the text's
+        /// hash, so one password always gives the same stored form. Null gives null.
+        /// </summary>
+        public static string Encrypt(string plain, string key)
+        {
+            if (plain == null || key == null)
+            {
+                return null;
+            }
+
+            using (var sha = SHA256.Create())
+            using (var aes = Aes.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+                var iv = new byte[16];
+                Array.Copy(sha.ComputeHash(Encoding.UTF8.GetBytes(key + plain)), iv, 16);
+                aes.IV = iv;
+                using (var encryptor = aes.CreateEncryptor())
+                {
+                    var data = Encoding.UTF8.GetBytes(plain);
+                    var cipher = encryptor.TransformFinalBlock(data, 0, data.Length);
+                    var result = new byte[16 + cipher.Length];
+                    Array.Copy(iv, result, 16);
+                    Array.Copy(cipher, 0, result, 16, cipher.Length);
+                    return Convert.ToBase64String(result);
+                }
+            }
+        }
     }
 }

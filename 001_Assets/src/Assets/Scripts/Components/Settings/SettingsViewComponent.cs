@@ -18,6 +18,7 @@ namespace Assets.Scripts.Components.Settings
         private const string CacheManagerView = "ContextualViews/Settings/CacheManager";
         private const string RemoteCommandsView = "ContextualViews/Settings/EditCustomRemoteCommands";
         private const string ShareView = "ContextualViews/Settings/AddShareMobile";
+        private const string FolderSelectView = "ContextualViews/FolderMobile/FolderSelect";
 
         public GameObject Content;
         public GameObject HeaderPrefab;
@@ -112,6 +113,7 @@ namespace Assets.Scripts.Components.Settings
                         popup.parentPopup = popup.GetComponent<PopupNoScrollViewComponent>();
                     }),
                 },
+                new UiElement { ID = "Folders", Type = UiElementTypes.Button, Caption = LocalizationComponent.TranslateText("Settings.Folders"), OnClickAction = () => Open<FolderMobile.FolderSelectComponent>(FolderSelectView, null) },
             };
         }
 

@@ -241,10 +241,10 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
                 return GetSystem("1080P @ " + DoubleFramerate(videoFramerate) + "Hz");
             }
 
-            // 29 and 59 fps map to interlaced 1080 at 59 Hz rather than progressive.
+            // 29 and 59 fps map to progressive 1080 at 59 Hz (the interlaced mode is chosen before, unless ignored).
             if (videoFramerate == 29 || videoFramerate == 59)
             {
-                return GetSystem("1080I @ 59Hz");
+                return GetSystem("1080P @ 59Hz");
             }
             // 50 and 60 pass through; 23 and 24 hit their own entries.
             return GetSystem("1080P @ " + videoFramerate + "Hz");
