@@ -57,6 +57,57 @@ namespace Example
         }
     }
 
+    /// <summary>
+    /// The objects of the media-info test scene (TestMediaInfoComponent's own scene): its three
+    /// views with their texts and buttons, the line and button prefabs as views.
+    /// </summary>
+    public static class TestMediaInfoScene
+    {
+        public static TestMediaInfoComponent Build()
+        {
+            // The media server whose settings the screen reads: the stand-in on this machine.
+            var configuration = Assets.Scripts.Business.RenvetecBusiness.Instance.Configuration;
+            if (string.IsNullOrEmpty(configuration.Ip))
+            {
+                configuration.Ip = "127.0.0.1";
+                configuration.Port = 8585;
+            }
+
+            var root = new GameObject("TestMediaInfo");
+            root.SetActive(false);
+            var eventSystem = new GameObject("EventSystem");
+            var system = eventSystem.AddComponent<EventSystem>();
+            eventSystem.AddComponent<StandaloneInputModule>();
+            root.AddComponent<Canvas>();
+
+            var screen = root.AddComponent<TestMediaInfoComponent>();
+            var oneShot = Button(screen.MenuView, "One shot", screen.InitOneShotView);
+            screen.ButtonsContainer.transform.SetParent(screen.MenuView.transform);
+            screen.ButtonPrefab = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TestMediaInfo/Button"), screen.ButtonsContainer.transform);
+            screen.ButtonPrefab.GetComponent<Button>().onClick.AddListener(screen.InitDetailsView);
+            foreach (var text in new[] { screen.PathText, screen.ExpectedResultText, screen.TrueResultText })
+                text.transform.SetParent(screen.DetailsView.transform);
+            Button(screen.DetailsView, "Back", screen.BackToMenuView);
+            Button(screen.OneShotView, "Back", screen.BackToMenuView);
+            screen.OutputOneShotPrefab = Resources.Load<GameObject>("TestMediaInfo/OutputOneShot");
+
+            root.SetActive(true);
+            system.SetSelectedGameObject(oneShot);
+            return screen;
+        }
+
+        private static GameObject Button(GameObject parent, string caption, UnityEngine.Events.UnityAction onClick)
+        {
+            var button = new GameObject(caption);
+            button.transform.SetParent(parent.transform);
+            button.AddComponent<Button>().onClick.AddListener(onClick);
+            var label = new GameObject("Text");
+            label.transform.SetParent(button.transform);
+            label.AddComponent<Text>().text = caption;
+            return button;
+        }
+    }
+
     public static class Program
     {
         private static readonly Dictionary<string, KeyCode> Keys = new Dictionary<string, KeyCode>
@@ -65,6 +116,10 @@ namespace Example
             { ":right", KeyCode.RightArrow }, { ":enter", KeyCode.Return }, { ":esc", KeyCode.Escape },
         };
 
+        /// <summary>
+        /// No argument: the application. "test-media-info FOLDER": the media-info test screen, on a
+        /// NAS whose shares are FOLDER's subfolders (its samples under FOLDER/Films/Samples/...).
+        /// </summary>
         public static void Main(string[] args)
         {
             var server = new ServerStandIn.Server();
@@ -74,7 +129,13 @@ namespace Example
             Application.HostSetPersistentDataPath(Environment.GetEnvironmentVariable("UNITY_DATA")
                 ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "media-center-data"));
 
-            Scene.Build();
+            if (args.Length > 0 && args[0] == "test-media-info")
+            {
+                device.StorageRoot = args.Length > 1 ? System.IO.Path.GetFullPath(args[1]) : null;
+                TestMediaInfoScene.Build();
+            }
+            else
+                Scene.Build();
             Console.WriteLine("Type a line: :up :down :left :right :enter :esc :cancel :f6 :wait, digits, or text. :quit ends.");
             var shown = "";
             while (!Application.HostQuitRequested)

@@ -23,7 +23,8 @@ namespace Tests
         public RootController Root { get; private set; }
         public static ServerStandIn.Server Server { get { return _server; } }
 
-        public AppHarness(Action<DeviceStandIn.Device> setUp = null)
+        /// <summary>build: the scene (example/'s application scene when null; its media-info test scene gives no RootController).</summary>
+        public AppHarness(Action<DeviceStandIn.Device> setUp = null, Func<RootController> build = null)
         {
             if (_server == null)
             {
@@ -46,7 +47,7 @@ namespace Tests
             Device = new DeviceStandIn.Device();
             if (setUp != null) setUp(Device);
             Device.Install();
-            Root = Example.Scene.Build();
+            Root = (build ?? Example.Scene.Build)();
         }
 
         public string Screen { get { return string.Join("\n", HostRenderer.VisibleTexts()); } }

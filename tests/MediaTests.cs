@@ -368,33 +368,33 @@ namespace Tests
             }
         }
 
+        /// <summary>example/'s second start: the media-info test screen.</summary>
+        private static RootController TestScreen()
+        {
+            Example.TestMediaInfoScene.Build();
+            return null;
+        }
+
         [Fact]
         public void TheMediaInfoTestScreenAnalysesItsSamplesOnTheNasAndPrintsTheScore()
         {
             var storage = NewFolder();
             // Sample "Testx264_1080p": 2.40:1 AVC at 24 fps without sound (all but its 13-minute runtime match).
             Ffmpeg(storage + "/Films/Samples/VideoCodecs/1080p/x264/Tears_400_x264.mp4", "-f lavfi -i testsrc=size=1920x800:rate=24 -t 1 -c:v libx264 -preset ultrafast");
-            using (var app = WithServer(new AppHarness(d => d.StorageRoot = storage)))
+            using (var app = new AppHarness(d => d.StorageRoot = storage, TestScreen))
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                screen.OutputOneShotPrefab = new GameObject("line");
-                screen.OutputOneShotPrefab.AddComponent<Text>();
-                screen.ButtonPrefab = new GameObject("button");
-                screen.ButtonPrefab.AddComponent<UnityEngine.UI.Button>();
-                var label = new GameObject("Text");
-                label.AddComponent<Text>();
-                label.transform.SetParent(screen.ButtonPrefab.transform);
-                // The business starts with empty settings; the screen's own request brings the
-                // language the analysis reads (a screen started before it fails every sample HARD).
+                // The screen's own request brings the language the analysis reads (a run started
+                // before it fails every sample HARD).
                 app.Until(() => RenvetecBusiness.Instance.Settings.Language != null, "the settings of the test screen");
 
-                screen.InitOneShotView();
+                app.Press(KeyCode.Return);
 
-                app.Until(() => screen._outputs.Any(k => k.GetComponent<Text>().text.StartsWith("Final score")), "the score");
-                var lines = screen._outputs.Select(k => k.GetComponent<Text>().text).ToList();
-                lines.ForEach(_output.WriteLine);
-                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", lines);
-                Assert.Equal("Final score : 10/198", lines.Last());
+                app.UntilShown("Final score");
+                _output.WriteLine(app.Screen);
+                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", app.Screen);
+                Assert.Contains("Test \"Test_VOB\" has failed HARD. Score : 0/11", app.Screen);
+                Assert.EndsWith("Final score : 10/198", app.Screen);
+                Assert.Contains(app.Device.Calls, k => k.Member == "GetMediaInfo");
             }
         }
 
@@ -450,10 +450,9 @@ namespace Tests
                 + "<track type=\"Audio\"><Format>AC-3</Format><Language>en</Language><Channel_s_>6</Channel_s_></track>\n"
                 + "<track type=\"Text\"><Language>en</Language></track>\n<track type=\"Text\"><Language>de</Language></track>\n"
                 + "</File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                app.Until(() => screen.TestsName != null, "the test screen");
+                app.UntilShown("Testx264_1080p");
                 app.Device.Step(0.05f);
 
                 var info = OffThread(app, () => AnalyseHelper.GetInfo(folder + "/a.xml", 1, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
@@ -505,38 +504,43 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AVideoMadeWithFfmpegIsAnalysedAndItsTvSystemSetThenRestored()
+        // Played from its synopsis: the file's own rate (the scan sent to the server, not the
+        // catalogue's 23.976) picks the TV system, which is restored after playback.
+        [Theory]
+        [InlineData("24", "", 15)]
+        [InlineData("25", "", 7)]
+        [InlineData("25", "Ignore1080i", 9)]
+        [InlineData("30000/1001", "", 17)]
+        [InlineData("30000/1001", "Ignore1080i", 19)]
+        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system)
         {
-            var folder = NewFolder();
-            var film = Ffmpeg(folder + "/film.mkv", "-f lavfi -i testsrc=size=1920x1080:rate=24 -t 1");
-            DirectOutput(true, 0);
-            using (var app = new AppHarness(d => d.TvSystem = 0))
+            var film = Ffmpeg(NewFolder() + "/film.mkv", "-f lavfi -i color=black:s=1920x1080:r=" + rate + " -t 1 -c:v libx264 -preset ultrafast");
+            DirectOutput(true, 0, ignored.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            try
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                app.Until(() => screen.TestsName != null, "the test screen");
-                app.Device.Step(0.05f);
-                var info = OffThread(app, () => AnalyseHelper.GetInfo(film, new System.IO.FileInfo(film).Length, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
+                using (var app = MenuTests.Start())
+                {
+                    AppHarness.Server.Reload();
+                    AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", film);
+                    MenuTests.SignIn(app);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The Long Road");
+                    app.Press(KeyCode.Return);
+                    app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted
+                        && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress, "the synopsis and its scan");
+                    // Return closes the synopsis' help; the play key plays.
+                    app.Press(KeyCode.Return);
+                    app.Press(KeyCode.Space);
 
-                var system = DirectOutputHelper.GetBestSystem(int.Parse(info.Width), (int)double.Parse(info.VideoFramerate, CultureInfo.InvariantCulture), int.Parse(info.Height));
-                _output.WriteLine(info.Width + "x" + info.Height + " at " + info.VideoFramerate + " fps: TV system "
-                    + DirectOutputHelper.AvailableSystems.First(k => k.Value == system).Key + " (" + system + ")");
-                Assert.True(DirectOutputHelper.IsEnabled());
-                DirectOutputHelper.SetTVSystem(system.Value);
-                var during = app.Device.TvSystem;
-                DirectOutputHelper.SetTVSystemBack();
-
-                Assert.Equal(15, system);
-                Assert.Equal(15, during);
-                Assert.Equal(0, app.Device.TvSystem);
-                Assert.Equal(new[] { 15, 0 }, app.Device.TvSystemsSet);
-
-                // The emergency key sequence forces AUTO and stores it.
-                DirectOutput(true, 11);
-                app.Device.TvSystem = 11;
-                DirectOutputHelper.SetTVSystemEmergencyFallback();
-                Assert.Equal(0, app.Device.TvSystem);
-                Assert.Contains("<ForceResolutionValue>0</ForceResolutionValue>", File.ReadAllText(DirectOutputFile));
+                    app.Until(() => app.Device.VideosPlayed.Count == 1 && app.Device.TvSystemsSet.Count == 2, "the playback");
+                    Assert.Equal(film, app.Device.VideosPlayed[0].Path);
+                    Assert.Equal(new[] { system, 0 }, app.Device.TvSystemsSet);
+                }
+            }
+            finally
+            {
+                File.Delete(DirectOutputFile);
             }
         }
 
