@@ -400,8 +400,9 @@ namespace Tests
 
         private static Assets.Scripts.Helpers.AnalyseHelpers.FileInfo WorkerReads(AppHarness app, string xmlFile)
         {
-            var worker = new GameObject("worker").AddComponent<MediaInfoWorkerComponent>();
-            app.Device.Step(0.05f);
+            // The worker of the media-info test screen.
+            app.UntilShown("Testx264_1080p");
+            var worker = TestMediaInfoComponent.Instance.MediaInfoWorker;
             return OffThread(app, () => { worker.ComputeMediaInfo(xmlFile); return worker.GenerateFileInfo(); });
         }
 
@@ -415,7 +416,7 @@ namespace Tests
         {
             var folder = NewFolder();
             File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Video\">" + fields + "</track></File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
                 Assert.Equal(codec, WorkerReads(app, folder + "/a.xml").StreamDetails.Videos.Single().Codec);
             }
@@ -431,7 +432,7 @@ namespace Tests
             var folder = NewFolder();
             File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Audio\"><Format>" + format + "</Format><Format_Profile>" + profile
                 + "</Format_Profile><Channel_s_>" + channels + "</Channel_s_></track></File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
                 var audio = WorkerReads(app, folder + "/a.xml").StreamDetails.Audios.Single();
                 Assert.Equal(name, audio.Format);

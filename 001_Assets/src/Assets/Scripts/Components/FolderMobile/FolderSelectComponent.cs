@@ -213,7 +213,6 @@ namespace Assets.Scripts.Components.FolderMobile
                     return;
                 if (choice.FolderShareType == FolderShareType.LocalStorage)
                 {
-                    folder.UserName = folder.UserCryptedPassword = null;
                     AddFolder(folder);
                     return;
                 }
