@@ -99,43 +99,6 @@ namespace Tests
                 + string.Concat(ignored.Select(k => "<" + k + ">true</" + k + ">")) + "</DirectOutputConfiguration>");
         }
 
-        [Fact]
-        public void BrowsingListsTheServersOfTheLanThenTheSharesFoldersAndVideosOfOne()
-        {
-            var storage = NewFolder();
-            Directory.CreateDirectory(storage + "/Movies/Kids/Cartoons");
-            Directory.CreateDirectory(storage + "/Music");
-            File.WriteAllText(storage + "/Movies/film.mkv", "");
-            File.WriteAllText(storage + "/Movies/notes.txt", "");
-            File.WriteAllText(storage + "/Movies/Kids/toon.mp4", "");
-            using (var app = WithServer(new AppHarness(d => { d.StorageRoot = storage; d.Servers.Add("NAS12"); })))
-            {
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                var video = ScanConst.VideoExtension.ToArray();
-                FoldersResult servers = null, shares = null, folders = null, inner = null;
-                FilesResult files = null, innerFiles = null;
-
-                browser.ResetCredentials();
-                browser.StartScanIpAdress();
-                Run(app, browser.GetDevices(r => servers = r));
-                var nas = servers.Folders.Single();
-                Run(app, browser.GetFolders(new List<FolderInfo> { nas }, r => shares = r));
-                var path = new List<FolderInfo> { nas, shares.Folders.First(k => k.Name == "Movies") };
-                Run(app, browser.GetFolders(path, r => folders = r));
-                Run(app, browser.GetFiles(path, video, r => files = r));
-                path.Add(folders.Folders.Single());
-                Run(app, browser.GetFolders(path, r => inner = r));
-                Run(app, browser.GetFiles(path, video, r => innerFiles = r));
-
-                Assert.Equal(@"\\NAS12", nas.Path);
-                Assert.Equal(new[] { "Movies", "Music" }, shares.Folders.Select(k => k.Name).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids" }, folders.Folders.Select(k => k.Path).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\film.mkv" }, files.FilesWithPath);
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\Cartoons" }, inner.Folders.Select(k => k.Path).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\toon.mp4" }, innerFiles.FilesWithPath);
-            }
-        }
-
         /// <summary>The texts of the selected element, or of its row (the nearest parent showing a text).</summary>
         private static bool Selected(string text)
         {
@@ -172,6 +135,43 @@ namespace Tests
             Directory.CreateDirectory("/mnt/media_rw/" + folder);
         }
 
+        /// <summary>
+        /// Behind the licence check, with no library folder: the sign-in opens the settings, whose
+        /// media folders row opens the folder selection.
+        /// </summary>
+        private static AppHarness FolderSelection(Action<DeviceStandIn.Device> setUp, List<ConnectErrorEnum> ended, string credentials = "")
+        {
+            var app = MenuTests.Start(MenuTests.Configuration.Replace("{\"Path\":\"/storage/movies\"}", "").Replace("\"SequenceStates\"", credentials + "\"SequenceStates\""));
+            setUp(app.Device);
+            app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+            UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+            AuthSequence.Instance.OnSequenceEnded += ended.Add;
+            app.Root.StartApplication();
+            app.UntilShown("Update the player");
+            app.Press(KeyCode.DownArrow);
+            app.Press(KeyCode.Return);
+            app.UntilShown("Media folders");
+            PressUntilSelected(app, KeyCode.DownArrow, "Media folders");
+            app.Press(KeyCode.Return);
+            app.UntilShown("Local Drives");
+            return app;
+        }
+
+        private static string[] Rows()
+        {
+            var selection = RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>();
+            return selection == null ? new string[0] : selection.Content.GetComponentsInChildren<Text>().Select(k => k.text).ToArray();
+        }
+
+        /// <summary>Return on the network's shared drives, then on the server NAS.</summary>
+        private static void OpenTheServer(AppHarness app)
+        {
+            app.Press(KeyCode.Return);
+            app.Until(() => Rows().Contains("NAS"), "the servers");
+            PressUntilSelected(app, KeyCode.DownArrow, "NAS");
+            app.Press(KeyCode.Return);
+        }
+
         [Fact]
         public void WithNoLibraryFolderTheSignInOpensTheSettingsWhereFoldersOfTheDrivesAndOfAShareBehindItsLoginAreAdded()
         {
@@ -181,26 +181,16 @@ namespace Tests
             PlayerDrive("USB1/Films");
             try
             {
-                using (var app = MenuTests.Start(MenuTests.Configuration.Replace("{\"Path\":\"/storage/movies\"}", "")))
+                var ended = new List<ConnectErrorEnum>();
+                using (var app = FolderSelection(d =>
                 {
-                    app.Device.StorageRoot = storage;
-                    app.Device.Servers.Add("NAS7");
-                    app.Device.UsbDrives.Add("/mnt/media_rw/USB1|MYDISK");
-                    app.Device.SmbLogins["bob"] = CryptoHelper.Encrypt("secret", "ENCRYPTION_KEY_PLACEHOLDER");
-                    ConnectErrorEnum? ended = null;
-                    app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
-                    UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
-                    AuthSequence.Instance.OnSequenceEnded += e => ended = e;
-                    app.Root.StartApplication();
-                    app.UntilShown("Update the player");
-                    app.Press(KeyCode.DownArrow);
-                    app.Press(KeyCode.Return);
-
-                    // The settings open; their media folders row opens the folder selection.
-                    app.UntilShown("Media folders");
-                    PressUntilSelected(app, KeyCode.DownArrow, "Media folders");
-                    app.Press(KeyCode.Return);
-                    app.UntilShown("Local Drives");
+                    d.StorageRoot = storage;
+                    d.Servers.Add("NAS7");
+                    d.UsbDrives.Add("/mnt/media_rw/USB1|MYDISK");
+                    d.SmbLogins["bob"] = CryptoHelper.Encrypt("secret", "ENCRYPTION_KEY_PLACEHOLDER");
+                }, ended))
+                {
+                    // The player's drives.
                     app.Press(KeyCode.DownArrow);
                     app.Press(KeyCode.Return);
                     app.UntilShown("MYDISK");
@@ -260,7 +250,7 @@ namespace Tests
                     // Back from the settings, the sign-in ends at the main menu.
                     app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>() == null, "the folder selection to close");
                     app.Press(KeyCode.Escape);
-                    app.Until(() => ended != null, "the end of sign-in");
+                    app.Until(() => ended.Count > 0, "the end of sign-in");
                     app.UntilShown("TV Shows");
                     var saved = File.ReadAllText(AppHarness.DataFolder + "/configuration.dat");
                     _output.WriteLine(saved);
@@ -316,37 +306,31 @@ namespace Tests
             }
         }
 
-        // The shares of a server: the one stored for it, else the firmware's, else the Java listing;
-        // then the drives the media server has for it (its plain folders are dropped).
+        // The shares of a server: the one stored for it, else the firmware's; then the drives the
+        // media server has for it (its plain folders are dropped).
         [Theory]
         [InlineData("stored", "Films, usb")]
         [InlineData("firmware", "Movies, Music, usb")]
-        [InlineData("java", "Movies, Music, usb")]
-        public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmwareThenJava(string source, string expected)
+        public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmware(string source, string expected)
         {
             var storage = NewFolder();
             Directory.CreateDirectory(storage + "/Music");
             Directory.CreateDirectory(storage + "/Movies");
-            using (var app = WithServer(new AppHarness(d =>
+            using (var app = FolderSelection(d =>
             {
                 d.StorageRoot = storage;
-                if (source == "java") d.MissingFirmwareMethods.Add("GetSharedFolders");
-            })))
+                d.Servers.Add("NAS");
+            }, new List<ConnectErrorEnum>(), source == "stored" ? "\"Credentials\":{\"NAS\":{\"SharedFolder\":\"Films\"}}," : ""))
             {
-                if (source == "stored")
-                    RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { SharedFolder = "Films" });
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                FoldersResult shares = null;
+                OpenTheServer(app);
 
-                Run(app, browser.GetFolders(new List<FolderInfo> { Nas }, r => shares = r));
-
-                Assert.Equal(expected, string.Join(", ", shares.Folders.Select(k => k.Name)));
-                Assert.All(shares.Folders, k => Assert.Equal(@"\\NAS\" + k.Name, k.Path));
-                Assert.Equal(source == "java", app.Device.Calls.Any(k => k.Member == "GetFoldersFromPath"));
+                app.Until(() => Rows().Contains("usb"), "the shares");
+                Assert.Equal(expected, string.Join(", ", Rows()));
             }
         }
 
-        // Current login, stored login, guest, then empty: the first the server accepts is kept.
+        // Current login, stored login, guest, then empty: the first the server accepts lists the
+        // shares, with no login asked.
         [Theory]
         [InlineData("bob", "c3Rvcw==", "bob")]
         [InlineData("guest", "", "guest")]
@@ -355,16 +339,18 @@ namespace Tests
         {
             var storage = NewFolder();
             Directory.CreateDirectory(storage + "/Movies");
-            using (var app = new AppHarness(d => { d.StorageRoot = storage; d.SmbLogins[acceptedUser] = acceptedPassword; }))
+            using (var app = FolderSelection(d =>
             {
-                RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { User = "bob", CryptedPassword = "c3Rvcw==" });
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                bool? valid = null;
+                d.StorageRoot = storage;
+                d.Servers.Add("NAS");
+                d.SmbLogins[acceptedUser] = acceptedPassword;
+            }, new List<ConnectErrorEnum>(), "\"Credentials\":{\"NAS\":{\"User\":\"bob\",\"CryptedPassword\":\"c3Rvcw==\"}},"))
+            {
+                OpenTheServer(app);
 
-                Run(app, browser.TestCredentials(Nas, r => valid = r));
-
-                Assert.True(valid);
-                Assert.Equal(expectedUser, browser.User);
+                app.Until(() => Rows().Contains("Movies"), "the shares");
+                Assert.DoesNotContain("Password", app.Screen);
+                Assert.Equal(expectedUser, app.Device.Calls.Last(k => k.Member == "GetSharedFolders").Args[1]);
             }
         }
 

@@ -90,6 +90,7 @@ namespace Assets.Scripts.Components.FolderMobile
                 _busy = true;
                 yield return StartCoroutine(_browsingHelper.TestCredentials(folder, r => valid = r));
                 string error = null;
+                var typed = !valid;
                 while (!valid)
                 {
                     PopupFolderAdvancedSmbNfsComponent login = null;
@@ -119,7 +120,9 @@ namespace Assets.Scripts.Components.FolderMobile
                     Focus(null);
                     yield break;
                 }
-                _browsingHelper.SaveCredentials(folder.Name);
+                // A typed login is kept for the server.
+                if (typed)
+                    _browsingHelper.SaveCredentials(folder.Name);
             }
             _path.Add(folder);
             yield return StartCoroutine(Refresh());
