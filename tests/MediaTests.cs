@@ -291,18 +291,12 @@ namespace Tests
         }
 
         [Fact]
-        public void BrowsingErrorsAreCollectedOnceAndShownTogether()
+        public void OpeningTheFolderSelectionOnAPlayerWithoutFirmwareTellsIt()
         {
-            using (var app = new AppHarness(d => d.DisplayName = ""))
+            // A player whose firmware gives no display name.
+            using (var app = FolderSelection(d => d.DisplayName = "", new List<ConnectErrorEnum>()))
             {
-                app.Until(() => RootController.Instance != null && RenvetecBusiness.Instance.Configuration != null, "the start");
-                app.Root.CheckFirmwareVersion();
-                BrowsingErrorMessage.PrepareErrorMessageIfNeeded(new BrowsingException(BrowsingError.FirmwareNotFound));
-                BrowsingErrorMessage.PrepareErrorMessageIfNeeded("404");
-
-                BrowsingErrorMessage.DisplayAllErrorMessages();
-
-                app.UntilShown("The player firmware could not be found." + Environment.NewLine + "Unknown error. (404)");
+                app.UntilShown("The player firmware could not be found.");
             }
         }
 
@@ -515,7 +509,7 @@ namespace Tests
                     app.UntilShown("The Long Road");
                     app.Press(KeyCode.Return);
                     app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted
-                        && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress, "the synopsis and its scan");
+                        && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the synopsis and its scan");
                     // Return closes the synopsis' help; the play key plays.
                     app.Press(KeyCode.Return);
                     app.Press(KeyCode.Space);

@@ -53,6 +53,9 @@ namespace Assets.Scripts.Components.FolderMobile
             _browsingHelper = AbstractBrowsingHelper.Create(gameObject);
             _browsingHelper.ResetCredentials();
             _browsingHelper.StartScanIpAdress();
+            // A missing or old firmware cannot browse: the user is told at once.
+            RootController.Instance.CheckFirmwareVersion();
+            BrowsingErrorMessage.DisplayAllErrorMessages();
             StartCoroutine(Refresh());
         }
 
