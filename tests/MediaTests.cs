@@ -493,7 +493,9 @@ namespace Tests
         [InlineData("25", "Ignore1080i", 9)]
         [InlineData("30000/1001", "", 17)]
         [InlineData("30000/1001", "Ignore1080i", 19)]
-        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system)
+        // A player without the firmware's MediaInfo analyses the file through its Java plugin.
+        [InlineData("25", "", 7, false)]
+        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system, bool firmwareMediaInfo = true)
         {
             var film = Ffmpeg(NewFolder() + "/film.mkv", "-f lavfi -i color=black:s=1920x1080:r=" + rate + " -t 1 -c:v libx264 -preset ultrafast");
             DirectOutput(true, 0, ignored.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
@@ -501,6 +503,7 @@ namespace Tests
             {
                 using (var app = MenuTests.Start())
                 {
+                    app.Device.MediaInfoAvailable = firmwareMediaInfo;
                     AppHarness.Server.Reload();
                     AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", film);
                     MenuTests.SignIn(app);
@@ -517,6 +520,7 @@ namespace Tests
                     app.Until(() => app.Device.VideosPlayed.Count == 1 && app.Device.TvSystemsSet.Count == 2, "the playback");
                     Assert.Equal(film, app.Device.VideosPlayed[0].Path);
                     Assert.Equal(new[] { system, 0 }, app.Device.TvSystemsSet);
+                    Assert.Equal(!firmwareMediaInfo, app.Device.Calls.Any(k => k.Member == "MediaAction"));
                 }
             }
             finally
