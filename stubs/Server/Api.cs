@@ -37,8 +37,8 @@ namespace ServerStandIn
                 { "GetSettings", r => Result(None, "Settings", State.Settings.DeepClone()) },
                 { "GetCollectionStats", CollectionStats },
                 { "ShareFolder", ShareFolder },
-                { "SetTechnicalInfo", r => SetTechnicalInfo(r, true) },
-                { "ForceTechnicalInfo", r => SetTechnicalInfo(r, false) },
+                { "SetTechnicalInfo", SetTechnicalInfo },
+                { "ForceTechnicalInfo", SetTechnicalInfo },
                 { "GetTrueMediaInfo", GetTrueMediaInfo },
                 { "GetAnimatedBackgroundInfo", GetAnimatedBackgroundInfo },
                 { "GetAnimatedBackground", GetAnimatedBackground },
@@ -147,16 +147,15 @@ namespace ServerStandIn
             return Result(None, "UncPath", "\\\\127.0.0.1\\" + name, "Host", "127.0.0.1");
         }
 
-        /// <summary>Keeps the technical info sent; a scan's (not a forced edit's) is also what GetTrueMediaInfo answers.</summary>
-        private JObject SetTechnicalInfo(JObject request, bool scanned)
+        /// <summary>Keeps the technical info a scan sent, which is also what GetTrueMediaInfo answers.</summary>
+        private JObject SetTechnicalInfo(JObject request)
         {
             var media = State.FindMedia(GuidOf(request, "MediaId"));
             var info = request["TechnicalInfo"] as JObject;
             if (media == null || info == null)
                 return Result(InvalidParameters);
             media["TechnicalInfo"] = info.DeepClone();
-            if (scanned)
-                media["TrueTechnicalInfo"] = info.DeepClone();
+            media["TrueTechnicalInfo"] = info.DeepClone();
             foreach (var button in State.FindButtons(State.IdOf(media)))
             {
                 button["Container"] = info["Container"]?.DeepClone();

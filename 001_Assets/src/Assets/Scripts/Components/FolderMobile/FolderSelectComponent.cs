@@ -155,7 +155,7 @@ namespace Assets.Scripts.Components.FolderMobile
                     folders.AddRange(result.Folders);
                 var credentials = RenvetecBusiness.Instance.Configuration.Credentials ?? new Dictionary<string, Credential>();
                 folders.AddRange(credentials.Where(k => k.Value.IsHostNameManual && folders.All(f => f.Name != k.Key))
-                    .Select(k => FolderInfo.Create(k.Key, @"\\" + k.Key, FolderInfoType.Device, BrowseStorageMethod.SenselessBrowsingMethod)));
+                    .Select(k => FolderInfo.Create(k.Key, @"\\" + k.Key, FolderInfoType.Device, BrowseStorageMethod.SenselessBrowsingMethod)).ToList());
             }
 
             GameObject first = null;
