@@ -8,6 +8,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
+using Assets.Scripts.Components.FolderMobile;
+using Assets.Scripts.Components.Security;
+using Assets.Scripts.Helpers;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.AnalyseHelpers;
@@ -96,40 +99,169 @@ namespace Tests
                 + string.Concat(ignored.Select(k => "<" + k + ">true</" + k + ">")) + "</DirectOutputConfiguration>");
         }
 
+        /// <summary>The texts of the selected element, or of its row (the nearest parent showing a text).</summary>
+        private static bool Selected(string text)
+        {
+            var selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+            for (var t = selected == null ? null : selected.transform; t != null; t = t.parent)
+            {
+                var texts = t.GetComponentsInChildren<Text>();
+                if (texts.Length > 0) return texts.Any(k => k.text == text);
+            }
+            return false;
+        }
+
+        private static void PressUntilSelected(AppHarness app, KeyCode key, string text)
+        {
+            app.Until(() =>
+            {
+                if (Selected(text)) return true;
+                app.Press(key);
+                return false;
+            }, "\"" + text + "\" selected");
+        }
+
+        private static void Type(AppHarness app, string text)
+        {
+            Input.HostType(text);
+            app.Device.Step(0.05f);
+        }
+
+        /// <summary>The player's drives: a folder of this machine at /mnt/media_rw (private to the test's mount namespace).</summary>
+        private static void PlayerDrive(string folder)
+        {
+            Directory.CreateDirectory("/mnt/media_rw");
+            Process.Start("mount", "-t tmpfs tmpfs /mnt/media_rw").WaitForExit();
+            Directory.CreateDirectory("/mnt/media_rw/" + folder);
+        }
+
+        /// <summary>
+        /// Behind the licence check, with no library folder: the sign-in opens the settings, whose
+        /// media folders row opens the folder selection.
+        /// </summary>
+        private static AppHarness FolderSelection(Action<DeviceStandIn.Device> setUp, List<ConnectErrorEnum> ended, string credentials = "")
+        {
+            var app = MenuTests.Start(MenuTests.Configuration.Replace("{\"Path\":\"/storage/movies\"}", "").Replace("\"SequenceStates\"", credentials + "\"SequenceStates\""));
+            setUp(app.Device);
+            app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
+            UnityEngine.Object.Destroy(app.Find<CheckSecurityComponent>().gameObject);
+            AuthSequence.Instance.OnSequenceEnded += ended.Add;
+            app.Root.StartApplication();
+            app.UntilShown("Update the player");
+            app.Press(KeyCode.DownArrow);
+            app.Press(KeyCode.Return);
+            app.UntilShown("Media folders");
+            PressUntilSelected(app, KeyCode.DownArrow, "Media folders");
+            app.Press(KeyCode.Return);
+            app.UntilShown("Local Drives");
+            return app;
+        }
+
+        private static string[] Rows()
+        {
+            var selection = RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>();
+            return selection == null ? new string[0] : selection.Content.GetComponentsInChildren<Text>().Select(k => k.text).ToArray();
+        }
+
+        /// <summary>Return on the network's shared drives, then on the server NAS.</summary>
+        private static void OpenTheServer(AppHarness app)
+        {
+            app.Press(KeyCode.Return);
+            app.Until(() => Rows().Contains("NAS"), "the servers");
+            PressUntilSelected(app, KeyCode.DownArrow, "NAS");
+            app.Press(KeyCode.Return);
+        }
+
         [Fact]
-        public void BrowsingListsTheServersOfTheLanThenTheSharesFoldersAndVideosOfOne()
+        public void WithNoLibraryFolderTheSignInOpensTheSettingsWhereFoldersOfTheDrivesAndOfAShareBehindItsLoginAreAdded()
         {
             var storage = NewFolder();
-            Directory.CreateDirectory(storage + "/Movies/Kids/Cartoons");
+            Directory.CreateDirectory(storage + "/Movies/Kids");
             Directory.CreateDirectory(storage + "/Music");
-            File.WriteAllText(storage + "/Movies/film.mkv", "");
-            File.WriteAllText(storage + "/Movies/notes.txt", "");
-            File.WriteAllText(storage + "/Movies/Kids/toon.mp4", "");
-            using (var app = WithServer(new AppHarness(d => { d.StorageRoot = storage; d.Servers.Add("NAS12"); })))
+            PlayerDrive("USB1/Films");
+            try
             {
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                var video = ScanConst.VideoExtension.ToArray();
-                FoldersResult servers = null, shares = null, folders = null, inner = null;
-                FilesResult files = null, innerFiles = null;
+                var ended = new List<ConnectErrorEnum>();
+                using (var app = FolderSelection(d =>
+                {
+                    d.StorageRoot = storage;
+                    d.Servers.Add("NAS7");
+                    d.UsbDrives.Add("/mnt/media_rw/USB1|MYDISK");
+                    d.SmbLogins["bob"] = CryptoHelper.Encrypt("secret", "ENCRYPTION_KEY_PLACEHOLDER");
+                }, ended))
+                {
+                    // The player's drives.
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("MYDISK");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Films");
+                    app.Press(KeyCode.Return);
+                    // A folder of the player, shared on the network for the server.
+                    PressUntilSelected(app, KeyCode.DownArrow, "Choose this folder");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Is the folder for this player only");
+                    PressUntilSelected(app, KeyCode.DownArrow, "Network");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Share this folder on the network");
+                    app.Press(KeyCode.Return);
+                    app.Until(() => RenvetecBusiness.Instance.Settings.Folders.Length == 1, "the shared folder");
+                    Assert.Equal(new[] { "/mnt/media_rw/USB1/Films|MYDISK" }, app.Device.FoldersShared);
 
-                browser.ResetCredentials();
-                browser.StartScanIpAdress();
-                Run(app, browser.GetDevices(r => servers = r));
-                var nas = servers.Folders.Single();
-                Run(app, browser.GetFolders(new List<FolderInfo> { nas }, r => shares = r));
-                var path = new List<FolderInfo> { nas, shares.Folders.First(k => k.Name == "Movies") };
-                Run(app, browser.GetFolders(path, r => folders = r));
-                Run(app, browser.GetFiles(path, video, r => files = r));
-                path.Add(folders.Folders.Single());
-                Run(app, browser.GetFolders(path, r => inner = r));
-                Run(app, browser.GetFiles(path, video, r => innerFiles = r));
+                    // The servers of the network, and a device added by its address.
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>() == null, "the folder selection to close");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Renvetec Share Drives");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("NAS7");
+                    PressUntilSelected(app, KeyCode.DownArrow, "Add a device");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Address");
+                    Type(app, "nas-office");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "Films");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("NAS-OFFICE");
+                    Assert.Equal("Films", RenvetecBusiness.Instance.Configuration.GetCredential("nas-office").SharedFolder);
 
-                Assert.Equal(@"\\NAS12", nas.Path);
-                Assert.Equal(new[] { "Movies", "Music" }, shares.Folders.Select(k => k.Name).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids" }, folders.Folders.Select(k => k.Path).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\film.mkv" }, files.FilesWithPath);
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\Cartoons" }, inner.Folders.Select(k => k.Path).ToArray());
-                Assert.Equal(new[] { @"\\NAS12\Movies\Kids\toon.mp4" }, innerFiles.FilesWithPath);
+                    // The server asks for a login: a wrong password is refused, the right one lists its shares.
+                    PressUntilSelected(app, KeyCode.UpArrow, "NAS7");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Password");
+                    Type(app, "bob");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "wrong");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The login was refused.");
+                    Type(app, "bob");
+                    app.Press(KeyCode.DownArrow);
+                    Type(app, "secret");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Music");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Kids");
+                    app.Press(KeyCode.Return);
+                    PressUntilSelected(app, KeyCode.DownArrow, "Choose this folder");
+                    app.Press(KeyCode.Return);
+
+                    // Back from the settings, the sign-in ends at the main menu.
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<FolderSelectComponent>() == null, "the folder selection to close");
+                    app.Press(KeyCode.Escape);
+                    app.Until(() => ended.Count > 0, "the end of sign-in");
+                    app.UntilShown("TV Shows");
+                    var saved = File.ReadAllText(AppHarness.DataFolder + "/configuration.dat");
+                    _output.WriteLine(saved);
+                    Assert.Equal(new[] { @"\\renvetec-player\MYDISK", @"\\NAS7\Movies\Kids" }, RenvetecBusiness.Instance.Settings.Folders.Select(k => k.Path));
+                    Assert.Equal("bob", RenvetecBusiness.Instance.Settings.Folders[1].UserName);
+                    Assert.Contains(@"NAS7\\Movies\\Kids", saved);
+                }
+            }
+            finally
+            {
+                Process.Start("umount", "/mnt/media_rw").WaitForExit();
             }
         }
 
@@ -159,52 +291,40 @@ namespace Tests
         }
 
         [Fact]
-        public void BrowsingErrorsAreCollectedOnceAndShownTogether()
+        public void OpeningTheFolderSelectionOnAPlayerWithoutFirmwareTellsIt()
         {
-            using (var app = new AppHarness(d => d.DisplayName = ""))
+            // A player whose firmware gives no display name.
+            using (var app = FolderSelection(d => d.DisplayName = "", new List<ConnectErrorEnum>()))
             {
-                app.Until(() => RootController.Instance != null && RenvetecBusiness.Instance.Configuration != null, "the start");
-                app.Root.CheckFirmwareVersion();
-                BrowsingErrorMessage.PrepareErrorMessageIfNeeded(new BrowsingException(BrowsingError.FirmwareNotFound));
-                BrowsingErrorMessage.PrepareErrorMessageIfNeeded("404");
-
-                BrowsingErrorMessage.DisplayAllErrorMessages();
-
-                app.UntilShown("The player firmware could not be found." + Environment.NewLine + "Unknown error. (404)");
+                app.UntilShown("The player firmware could not be found.");
             }
         }
 
-        // The shares of a server: the one stored for it, else the firmware's, else the Java listing;
-        // then the drives the media server has for it (its plain folders are dropped).
+        // The shares of a server: the one stored for it, else the firmware's; then the drives the
+        // media server has for it (its plain folders are dropped).
         [Theory]
         [InlineData("stored", "Films, usb")]
         [InlineData("firmware", "Movies, Music, usb")]
-        [InlineData("java", "Movies, Music, usb")]
-        public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmwareThenJava(string source, string expected)
+        public void TheSharesOfAServerComeFromTheStoredShareThenTheFirmware(string source, string expected)
         {
             var storage = NewFolder();
             Directory.CreateDirectory(storage + "/Music");
             Directory.CreateDirectory(storage + "/Movies");
-            using (var app = WithServer(new AppHarness(d =>
+            using (var app = FolderSelection(d =>
             {
                 d.StorageRoot = storage;
-                if (source == "java") d.MissingFirmwareMethods.Add("GetSharedFolders");
-            })))
+                d.Servers.Add("NAS");
+            }, new List<ConnectErrorEnum>(), source == "stored" ? "\"Credentials\":{\"NAS\":{\"SharedFolder\":\"Films\"}}," : ""))
             {
-                if (source == "stored")
-                    RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { SharedFolder = "Films" });
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                FoldersResult shares = null;
+                OpenTheServer(app);
 
-                Run(app, browser.GetFolders(new List<FolderInfo> { Nas }, r => shares = r));
-
-                Assert.Equal(expected, string.Join(", ", shares.Folders.Select(k => k.Name)));
-                Assert.All(shares.Folders, k => Assert.Equal(@"\\NAS\" + k.Name, k.Path));
-                Assert.Equal(source == "java", app.Device.Calls.Any(k => k.Member == "GetFoldersFromPath"));
+                app.Until(() => Rows().Contains("usb"), "the shares");
+                Assert.Equal(expected, string.Join(", ", Rows()));
             }
         }
 
-        // Current login, stored login, guest, then empty: the first the server accepts is kept.
+        // Current login, stored login, guest, then empty: the first the server accepts lists the
+        // shares, with no login asked.
         [Theory]
         [InlineData("bob", "c3Rvcw==", "bob")]
         [InlineData("guest", "", "guest")]
@@ -213,17 +333,26 @@ namespace Tests
         {
             var storage = NewFolder();
             Directory.CreateDirectory(storage + "/Movies");
-            using (var app = new AppHarness(d => { d.StorageRoot = storage; d.SmbLogins[acceptedUser] = acceptedPassword; }))
+            using (var app = FolderSelection(d =>
             {
-                RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { User = "bob", CryptedPassword = "c3Rvcw==" });
-                var browser = AbstractBrowsingHelper.Create(new GameObject("browser"));
-                bool? valid = null;
+                d.StorageRoot = storage;
+                d.Servers.Add("NAS");
+                d.SmbLogins[acceptedUser] = acceptedPassword;
+            }, new List<ConnectErrorEnum>(), "\"Credentials\":{\"NAS\":{\"User\":\"bob\",\"CryptedPassword\":\"c3Rvcw==\"}},"))
+            {
+                OpenTheServer(app);
 
-                Run(app, browser.TestCredentials(Nas, r => valid = r));
-
-                Assert.True(valid);
-                Assert.Equal(expectedUser, browser.User);
+                app.Until(() => Rows().Contains("Movies"), "the shares");
+                Assert.DoesNotContain("Password", app.Screen);
+                Assert.Equal(expectedUser, app.Device.Calls.Last(k => k.Member == "GetSharedFolders").Args[1]);
             }
+        }
+
+        /// <summary>example/'s second start: the media-info test screen.</summary>
+        private static RootController TestScreen()
+        {
+            Example.TestMediaInfoScene.Build();
+            return null;
         }
 
         [Fact]
@@ -232,34 +361,28 @@ namespace Tests
             var storage = NewFolder();
             // Sample "Testx264_1080p": 2.40:1 AVC at 24 fps without sound (all but its 13-minute runtime match).
             Ffmpeg(storage + "/Films/Samples/VideoCodecs/1080p/x264/Tears_400_x264.mp4", "-f lavfi -i testsrc=size=1920x800:rate=24 -t 1 -c:v libx264 -preset ultrafast");
-            using (var app = WithServer(new AppHarness(d => d.StorageRoot = storage)))
+            using (var app = new AppHarness(d => d.StorageRoot = storage, TestScreen))
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                screen.OutputOneShotPrefab = new GameObject("line");
-                screen.OutputOneShotPrefab.AddComponent<Text>();
-                screen.ButtonPrefab = new GameObject("button");
-                screen.ButtonPrefab.AddComponent<UnityEngine.UI.Button>();
-                var label = new GameObject("Text");
-                label.AddComponent<Text>();
-                label.transform.SetParent(screen.ButtonPrefab.transform);
-                // The business starts with empty settings; the screen's own request brings the
-                // language the analysis reads (a screen started before it fails every sample HARD).
+                // The screen's own request brings the language the analysis reads (a run started
+                // before it fails every sample HARD).
                 app.Until(() => RenvetecBusiness.Instance.Settings.Language != null, "the settings of the test screen");
 
-                screen.InitOneShotView();
+                app.Press(KeyCode.Return);
 
-                app.Until(() => screen._outputs.Any(k => k.GetComponent<Text>().text.StartsWith("Final score")), "the score");
-                var lines = screen._outputs.Select(k => k.GetComponent<Text>().text).ToList();
-                lines.ForEach(_output.WriteLine);
-                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", lines);
-                Assert.Equal("Final score : 10/198", lines.Last());
+                app.UntilShown("Final score");
+                _output.WriteLine(app.Screen);
+                Assert.Contains("Test \"Testx264_1080p\" has failed. Score : 10/11", app.Screen);
+                Assert.Contains("Test \"Test_VOB\" has failed HARD. Score : 0/11", app.Screen);
+                Assert.EndsWith("Final score : 10/198", app.Screen);
+                Assert.Contains(app.Device.Calls, k => k.Member == "GetMediaInfo");
             }
         }
 
         private static Assets.Scripts.Helpers.AnalyseHelpers.FileInfo WorkerReads(AppHarness app, string xmlFile)
         {
-            var worker = new GameObject("worker").AddComponent<MediaInfoWorkerComponent>();
-            app.Device.Step(0.05f);
+            // The worker of the media-info test screen.
+            app.UntilShown("Testx264_1080p");
+            var worker = TestMediaInfoComponent.Instance.MediaInfoWorker;
             return OffThread(app, () => { worker.ComputeMediaInfo(xmlFile); return worker.GenerateFileInfo(); });
         }
 
@@ -273,7 +396,7 @@ namespace Tests
         {
             var folder = NewFolder();
             File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Video\">" + fields + "</track></File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
                 Assert.Equal(codec, WorkerReads(app, folder + "/a.xml").StreamDetails.Videos.Single().Codec);
             }
@@ -289,7 +412,7 @@ namespace Tests
             var folder = NewFolder();
             File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Audio\"><Format>" + format + "</Format><Format_Profile>" + profile
                 + "</Format_Profile><Channel_s_>" + channels + "</Channel_s_></track></File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
                 var audio = WorkerReads(app, folder + "/a.xml").StreamDetails.Audios.Single();
                 Assert.Equal(name, audio.Format);
@@ -308,10 +431,9 @@ namespace Tests
                 + "<track type=\"Audio\"><Format>AC-3</Format><Language>en</Language><Channel_s_>6</Channel_s_></track>\n"
                 + "<track type=\"Text\"><Language>en</Language></track>\n<track type=\"Text\"><Language>de</Language></track>\n"
                 + "</File></Mediainfo>");
-            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder)))
+            using (var app = new AppHarness(d => d.MediaInfoCommand = XmlAnswer(folder), TestScreen))
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                app.Until(() => screen.TestsName != null, "the test screen");
+                app.UntilShown("Testx264_1080p");
                 app.Device.Step(0.05f);
 
                 var info = OffThread(app, () => AnalyseHelper.GetInfo(folder + "/a.xml", 1, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
@@ -363,38 +485,47 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AVideoMadeWithFfmpegIsAnalysedAndItsTvSystemSetThenRestored()
+        // Played from its synopsis: the file's own rate (the scan sent to the server, not the
+        // catalogue's 23.976) picks the TV system, which is restored after playback.
+        [Theory]
+        [InlineData("24", "", 15)]
+        [InlineData("25", "", 7)]
+        [InlineData("25", "Ignore1080i", 9)]
+        [InlineData("30000/1001", "", 17)]
+        [InlineData("30000/1001", "Ignore1080i", 19)]
+        // A player without the firmware's MediaInfo analyses the file through its Java plugin.
+        [InlineData("25", "", 7, false)]
+        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system, bool firmwareMediaInfo = true)
         {
-            var folder = NewFolder();
-            var film = Ffmpeg(folder + "/film.mkv", "-f lavfi -i testsrc=size=1920x1080:rate=24 -t 1");
-            DirectOutput(true, 0);
-            using (var app = new AppHarness(d => d.TvSystem = 0))
+            var film = Ffmpeg(NewFolder() + "/film.mkv", "-f lavfi -i color=black:s=1920x1080:r=" + rate + " -t 1 -c:v libx264 -preset ultrafast");
+            DirectOutput(true, 0, ignored.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            try
             {
-                var screen = new GameObject("test screen").AddComponent<TestMediaInfoComponent>();
-                app.Until(() => screen.TestsName != null, "the test screen");
-                app.Device.Step(0.05f);
-                var info = OffThread(app, () => AnalyseHelper.GetInfo(film, new System.IO.FileInfo(film).Length, CultureInfo.InvariantCulture, FactoryMediaInfoHelper.Create()));
+                using (var app = MenuTests.Start())
+                {
+                    app.Device.MediaInfoAvailable = firmwareMediaInfo;
+                    AppHarness.Server.Reload();
+                    AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", film);
+                    MenuTests.SignIn(app);
+                    app.UntilShown("TV Shows");
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The Long Road");
+                    app.Press(KeyCode.Return);
+                    app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted
+                        && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the synopsis and its scan");
+                    // Return closes the synopsis' help; the play key plays.
+                    app.Press(KeyCode.Return);
+                    app.Press(KeyCode.Space);
 
-                var system = DirectOutputHelper.GetBestSystem(int.Parse(info.Width), (int)double.Parse(info.VideoFramerate, CultureInfo.InvariantCulture), int.Parse(info.Height));
-                _output.WriteLine(info.Width + "x" + info.Height + " at " + info.VideoFramerate + " fps: TV system "
-                    + DirectOutputHelper.AvailableSystems.First(k => k.Value == system).Key + " (" + system + ")");
-                Assert.True(DirectOutputHelper.IsEnabled());
-                DirectOutputHelper.SetTVSystem(system.Value);
-                var during = app.Device.TvSystem;
-                DirectOutputHelper.SetTVSystemBack();
-
-                Assert.Equal(15, system);
-                Assert.Equal(15, during);
-                Assert.Equal(0, app.Device.TvSystem);
-                Assert.Equal(new[] { 15, 0 }, app.Device.TvSystemsSet);
-
-                // The emergency key sequence forces AUTO and stores it.
-                DirectOutput(true, 11);
-                app.Device.TvSystem = 11;
-                DirectOutputHelper.SetTVSystemEmergencyFallback();
-                Assert.Equal(0, app.Device.TvSystem);
-                Assert.Contains("<ForceResolutionValue>0</ForceResolutionValue>", File.ReadAllText(DirectOutputFile));
+                    app.Until(() => app.Device.VideosPlayed.Count == 1 && app.Device.TvSystemsSet.Count == 2, "the playback");
+                    Assert.Equal(film, app.Device.VideosPlayed[0].Path);
+                    Assert.Equal(new[] { system, 0 }, app.Device.TvSystemsSet);
+                    Assert.Equal(!firmwareMediaInfo, app.Device.Calls.Any(k => k.Member == "MediaAction"));
+                }
+            }
+            finally
+            {
+                File.Delete(DirectOutputFile);
             }
         }
 
@@ -405,7 +536,8 @@ namespace Tests
         [InlineData(1920, 25, 1080, "Ignore1080i", "1080P @ 50Hz")]
         [InlineData(1920, 29, 1080, "", "1080I @ 59Hz")]
         [InlineData(1440, 30, 1080, "", "1080P @ 60Hz")]
-        [InlineData(1920, 59, 1080, "", "1080I @ 59Hz")]
+        [InlineData(1920, 29, 1080, "Ignore1080i", "1080P @ 59Hz")]
+        [InlineData(1920, 59, 1080, "", "1080P @ 59Hz")]
         // 720: low rates doubled, film rates up to 1080.
         [InlineData(1280, 25, 720, "", "720P @ 50Hz")]
         [InlineData(1280, 24, 720, "", "1080P @ 24Hz")]

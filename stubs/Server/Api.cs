@@ -165,6 +165,7 @@ namespace ServerStandIn
             return Result(None, "UncPath", "\\\\127.0.0.1\\" + name, "Host", "127.0.0.1");
         }
 
+        /// <summary>Keeps the technical info a scan sent, which is also what GetTrueMediaInfo answers.</summary>
         private JObject SetTechnicalInfo(JObject request)
         {
             var media = State.FindMedia(GuidOf(request, "MediaId"));
@@ -172,6 +173,7 @@ namespace ServerStandIn
             if (media == null || info == null)
                 return Result(InvalidParameters);
             media["TechnicalInfo"] = info.DeepClone();
+            media["TrueTechnicalInfo"] = info.DeepClone();
             foreach (var button in State.FindButtons(State.IdOf(media)))
             {
                 button["Container"] = info["Container"]?.DeepClone();
@@ -185,7 +187,8 @@ namespace ServerStandIn
             var media = State.FindMedia(GuidOf(request, "MediaId"));
             if (media == null)
                 return Result(InvalidParameters);
-            var info = media["TrueTechnicalInfo"] as JObject ?? media["TechnicalInfo"] as JObject;
+            // Only what a scan sent: the catalogue's TechnicalInfo is no media info of the file.
+            var info = media["TrueTechnicalInfo"] as JObject;
             return Result(None, "TechnicalInfo", info?.DeepClone());
         }
 
