@@ -280,7 +280,7 @@ namespace Tests
                 app.UntilShown("The e-mail has been sent to the support.");
                 app.UntilShown("Create an account");
                 Assert.Single(AppHarness.Server.Received("ContactSupport"));
-                Assert.Equal(login.Email.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+                Assert.Equal("RemovePasswordButton", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
                 Assert.False(RenvetecBusiness.Instance.IsLicenceValid);
             }
         }

@@ -369,7 +369,8 @@ namespace Assets.Scripts.Controllers.Applications
 
             if (view.View != null && (menu.Code == MenuCode.MireVideo || menu.Code == MenuCode.Trinnov))
             {
-                view.View.DestroyOnCancel = false;
+                // Escape leaves the folder instead of the menu view's own way back.
+                view.View.OnCancel = new UnityEngine.Events.UnityEvent();
                 view.View.OnCancel.AddListener(LeaveFolder);
             }
 
