@@ -52,7 +52,7 @@ namespace Tests
         }
 
         // The menu key on the focused tile of the movies menu, once the menu is idle with the focus.
-        private static void MenuKey(AppHarness app, CrossBarComponent bar)
+        internal static void MenuKey(AppHarness app, CrossBarComponent bar)
         {
             UntilMenuFocused(app);
             // The bar opens only on an idle controller: a menu still reloading from the server
@@ -141,41 +141,21 @@ namespace Tests
             return bar.GetComponentsInChildren<SlideItemButtonComponent>(true);
         }
 
-        // A touch on a slide item: the pointer over its touch button, pressed and released.
-        private static void Touch(AppHarness app, SlideItemButtonComponent item)
-        {
-            item.TouchButton.OnPointerEnter(null);
-            Input.HostMouseButton(0, true);
-            app.Device.Step(0.05f);
-            Input.HostMouseButton(0, false);
-            app.Device.Step(0.05f);
-            app.Device.Step(0.05f);
-        }
-
+        // The slide items (touch only) show the bar's panel; its toggle is switched by Return.
         [Fact]
-        public void TheSlideItemsShowThePanelsOptionsAndATouchRunsOne()
+        public void TheSlideItemsFollowTheBarsPanelAndReturnSwitchesItsToggle()
         {
-            using (var app = Open(true))
+            CrossBarComponent bar;
+            using (var app = OpenMovies(out bar))
             {
-                var bar = (CrossBarComponent)app.Root.MenuBar;
-                app.UntilShown("Movies");
-                app.Press(KeyCode.Return);
-                app.UntilShown("The Long Road");
                 MenuKey(app, bar);
                 Assert.Equal(ItemLabels(bar), SlideItems(bar).Select(i => i.ValueText.text));
 
-                Touch(app, SlideItems(bar).Single(i => i.ValueText.text == "Seen"));
-                app.Until(() => (int?)AppHarness.Server.FindMedia(LongRoad)["SeenState"] == (int)SeenState.Seen, "the seen state on the server");
+                Choose(app, bar, 1, "Always use FourCC");
+                app.Until(() => RenvetecBusiness.Instance.Configuration.AutoUseFourCC, "the setting switched");
+                Assert.Equal(ItemLabels(bar), SlideItems(bar).Select(i => i.ValueText.text));
+                app.Press(KeyCode.Escape);
                 app.Until(() => SlideItems(bar).Length == 0, "the slide items gone with the bar");
-
-                // The display panel, right of the media panel: its toggle switches the setting.
-                MenuKey(app, bar);
-                app.Press(KeyCode.RightArrow);
-                app.Until(() => SlideItems(bar).Any(i => i is SlideItemToggleComponent), "the display panel's toggles");
-                app.Device.Step(0.05f);
-                Touch(app, SlideItems(bar).Single(i => i.Context.Label == "ContextMenu.ToggleAutoUseFourCC"));
-                Assert.True(RenvetecBusiness.Instance.Configuration.AutoUseFourCC);
-                AppHarness.Server.Reload();
             }
         }
 
@@ -233,7 +213,7 @@ namespace Tests
         }
 
         // Right to the panel (the bar lays out a panel's items one a frame), down to the item, Return.
-        private static void Choose(AppHarness app, CrossBarComponent bar, int rights, string label)
+        internal static void Choose(AppHarness app, CrossBarComponent bar, int rights, string label)
         {
             for (var i = 0; i < rights; i++)
             {

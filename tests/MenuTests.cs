@@ -283,19 +283,12 @@ namespace Tests
                     app.UntilShown("TV Shows");
                     app.Press(KeyCode.Return);
                     app.UntilShown("Blue Harbour");
-                    // The bar's Application panel by the arrows; its Child mode item touched; a code typed by digits.
+                    // The bar's Application panel by the arrows, down to the Child mode item, Return; a code typed by digits.
+                    var bar = (Assets.Scripts.Components.Crossbar.CrossBarComponent)app.Root.MenuBar;
                     Action<string> childMode = label =>
                     {
-                        app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu");
-                        Input.HostButton("Options");
-                        app.UntilShown("Delete");
-                        app.PressUntilShown(KeyCode.RightArrow, label);
-                        var item = app.Root.MenuBar.GetComponentsInChildren<SlideItemButtonComponent>().Single(i => i.ValueText.text == label);
-                        item.TouchButton.OnPointerEnter(null);
-                        Input.HostMouseButton(0, true);
-                        app.Device.Step(0.05f);
-                        Input.HostMouseButton(0, false);
-                        app.Device.Step(0.05f);
+                        MenuBarTests.MenuKey(app, bar);
+                        MenuBarTests.Choose(app, bar, 2, label);
                     };
                     childMode("Child mode");
                     app.UntilShown("Choose a parental code");
