@@ -236,7 +236,8 @@ namespace Tests
                     // The folder the server does not have: it says so, and the focus stays.
                     app.Press(KeyCode.Return);
                     app.UntilShown("The action failed.");
-                    app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle, "the menu");
+                    app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle
+                        && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
                     Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains("40000000-0000-0000-0000-000000000001"));
                     Assert.Equal("Lost Folder", Focused());
 
