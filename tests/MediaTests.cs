@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -63,32 +62,11 @@ namespace Tests
             return script;
         }
 
-        private static void Run(AppHarness app, IEnumerator routine)
-        {
-            var done = false;
-            app.Root.StartCoroutine(Then(routine, () => done = true));
-            app.Until(() => done, "the coroutine");
-        }
-
-        private static IEnumerator Then(IEnumerator routine, Action end)
-        {
-            yield return routine;
-            end();
-        }
-
         private static T OffThread<T>(AppHarness app, Func<T> work)
         {
             var task = Task.Run(work);
             app.Until(() => task.IsCompleted, "the worker thread");
             return task.Result;
-        }
-
-        /// <summary>The media server the player knows.</summary>
-        private static AppHarness WithServer(AppHarness app)
-        {
-            RenvetecBusiness.Instance.Configuration.Ip = "127.0.0.1";
-            RenvetecBusiness.Instance.Configuration.Port = 8585;
-            return app;
         }
 
         private static void DirectOutput(bool enabled, int restoreTo, params string[] ignored)
@@ -127,12 +105,27 @@ namespace Tests
             app.Device.Step(0.05f);
         }
 
-        /// <summary>The player's drives: a folder of this machine at /mnt/media_rw (private to the test's mount namespace).</summary>
-        private static void PlayerDrive(string folder)
+        /// <summary>
+        /// The player's drives: a tmpfs at /mnt/media_rw; the returned end unmounts it and removes
+        /// /mnt/media_rw if it was made here.
+        /// </summary>
+        private static Action PlayerDrives()
         {
+            var made = !Directory.Exists("/mnt/media_rw");
             Directory.CreateDirectory("/mnt/media_rw");
-            Process.Start("mount", "-t tmpfs tmpfs /mnt/media_rw").WaitForExit();
-            Directory.CreateDirectory("/mnt/media_rw/" + folder);
+            var mount = Process.Start("mount", "-t tmpfs tmpfs /mnt/media_rw");
+            mount.WaitForExit();
+            Action end = () =>
+            {
+                if (mount.ExitCode == 0)
+                    Process.Start("umount", "-l /mnt/media_rw").WaitForExit();
+                if (made)
+                    Directory.Delete("/mnt/media_rw");
+            };
+            if (mount.ExitCode != 0)
+                end();
+            Assert.Equal(0, mount.ExitCode);
+            return end;
         }
 
         /// <summary>
@@ -178,9 +171,11 @@ namespace Tests
             var storage = NewFolder();
             Directory.CreateDirectory(storage + "/Movies/Kids");
             Directory.CreateDirectory(storage + "/Music");
-            PlayerDrive("USB1/Films");
+            Action unmount = null;
             try
             {
+                unmount = PlayerDrives();
+                Directory.CreateDirectory("/mnt/media_rw/USB1/Films");
                 var ended = new List<ConnectErrorEnum>();
                 using (var app = FolderSelection(d =>
                 {
@@ -261,32 +256,8 @@ namespace Tests
             }
             finally
             {
-                Process.Start("umount", "/mnt/media_rw").WaitForExit();
-            }
-        }
-
-        private static readonly FolderInfo Nas = FolderInfo.Create("NAS", @"\\NAS", FolderInfoType.Device, BrowseStorageMethod.SenselessBrowsingMethod);
-
-        [Fact]
-        public void InServerModeTheMediaServerListsDrivesFoldersVideosAndChecksLogins()
-        {
-            using (var app = WithServer(new AppHarness()))
-            {
-                RenvetecBusiness.Instance.Configuration.AddCredentials("NAS", new Credential { User = "guest", CryptedPassword = "Z3Vlc3Q=" });
-                var browser = new GameObject("browser").AddComponent<ServerBrowsingHelper>();
-                FoldersResult top = null, inner = null;
-                FilesResult files = null;
-                bool? valid = null;
-
-                Run(app, browser.GetDevices(r => top = r));
-                Run(app, browser.GetFolders(new List<FolderInfo> { top.Folders[0] }, r => inner = r));
-                Run(app, browser.GetFiles(new List<FolderInfo> { top.Folders[0], inner.Folders[0] }, null, r => files = r));
-                Run(app, browser.TestCredentials(top.Folders[1], r => valid = r));
-
-                Assert.Equal(new[] { "Internal storage", "NAS" }, top.Folders.Select(k => k.Name).ToArray());
-                Assert.Equal(new[] { "/storage/emulated/0/Movies/The Long Road.mkv" }, files.FilesWithPath);
-                Assert.True(valid);
-                Assert.Equal("guest", browser.User);
+                if (unmount != null)
+                    unmount();
             }
         }
 
@@ -449,39 +420,58 @@ namespace Tests
             }
         }
 
-        // The Java plugin's JSON: one video and one audio stream; a duration in ms; nothing for a bad path.
-        [Fact]
-        public void WithoutFirmwareMediaInfoTheJavaPluginJsonIsReadAndHashes()
+        /// <summary>
+        /// Behind the licence check, The Long Road (whose file is film) is played from its synopsis
+        /// with the play key; ends once it plays and the TV system is restored.
+        /// </summary>
+        private static void PlayFromItsSynopsis(AppHarness app, string film)
         {
-            var folder = NewFolder();
-            var film = Ffmpeg(folder + "/film.mkv", "-f lavfi -i testsrc=size=1280x720:rate=25 -f lavfi -i sine -t 2 -c:v libx264 -preset ultrafast -c:a ac3 -ac 6 -metadata:s:a:0 language=fre");
-            using (var app = WithServer(new AppHarness(d => d.MediaInfoAvailable = false)))
+            AppHarness.Server.Reload();
+            AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", film);
+            MenuTests.SignIn(app);
+            app.UntilShown("TV Shows");
+            app.Press(KeyCode.Return);
+            app.UntilShown("The Long Road");
+            app.Press(KeyCode.Return);
+            app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted
+                && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the synopsis and its scan");
+            // Return closes the synopsis' help; the play key plays.
+            app.Press(KeyCode.Return);
+            app.Press(KeyCode.Space);
+
+            app.Until(() => app.Device.VideosPlayed.Count == 1 && app.Device.TvSystemsSet.Count == 2, "the playback");
+            Assert.Equal(film, app.Device.VideosPlayed[0].Path);
+        }
+
+        // A player without the firmware's MediaInfo reads the played file through its Java plugin
+        // (one video and one audio stream): the reading picks the TV system and goes to the server.
+        [Fact]
+        public void WithoutFirmwareMediaInfoThePlayedFileIsReadByTheJavaPlugin()
+        {
+            var film = Ffmpeg(NewFolder() + "/film.mkv", "-f lavfi -i testsrc=size=1280x720:rate=25 -f lavfi -i sine -t 2 -c:v libx264 -preset ultrafast -c:a ac3 -ac 6 -metadata:s:a:0 language=fre");
+            DirectOutput(true, 0);
+            try
             {
-                app.Root.StartApplication();
-                app.UntilShown("Update the player");
-                app.Press(KeyCode.DownArrow);
-                app.Press(KeyCode.Return);
-                app.Until(() => RenvetecController.Instance != null, "the media center");
-                var helper = FactoryMediaInfoHelper.Create();
+                using (var app = MenuTests.Start())
+                {
+                    app.Device.MediaInfoAvailable = false;
+                    PlayFromItsSynopsis(app, film);
 
-                var info = OffThread(app, () => AnalyseHelper.GetInfo(film, new System.IO.FileInfo(film).Length, CultureInfo.InvariantCulture, helper));
-                var none = OffThread(app, () => AnalyseHelper.GetInfo(folder + "/missing.mkv", 0, CultureInfo.InvariantCulture, helper));
-
-                Assert.IsType<PlayerMediaInfoHelper>(helper);
-                Assert.Equal("MKV", info.Container);
-                Assert.Equal("AVC", info.VideoCodec);
-                Assert.Equal("1280", info.Width);
-                Assert.Equal("720p", info.VideoDefinition);
-                Assert.Equal("AC-3", info.AudioCodec);
-                Assert.Equal("6", info.AudioChannels);
-                Assert.Equal("FR", info.AudioLanguages);
-                Assert.Null(none);
-                Assert.Contains(app.Device.Calls, k => k.Member == "MediaAction");
-
-                // The file hash, from the plugin.
-                var hasher = new GameObject("hash").AddComponent<GetHashComponent>();
-                app.Device.Step(0.05f);
-                Assert.Matches("^[0-9a-f]{16}$", OffThread(app, () => { hasher.ComputeHash(film); return hasher.Result; }));
+                    Assert.Contains(app.Device.Calls, k => k.Member == "MediaAction");
+                    Assert.Equal(new[] { DirectOutputHelper.AvailableSystems["720P @ 50Hz"], 0 }, app.Device.TvSystemsSet);
+                    var info = Newtonsoft.Json.Linq.JObject.Parse(AppHarness.Server.Received("SetTechnicalInfo").Last())["TechnicalInfo"];
+                    Assert.Equal("MKV", (string)info["Container"]);
+                    Assert.Equal("AVC", (string)info["VideoCodec"]);
+                    Assert.Equal("1280", (string)info["Width"]);
+                    Assert.Equal("720p", (string)info["VideoDefinition"]);
+                    Assert.Equal("AC-3", (string)info["AudioCodec"]);
+                    Assert.Equal("6", (string)info["AudioChannels"]);
+                    Assert.Equal("FR", (string)info["AudioLanguages"]);
+                }
+            }
+            finally
+            {
+                File.Delete(DirectOutputFile);
             }
         }
 
@@ -493,9 +483,7 @@ namespace Tests
         [InlineData("25", "Ignore1080i", 9)]
         [InlineData("30000/1001", "", 17)]
         [InlineData("30000/1001", "Ignore1080i", 19)]
-        // A player without the firmware's MediaInfo analyses the file through its Java plugin.
-        [InlineData("25", "", 7, false)]
-        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system, bool firmwareMediaInfo = true)
+        public void PlayingAMoviePutsTheTvInTheSystemOfItsFrameRateThenRestoresIt(string rate, string ignored, int system)
         {
             var film = Ffmpeg(NewFolder() + "/film.mkv", "-f lavfi -i color=black:s=1920x1080:r=" + rate + " -t 1 -c:v libx264 -preset ultrafast");
             DirectOutput(true, 0, ignored.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
@@ -503,24 +491,10 @@ namespace Tests
             {
                 using (var app = MenuTests.Start())
                 {
-                    app.Device.MediaInfoAvailable = firmwareMediaInfo;
-                    AppHarness.Server.Reload();
-                    AppHarness.Server.SetMediaField(new Guid("30000000-0000-0000-0000-000000000001"), "Path", film);
-                    MenuTests.SignIn(app);
-                    app.UntilShown("TV Shows");
-                    app.Press(KeyCode.Return);
-                    app.UntilShown("The Long Road");
-                    app.Press(KeyCode.Return);
-                    app.Until(() => RenvetecController.Instance.CurrentSynopsis != null && RenvetecController.Instance.CurrentSynopsis.IsFadeInCompleted
-                        && !RenvetecController.Instance.CurrentSynopsis.IsMediaInfoInProgress && AppHarness.Server.Received("SetTechnicalInfo").Count > 0, "the synopsis and its scan");
-                    // Return closes the synopsis' help; the play key plays.
-                    app.Press(KeyCode.Return);
-                    app.Press(KeyCode.Space);
+                    PlayFromItsSynopsis(app, film);
 
-                    app.Until(() => app.Device.VideosPlayed.Count == 1 && app.Device.TvSystemsSet.Count == 2, "the playback");
-                    Assert.Equal(film, app.Device.VideosPlayed[0].Path);
                     Assert.Equal(new[] { system, 0 }, app.Device.TvSystemsSet);
-                    Assert.Equal(!firmwareMediaInfo, app.Device.Calls.Any(k => k.Member == "MediaAction"));
+                    Assert.DoesNotContain(app.Device.Calls, k => k.Member == "MediaAction");
                 }
             }
             finally

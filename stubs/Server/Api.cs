@@ -45,9 +45,6 @@ namespace ServerStandIn
                 { "GetAnimatedBackgroundInfo", GetAnimatedBackgroundInfo },
                 { "GetAnimatedBackground", GetAnimatedBackground },
                 { "GetFolder", r => Listed("Folders", (string)r["Path"] ?? string.Empty, "Folders") },
-                { "GetFiles", GetFiles },
-                { "GetSharedFolders", r => Listed("Shares", (string)r["Host"] ?? string.Empty, "Folders") },
-                { "TestCredential", TestCredential },
                 { "GetMedia", GetMedia },
                 { "SetSeenState", SetSeenState },
                 { "Search", Search },
@@ -210,29 +207,13 @@ namespace ServerStandIn
             return Result(None, "BytesInBase64", Convert.ToBase64String(File.ReadAllBytes(path)));
         }
 
-        /// <summary>An entry of browse.json's group (Folders, Shares) for that key.</summary>
+        /// <summary>An entry of browse.json's group (Folders) for that key.</summary>
         private JObject Listed(string group, string key, string resultName)
         {
             var list = State.Browse[group]?[key] as JArray;
             if (list == null)
                 return Result(Failed);
             return Result(None, resultName, list.DeepClone());
-        }
-
-        private JObject GetFiles(JObject request)
-        {
-            var files = (State.Browse["Files"]?[(string)request["Path"] ?? string.Empty] as JArray ?? new JArray()).Select(k => (string)k);
-            var extensions = (request["Extensions"] as JArray ?? new JArray()).Select(k => ((string)k ?? string.Empty).TrimStart('.').ToLowerInvariant()).ToList();
-            if (extensions.Count > 0)
-                files = files.Where(f => extensions.Contains(Path.GetExtension(f).TrimStart('.').ToLowerInvariant()));
-            return Result(None, "FilesWithPath", files.ToArray());
-        }
-
-        private JObject TestCredential(JObject request)
-        {
-            var valid = (State.Browse["Credentials"] as JArray ?? new JArray()).Any(k =>
-                (string)k["User"] == (string)request["User"] && (string)k["CryptedPassword"] == (string)request["CryptedPassword"]);
-            return Result(None, "IsValid", valid);
         }
 
         private JObject GetMedia(JObject request)
