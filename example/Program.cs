@@ -42,6 +42,7 @@ namespace Example
             controller.NoInternetWarnerComponent = warner.AddComponent<NoInternetWarnerComponent>();
             controller.NoInternetWarnerComponent.CanvasGroup = warner.AddComponent<CanvasGroup>();
             controller.NoInternetWarnerComponent.MessageText = message;
+            UnityEngine.Object.Destroy(controller.ExternalScreenSaverManagerComponent.gameObject);
             root.AddComponent<ExternalScreenSaverManagerComponent>();
             Child(root, "ApplicationContext").AddComponent<ApplicationContext>();
 

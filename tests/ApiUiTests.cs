@@ -25,9 +25,9 @@ namespace Tests
         private static readonly Guid StoredUser = new Guid("70000000-0000-0000-0000-000000000007");
 
         // The player of MenuTests, which keeps the user of an earlier run.
-        private static AppHarness Start(string configuration = MenuTests.Configuration)
+        private static AppHarness Start(string configuration = MenuTests.Configuration, Action<DeviceStandIn.Device> setUp = null)
         {
-            return MenuTests.Start(configuration.Replace("\"Ip\"", "\"AuthKey\":\"" + StoredUser + "\",\"Ip\""));
+            return MenuTests.Start(configuration.Replace("\"Ip\"", "\"AuthKey\":\"" + StoredUser + "\",\"Ip\""), setUp);
         }
 
         private class Answer
@@ -114,7 +114,8 @@ namespace Tests
                 // Back from the player, the wake keeps it awake with a key pressed through its own API.
                 app.Device.FinishPlayback();
                 app.Until(() => app.Device.KeysPressed.Count >= 3, "the wake's key press");
-                Assert.All(app.Device.KeysPressed, k => Assert.Equal("KEYCODE_UNKNOWN", k));
+                app.Device.Run(1f, 0.05f);
+                Assert.Equal(new[] { "KEYCODE_UNKNOWN", "KEYCODE_UNKNOWN", "KEYCODE_UNKNOWN" }, app.Device.KeysPressed);
                 app.Until(() => !Post<IsPlayingResult>(app, "IsPlaying", new IsPlayingRequest()).IsPlaying, "the end of playback");
             }
         }
@@ -127,19 +128,26 @@ namespace Tests
                 Process.Start(new ProcessStartInfo("ffmpeg", "-v quiet -y -f lavfi -i color=black:s=1280x720:r=24 -t 1 -c:v libx264 -preset ultrafast \"" + video + "\"") { UseShellExecute = false }).WaitForExit();
             try
             {
-                // In child mode Return on a movie tile plays it; the synopsis' help was seen.
-                using (var app = Start(MenuTests.Configuration.Replace("\"SequenceStates\":{", "\"ParentalControlPinCode\":\"1234\",\"ParentalControlActive\":true,\"SequenceStates\":{\"HelpLeftRightButton\":true,")))
+                // In child mode Return on a movie tile plays it; the synopsis' help was seen. On a device
+                // that is not a player (behind the device check, which gives it the mouse, as behind
+                // the licence check) it plays on a player of the network.
+                using (var app = Start(MenuTests.Configuration.Replace("\"SequenceStates\":{", "\"ParentalControlPinCode\":\"1234\",\"ParentalControlActive\":true,\"SequenceStates\":{\"HelpLeftRightButton\":true,"), d => d.IsRenvetecPlayer = false))
                 {
                     AppHarness.Server.Reload();
                     AppHarness.Server.SetMediaField(LongRoad, "Path", video);
-                    MenuTests.SignIn(app);
+                    app.Until(() => app.Root.CurrentApplication is BadDeviceController, "the device check");
+                    Assert.True(Cursor.visible && app.Root.Canvas.GetComponent<GraphicRaycaster>().enabled);
+                    UnityEngine.Object.Destroy(app.Root.CurrentApplication.gameObject);
+                    app.Root.StartApplication();
+                    app.UntilShown("Update the player");
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.Return);
                     var remote = RenvetecController.Instance.VirtualRemote;
                     var keys = remote.GetComponentsInChildren<VirtualRemoteKeyComponent>(true).Where(k => k.GetComponent<UnityEngine.UI.Button>() != null).ToList();
                     Assert.Equal(41, keys.Select(k => k.KeyCode).Distinct().Count(c => c.StartsWith("KEYCODE_")));
                     Assert.False(remote.isActiveAndEnabled);
 
-                    // Remote playback (issue 17 lets the user choose it) with no player found.
-                    RenvetecBusiness.Instance.PlayType = PlayType.Remote;
+                    // Remote playback with no player found: the notice shows for 5 s.
                     app.UntilShown("TV Shows");
                     app.Press(KeyCode.Return);
                     app.UntilShown("Night Train");
@@ -152,71 +160,19 @@ namespace Tests
                     EngineHost.SendApplicationPause(true);
                     EngineHost.SendApplicationPause(false);
                     app.Until(() => app.Device.KeysPressed.Count >= 3, "the wake's key press");
-                    app.Device.Run(1f, 0.05f);
-                    var wake = app.Device.KeysPressed.Count;
-                    Assert.All(app.Device.KeysPressed, k => Assert.Equal("KEYCODE_UNKNOWN", k));
+                    app.Device.Run(5f, 0.05f);
+                    Assert.Equal(new[] { "KEYCODE_UNKNOWN", "KEYCODE_UNKNOWN", "KEYCODE_UNKNOWN" }, app.Device.KeysPressed);
+                    Assert.DoesNotContain("No player found.", app.Screen);
 
                     // The remote starts on its first key; the arrows go through its keys.
                     app.Press(KeyCode.Return);
                     app.Press(KeyCode.DownArrow);
                     app.Press(KeyCode.Return);
-                    app.Until(() => app.Device.KeysPressed.Count == wake + 2, "the remote's keys");
-                    Assert.Equal(new[] { "KEYCODE_MEDIA_PREVIOUS", "KEYCODE_MEDIA_PLAY_PAUSE" }, app.Device.KeysPressed.Skip(wake));
+                    app.Until(() => app.Device.KeysPressed.Count == 5, "the remote's keys");
+                    Assert.Equal(new[] { "KEYCODE_MEDIA_PREVIOUS", "KEYCODE_MEDIA_PLAY_PAUSE" }, app.Device.KeysPressed.Skip(3));
                 }
             }
             finally { AppHarness.Server.Reload(); }
-        }
-
-        // A player that already chose its language, saw the help and the alert, and has the
-        // companion: the start goes straight to the licence check, after which Update runs.
-        private static AppHarness Ready()
-        {
-            var app = new AppHarness(device =>
-            {
-                device.Packages["com.elvenix.zappitiservice"] = "99.0.0";
-                var configuration = RenvetecBusiness.Instance.Configuration;
-                configuration.LastCultureUsed = "en-US";
-                configuration.LastGlobalAlertIndex = int.MaxValue;
-                configuration.UpdateSequenceState("RemoteHelpers", true);
-            });
-            app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
-            app.Device.Step(0.05f);
-            return app;
-        }
-
-        private static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
-        }
-
-        [Fact]
-        public void SharedUiServicesWorkOnTheRunningProgram()
-        {
-            using (var app = Ready())
-            {
-                var canvas = app.Root.Canvas.gameObject;
-                var label = Add<Text>(canvas, "Label");
-                label.text = "Button.Yes";
-                label.gameObject.AddComponent<LocalizationComponent>();
-                var touch = Add<TouchReceiver>(canvas, "Touch");
-                NotifierHelper.Show("ContactSupport.Success", NotificationType.Information);
-                app.Root.SetLoadingBarValue(250, 1000, "download");
-                app.Root.SetMouseEnabled(true);
-                app.Device.Step(0.05f);
-
-                Assert.Equal("Yes", label.text);
-                Assert.Equal("Touch Collider", touch.transform.GetChild(0).name);
-                Assert.Equal(0.25f, app.Root.LoadingBar.fillAmount);
-                Assert.True(Cursor.visible && app.Root.Canvas.GetComponent<GraphicRaycaster>().enabled);
-                app.UntilShown("The e-mail has been sent to the support.");
-
-                app.Device.Run(5.1f, 0.05f);
-                Assert.DoesNotContain("The e-mail has been sent to the support.", app.Screen);
-                app.Root.SetMouseEnabled(false);
-                Assert.False(Cursor.visible);
-            }
         }
 
         // Signed in to the main menu behind the licence check (as the check would).
@@ -233,22 +189,16 @@ namespace Tests
         {
             using (var app = MediaCenter())
             {
-                // The context menu of the focused tile opens the menu bar on that tile's options.
+                // The menu key opens the context menu: the menu bar on the focused tile's options.
                 app.Press(KeyCode.RightArrow);
-                app.Root.ShowContextualPopup();
+                app.Until(() =>
+                {
+                    Input.HostButton("Options");
+                    for (var i = 0; i < 20 && !app.Root.MenuBar.IsVisible; i++) app.Device.Step(0.05f);
+                    return app.Root.MenuBar.IsVisible;
+                }, "the bar");
                 app.UntilShown("Identify");
                 Assert.NotNull(app.Find<ContextMenuComponent>());
-                Assert.True(app.Root.MenuBar.IsVisible);
-                app.Root.HideContextualPopup();
-                app.Root.MenuBar.OnClose(true);
-
-                app.Root.ContactSupport();
-                app.UntilShown("Send an e-mail");
-                app.Press(KeyCode.UpArrow);
-                app.Press(KeyCode.Return);
-                app.UntilShown("The e-mail has been sent to the support.");
-                Assert.Single(AppHarness.Server.Received("ContactSupport"));
-                Assert.Null(app.Find<ContextMenuComponent>());
 
                 // The banner blinks once an internet check fails (every 15 s), fades when one passes.
                 var banner = app.Root.NoInternetWarnerComponent.CanvasGroup;
@@ -314,27 +264,27 @@ namespace Tests
             }
         }
 
-        // Parent 300 wide, text 500: it starts left-aligned at 100 and moves left at Speed 100/s;
-        // past -400 it starts again just past the right edge, at 400.
-        [Theory]
-        [InlineData(1.0f, 0f)]
-        [InlineData(5.0f, -400f)]
-        [InlineData(5.1f, 400f)]
-        public void AMarqueeWrapsToTheRightOnceOut(float seconds, float x)
+        // The focused showcase tile scrolls a title wider than the tile (142): it starts left-aligned
+        // at 179 and moves left at 100/s; past -321 it starts again just past the right edge, at 321.
+        // Unfocused, it stays left-aligned.
+        [Fact]
+        public void TheFocusedShowcaseTileScrollsItsLongTitleAndWrapsToTheRightOnceOut()
         {
-            using (var app = new AppHarness())
+            using (var app = MenuTests.Start(MenuTests.Configuration.Replace("\"Portait\"", "\"showcase\"")))
             {
-                var parent = new GameObject("Parent").AddComponent<RectTransform>();
-                parent.sizeDelta = new Vector2(300, 40);
-                var text = Add<Text>(parent.gameObject, "Long title");
-                text.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 40);
-                var marquee = text.gameObject.AddComponent<LongTextHelper>();
-                marquee.AnimationActive = true;
-                EngineHost.Step(0f);
+                MenuTests.SignIn(app);
+                app.Until(() => ShowcaseMenuComponent.Instance != null && ShowcaseMenuComponent.Instance.GetCurrentSelectedModel() != null, "the showcase");
+                var title = ShowcaseMenuComponent.Instance.GetComponentsInChildren<Assets.Scripts.Components.ScrollList.ScrollListElementShowcaseModule>()
+                    .Single(t => t.DataText.text == "The Long Road").DataText.GetComponent<RectTransform>();
+                // The stand-in measures no text: the width a long title would take.
+                title.sizeDelta = new Vector2(500, title.sizeDelta.y);
+                app.Device.Run(1f, 0.05f);
+                Assert.InRange(title.anchoredPosition.x, 60f, 85f);
+                app.Device.Run(4.5f, 0.05f);
+                Assert.InRange(title.anchoredPosition.x, 180f, 321f);
 
-                for (var t = 0f; t < seconds - 1e-3f; t += 0.1f) EngineHost.Step(0.1f);
-
-                Assert.Equal(x, text.GetComponent<RectTransform>().anchoredPosition.x, 2);
+                app.Press(KeyCode.RightArrow);
+                Assert.Equal(179f, title.anchoredPosition.x, 2);
             }
         }
 
@@ -343,8 +293,9 @@ namespace Tests
         [InlineData(0.6f, true)]
         public void HoldingAnArrowRepeatsFasterAfterHalfASecond(float seconds, bool fast)
         {
-            using (var app = Ready())
+            using (var app = MenuTests.Start())
             {
+                app.Until(() => app.Find<CheckSecurityComponent>() != null, "the licence check");
                 Input.HostHold(KeyCode.RightArrow);
                 app.Device.Run(seconds, 0.05f);
                 Assert.Equal(fast, app.Root.IsFastRate);

@@ -41,13 +41,14 @@ namespace Tests
             return ended;
         }
 
-        internal static AppHarness Start(string configuration = Configuration)
+        internal static AppHarness Start(string configuration = Configuration, Action<DeviceStandIn.Device> setUp = null)
         {
             return new AppHarness(d =>
             {
                 d.Packages["com.elvenix.zappitiservice"] = "9.0.0";
                 Directory.CreateDirectory(AppHarness.DataFolder);
                 File.WriteAllText(AppHarness.DataFolder + "/configuration.dat", configuration);
+                if (setUp != null) setUp(d);
             });
         }
 
