@@ -166,6 +166,8 @@ namespace Tests
 
                     // The remote starts on its first key; the arrows go through its keys.
                     app.Press(KeyCode.Return);
+                    // Each key is its own request: the next waits for the first to arrive.
+                    app.Until(() => app.Device.KeysPressed.Count == 4, "the remote's first key");
                     app.Press(KeyCode.DownArrow);
                     app.Press(KeyCode.Return);
                     app.Until(() => app.Device.KeysPressed.Count == 5, "the remote's keys");
