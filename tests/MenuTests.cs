@@ -239,6 +239,8 @@ namespace Tests
                     app.UntilShown("The action failed.");
                     app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle
                         && NavigationController.Instance.HasFocus(RenvetecController.Instance.LastMenuComponent.View), "the menu with the focus");
+                    // The menu fades back in, then gives the focus back to its tile.
+                    app.Device.Run(2f, 0.05f);
                     Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains("40000000-0000-0000-0000-000000000001"));
                     Assert.Equal("Lost Folder", Focused());
 
