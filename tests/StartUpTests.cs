@@ -252,6 +252,12 @@ namespace Tests
                 Press(app, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
                 app.UntilShown("Licence agreement");
                 Assert.DoesNotContain("First name", app.Screen);
+                // Escape goes back to the form, on the button it left.
+                app.Press(KeyCode.Escape);
+                app.UntilShown("First name");
+                Assert.DoesNotContain("Licence agreement", app.Screen);
+                app.Press(KeyCode.Return);
+                app.UntilShown("Licence agreement");
                 app.Press(KeyCode.Return);
 
                 app.UntilShown("Your account has been created.");
