@@ -32,6 +32,8 @@ namespace Tests
                 _server.Start(ServerStandIn.Server.DefaultDataFolder);
             }
             _server.ClearReceived();
+            // ... and the server with its own data again (a test may have changed it).
+            _server.Reload(ServerStandIn.Server.DefaultDataFolder);
             EngineHost.Reset();
             // A new process would start with no business state and an empty data folder.
             typeof(RenvetecBusiness).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
