@@ -229,11 +229,16 @@ namespace Tests
         }
 
         // On a device that is not a player (behind the device check, as behind the licence check),
-        // the play key plays on a player of the network; with none found, the virtual remote shows.
-        [Fact]
-        public void OnADeviceThatIsNotAPlayerThePlayKeyLooksForAPlayerAndShowsTheVirtualRemote()
+        // the play key plays on the player found on the network (here this machine: the program's
+        // own remote-control API gets StartVideo); with none found, the virtual remote shows.
+        [Theory]
+        [InlineData(null)]
+        [InlineData("Living room|Z10")]
+        public void OnADeviceThatIsNotAPlayerThePlayKeyPlaysOnAPlayerOfTheNetworkOrShowsTheVirtualRemote(string networkPlayer)
         {
-            using (var app = Start(d => d.IsRenvetecPlayer = false, Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
+            // A user stored by an earlier run: the player's API serves the user this run signs in.
+            using (var app = Start(d => { d.IsRenvetecPlayer = false; d.NetworkPlayer = networkPlayer; }, Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")
+                .Replace("\"Ip\"", "\"AuthKey\":\"" + Guid.NewGuid() + "\",\"Ip\"")))
             {
                 app.Until(() => app.Root.CurrentApplication is BadDeviceController, "the device check");
                 UnityEngine.Object.Destroy(app.Root.CurrentApplication.gameObject);
@@ -249,6 +254,14 @@ namespace Tests
 
                 app.Press(KeyCode.Space);
 
+                if (networkPlayer != null)
+                {
+                    app.Until(() => app.Device.VideosPlayed.Count == 1, "the video on the player found");
+                    Assert.EndsWith("long-road.mkv", app.Device.VideosPlayed[0].Path);
+                    Assert.DoesNotContain("No player found.", app.Screen);
+                    Assert.False(RenvetecController.Instance.VirtualRemote.isActiveAndEnabled);
+                    return;
+                }
                 app.UntilShown("No player found.");
                 app.Until(() => synopsis.OverSyno == null, "the overlay to close");
                 Assert.True(RenvetecController.Instance.VirtualRemote.isActiveAndEnabled);

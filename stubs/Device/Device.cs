@@ -56,6 +56,9 @@ namespace DeviceStandIn
         public string RemoteModel = "ZAP005";
         public string DeviceId = "STANDIN-DEVICE-0001";
         public bool IsRenvetecPlayer = true;
+        /// <summary>"name|model" of another player on the network (answering discovery), or none.</summary>
+        public string NetworkPlayer;
+        private System.Net.Sockets.UdpClient _networkPlayer;
         public bool DolbyVision;
         /// <summary>Installed packages: name to version.</summary>
         public Dictionary<string, string> Packages = new Dictionary<string, string>();
@@ -131,6 +134,13 @@ namespace DeviceStandIn
         {
             AndroidDevice.Handler = Handle;
             Current = this;
+            if (NetworkPlayer != null)
+            {
+                // Another player on the network: it answers the players' discovery broadcast
+                // (UDP, the remote-control port) with its "name|model", from this machine.
+                _networkPlayer = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 8990));
+                new System.Threading.Thread(AnswerDiscovery) { IsBackground = true }.Start(_networkPlayer);
+            }
         }
 
         public void Uninstall()
@@ -140,6 +150,23 @@ namespace DeviceStandIn
                 AndroidDevice.Handler = null;
                 Current = null;
             }
+            if (_networkPlayer != null) _networkPlayer.Close();
+        }
+
+        private void AnswerDiscovery(object socket)
+        {
+            var udp = (System.Net.Sockets.UdpClient)socket;
+            var answer = System.Text.Encoding.UTF8.GetBytes(NetworkPlayer);
+            try
+            {
+                while (true)
+                {
+                    System.Net.IPEndPoint sender = null;
+                    if (System.Text.Encoding.UTF8.GetString(udp.Receive(ref sender)) == "ZMC_DISCOVERY")
+                        udp.Send(answer, answer.Length, sender);
+                }
+            }
+            catch (Exception) { }
         }
 
         private object Handle(AndroidCall call)
