@@ -395,6 +395,13 @@ namespace Tests
                 app.Press(KeyCode.Escape);
                 app.Until(() => !app.Screen.Contains("The subtitles are downloaded."), "the view closed");
 
+                // The title's bonus videos: its bonus category on the media server.
+                MenuKey(app, bar);
+                Choose(app, bar, 0, "Bonus videos");
+                app.UntilShown("The Long Road: Making of");
+                Assert.Contains(AppHarness.Server.Received("Menu"), r => r.Contains(LongRoad.ToString()));
+                app.Press(KeyCode.Escape);
+
                 // The categories, typed with commas.
                 MenuKey(app, bar);
                 Choose(app, bar, 0, "Edit the categories");
