@@ -281,6 +281,9 @@ namespace Tests
 
                 app.UntilShown("Download complete.");
                 Assert.Contains(AppHarness.Server.ReceivedUrls(), u => u.Contains("/Version/Download?application=RenvetecService"));
+                // The view starts on Install now: Return installs the service's package.
+                app.Press(KeyCode.Return);
+                app.Until(() => app.Device.FilesOpened.Any(f => f.StartsWith(AppHarness.DataFolder + "/updates/RenvetecService")), "the installer");
             }
         }
 

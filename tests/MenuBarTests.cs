@@ -6,6 +6,7 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.EditMedia;
 using Assets.Scripts.Components.Security;
+using Assets.Scripts.Components.Standalone;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
@@ -246,6 +247,17 @@ namespace Tests
             CrossBarComponent bar;
             using (var app = OpenMovies(out bar))
             {
+                // Left from the first tile reaches the search field and no further: the closed bar
+                // offers nothing to select.
+                UntilMenuFocused(app);
+                var tile = NavigationController.Instance.CurrentSelected;
+                app.Press(KeyCode.LeftArrow);
+                Assert.Same(StandaloneTopBarComponent.Instance.Search.SearchInput.gameObject, NavigationController.Instance.CurrentSelected);
+                app.Press(KeyCode.LeftArrow);
+                Assert.Same(StandaloneTopBarComponent.Instance.Search.SearchInput.gameObject, NavigationController.Instance.CurrentSelected);
+                app.Press(KeyCode.DownArrow);
+                Assert.Same(tile, NavigationController.Instance.CurrentSelected);
+
                 MenuKey(app, bar);
                 Choose(app, bar, 0, "Group");
                 app.UntilShown("Cancel");

@@ -100,6 +100,8 @@ namespace Tests
             UnityEngine.Debug.HostLogReceived += onLog;
             using (var app = Start(Configuration.Replace("\"Portait\"", "\"" + variation + "\"")))
             {
+                // Night Train's tile points to a media the server does not have.
+                AppHarness.Server.SetButtonField(new Guid("30000000-0000-0000-0000-000000000003"), "Id", "30000000-0000-0000-0000-000000000099");
                 Assert.Equal(ConnectErrorEnum.None, SignIn(app));
                 app.Until(() => ShowcaseMenuComponent.Instance != null && ShowcaseMenuComponent.Instance.GetCurrentSelectedModel() != null, "the showcase");
                 _out.WriteLine(app.Screen);
@@ -127,6 +129,13 @@ namespace Tests
                 app.Until(() => RenvetecController.Instance.CurrentSynopsis == null && NavigationController.Instance.IsCurrentViewShowcaseMenu(), "the showcase");
                 app.Press(KeyCode.RightArrow);
                 Assert.Equal("Night Train", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
+
+                // A tile whose media is missing says so and keeps the focus: Left gives its neighbour.
+                app.Press(KeyCode.Return);
+                app.UntilShown("The media cannot be found: Night Train");
+                app.Until(() => RenvetecController.Instance.ControllerState == RenvetecControllerState.Idle, "the failure");
+                app.Press(KeyCode.LeftArrow);
+                Assert.Equal("Blue Harbour", ShowcaseMenuComponent.Instance.GetCurrentSelectedModel().Text);
             }
             UnityEngine.Debug.HostLogReceived -= onLog;
             Assert.DoesNotContain(exceptions, e => e.StartsWith("System.NullReferenceException"));

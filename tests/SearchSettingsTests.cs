@@ -48,6 +48,9 @@ namespace Tests
             using (var app = MenuTests.Start())
             {
                 MenuTests.SignIn(app);
+                UntilMenuFocused(app);
+                var mainMenu = RenvetecController.Instance.LastMenuComponent;
+                var tile = Selected;
                 var search = Search(app, "e");
                 app.UntilShown("Directors");
                 Assert.Equal(new[] { "Titles", "TV shows", "Episodes", "Actors", "Directors" }, search.GetComponentsInChildren<ResultTabComponent>().Select(k => k.HeaderValue.text));
@@ -68,6 +71,15 @@ namespace Tests
                 app.Until(() => RenvetecController.Instance.CurrentSynopsis != null, "the synopsis");
                 Assert.Same(search.EpisodesResults.Button, RenvetecController.Instance.CurrentSynopsis.Button);
                 Assert.Contains(search.EpisodesResults.Button.Id.ToString(), AppHarness.Server.Received("GetMedia").Last());
+
+                // Escape closes the synopsis, then the results: the menu comes back on the tile it left.
+                app.Press(KeyCode.Escape);
+                app.Until(() => RenvetecController.Instance.CurrentSynopsis == null && Selected == search.EpisodesResults.gameObject, "the results again");
+                app.Press(KeyCode.Escape);
+                UntilMenuFocused(app);
+                Assert.Same(mainMenu, RenvetecController.Instance.LastMenuComponent);
+                Assert.Same(tile, Selected);
+                app.UntilShown("TV Shows");
             }
         }
 

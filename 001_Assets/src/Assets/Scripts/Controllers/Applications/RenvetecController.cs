@@ -252,7 +252,8 @@ namespace Assets.Scripts.Controllers.Applications
             }
 
             LastMenuComponent.FadeIn();
-            if (LastMenuComponent.View != null)
+            // A menu that still has the focus keeps the element selected now.
+            if (LastMenuComponent.View != null && !NavigationController.Instance.HasFocus(LastMenuComponent.View))
             {
                 LastMenuComponent.View.FocusIn();
             }
