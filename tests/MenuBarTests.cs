@@ -306,21 +306,54 @@ namespace Tests
         }
 
         [Fact]
-        public void EscapeOnTheBarOverTheMainMenuClosesOnlyTheBar()
+        public void TheMenuKeyOnTheMainMenuItsSearchFieldAndAnEmptyMenuOpensTheBarAndEscapeClosesOnlyIt()
         {
-            using (var app = Open(true))
+            try
             {
-                var bar = (CrossBarComponent)app.Root.MenuBar;
-                app.UntilShown("TV Shows");
-                UntilMenuFocused(app);
-                Input.HostButton("Options");
-                app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the bar");
-                app.Press(KeyCode.Escape);
-                for (var i = 0; i < 20; i++) app.Device.Step(0.05f);
-                Assert.False(bar.IsVisible);
-                Assert.Contains("TV Shows", app.Screen);
-                Assert.DoesNotContain("Update the player", app.Screen);
+                using (var app = Open(true))
+                {
+                    var bar = (CrossBarComponent)app.Root.MenuBar;
+                    app.UntilShown("TV Shows");
+                    UntilMenuFocused(app);
+                    Input.HostButton("Options");
+                    app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the bar");
+                    app.Press(KeyCode.Escape);
+                    for (var i = 0; i < 20; i++) app.Device.Step(0.05f);
+                    Assert.False(bar.IsVisible);
+                    Assert.Contains("TV Shows", app.Screen);
+                    Assert.DoesNotContain("Update the player", app.Screen);
+
+                    // On the search field, the menu key opens the menu's own bar.
+                    app.Press(KeyCode.LeftArrow);
+                    Input.HostButton("Options");
+                    app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the menu's bar");
+                    Assert.Equal(new[] { "Identify" }, ItemLabels(bar));
+                    for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
+                    for (var i = 0; i < 2; i++)
+                    {
+                        app.Press(KeyCode.RightArrow);
+                        for (var j = 0; j < 15; j++) app.Device.Step(0.05f);
+                    }
+                    Assert.Equal(new[] { "Settings", "Change collection", "Update the application", "Disconnect" }, ItemLabels(bar));
+                    app.Press(KeyCode.Escape);
+                    app.Until(() => !bar.IsVisible, "the bar closed");
+
+                    // A menu with no tile: the menu key opens the bar (on the tile that opened it); Settings on the Application panel.
+                    AppHarness.Server.Reload(MenuTests.CopyOfTheCollection("menu-bar-tests-collection", menus => ((Newtonsoft.Json.Linq.JArray)menus[2]["Buttons"]).Clear()));
+                    app.Press(KeyCode.DownArrow);
+                    app.Press(KeyCode.RightArrow);
+                    app.Press(KeyCode.Return);
+                    app.Until(() => AppHarness.Server.Received("Menu").Any(r => r.Contains("20000000-0000-0000-0000-000000000002")), "the empty menu");
+                    UntilMenuFocused(app);
+                    for (var i = 0; i < 20; i++) app.Device.Step(0.05f);
+                    Input.HostButton("Options");
+                    app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the bar on the empty menu");
+                    for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
+                    Choose(app, bar, 2, "Settings");
+                    app.Until(() => RenvetecController.Instance.CanvasContextual.GetComponentInChildren<Assets.Scripts.Components.Settings.SettingsViewComponent>() != null, "the settings");
+                }
             }
+            finally { AppHarness.Server.Reload(ServerStandIn.Server.DefaultDataFolder); }
         }
 
         [Fact]

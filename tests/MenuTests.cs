@@ -193,7 +193,19 @@ namespace Tests
         /// <summary>The stand-in's collection, its movies 12 and a folder the server does not have; the folder path.</summary>
         internal static string TwelveMoviesAndAFolder()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "menu-tests-collection");
+            return CopyOfTheCollection("menu-tests-collection", menus =>
+            {
+                var movies = (Newtonsoft.Json.Linq.JArray)menus[1]["Buttons"];
+                for (var i = 4; i <= 12; i++)
+                    movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "30000000-0000-0000-0000-0000000001" + i.ToString("00"), Type = 1, Text = "Movie " + i.ToString("00"), Icon = "poster-movie-" + i.ToString("00") }));
+                movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "40000000-0000-0000-0000-000000000001", Type = 24, Text = "Lost Folder" }));
+            });
+        }
+
+        // The stand-in's data folder copied, its menus changed.
+        internal static string CopyOfTheCollection(string name, Action<Newtonsoft.Json.Linq.JArray> change)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), name);
             foreach (var file in Directory.GetFiles(ServerStandIn.Server.DefaultDataFolder, "*", SearchOption.AllDirectories))
             {
                 var copy = Path.Combine(folder, Path.GetRelativePath(ServerStandIn.Server.DefaultDataFolder, file));
@@ -201,10 +213,7 @@ namespace Tests
                 File.Copy(file, copy, true);
             }
             var menus = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(folder, "menus.json")));
-            var movies = (Newtonsoft.Json.Linq.JArray)menus[1]["Buttons"];
-            for (var i = 4; i <= 12; i++)
-                movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "30000000-0000-0000-0000-0000000001" + i.ToString("00"), Type = 1, Text = "Movie " + i.ToString("00"), Icon = "poster-movie-" + i.ToString("00") }));
-            movies.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { Id = "40000000-0000-0000-0000-000000000001", Type = 24, Text = "Lost Folder" }));
+            change(menus);
             File.WriteAllText(Path.Combine(folder, "menus.json"), menus.ToString());
             return folder;
         }

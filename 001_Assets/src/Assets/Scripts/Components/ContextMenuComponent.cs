@@ -72,8 +72,10 @@ namespace Assets.Scripts.Components
                 return null;
             }
 
-            return application.GetComponentsInChildren<MenuBarContextHolder>()
-                .FirstOrDefault(k => k.Source == source || (component != null && k.gameObject == component.gameObject));
+            // A shown holder first; then one in a hidden menu (the tile that opened a menu with none).
+            System.Func<MenuBarContextHolder, bool> match = k => k.Source == source || (component != null && k.gameObject == component.gameObject);
+            return application.GetComponentsInChildren<MenuBarContextHolder>().FirstOrDefault(match)
+                ?? application.GetComponentsInChildren<MenuBarContextHolder>(true).FirstOrDefault(match);
         }
     }
 }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers;
+using Assets.Scripts.Models.MenuBar;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -44,6 +46,10 @@ namespace Assets.Scripts.Components
         private void Awake()
         {
             Instance = this;
+            // The menu bar's context when no tile is selected (as SearchRootComponent has it).
+            MenuBarContextHolder holder = gameObject.AddComponent<MenuBarContextHolder>();
+            holder.Source = this;
+            holder.ContextType = MenuBarContextsEnum.MenuView;
         }
 
         private void OnDestroy()

@@ -2,12 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Business;
+using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Menu.Buttons;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Standalone;
 using Assets.Scripts.Components.Stage;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models;
+using Assets.Scripts.Models.MenuBar;
 using Assets.Scripts.Theme;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -125,6 +127,13 @@ namespace Assets.Scripts.Components.Menu
         /// </summary>
         protected override IEnumerator InitMenu()
         {
+            // The menu bar's context when no tile is selected (as SearchRootComponent has it).
+            var holder = GetComponent<MenuBarContextHolder>();
+            if (holder == null)
+                holder = gameObject.AddComponent<MenuBarContextHolder>();
+            holder.Source = this;
+            holder.ContextType = MenuBarContextsEnum.MenuView;
+
             _menuSettings = GetSettings();
             var margin = _menuSettings.PageMenuSettings != null && _menuSettings.PageMenuSettings.Margin != null ? _menuSettings.PageMenuSettings.Margin : new Thickness(10, 10, 10, 10);
             var layout = new ScrollLayout
