@@ -216,14 +216,19 @@ namespace Tests
         // Right to the panel (the bar lays out a panel's items one a frame), down to the item, Return.
         internal static void Choose(AppHarness app, CrossBarComponent bar, int rights, string label)
         {
-            for (var i = 0; i < rights; i++)
+            Right(app, rights);
+            app.Until(() => ItemLabels(bar).Contains(label), "\"" + label + "\" on the bar");
+            for (var i = Array.IndexOf(ItemLabels(bar), label); i > 0; i--) app.Press(KeyCode.DownArrow);
+            app.Press(KeyCode.Return);
+        }
+
+        private static void Right(AppHarness app, int panels)
+        {
+            for (var i = 0; i < panels; i++)
             {
                 app.Press(KeyCode.RightArrow);
                 for (var j = 0; j < 15; j++) app.Device.Step(0.05f);
             }
-            app.Until(() => ItemLabels(bar).Contains(label), "\"" + label + "\" on the bar");
-            for (var i = Array.IndexOf(ItemLabels(bar), label); i > 0; i--) app.Press(KeyCode.DownArrow);
-            app.Press(KeyCode.Return);
         }
 
         private static AppHarness OpenMovies(out CrossBarComponent bar)
@@ -329,11 +334,7 @@ namespace Tests
                     app.Until(() => bar.IsVisible && ItemLabels(bar).Length > 0, "the menu's bar");
                     Assert.Equal(new[] { "Identify" }, ItemLabels(bar));
                     for (var i = 0; i < 15; i++) app.Device.Step(0.05f);
-                    for (var i = 0; i < 2; i++)
-                    {
-                        app.Press(KeyCode.RightArrow);
-                        for (var j = 0; j < 15; j++) app.Device.Step(0.05f);
-                    }
+                    Right(app, 2);
                     Assert.Equal(new[] { "Settings", "Change collection", "Update the application", "Disconnect" }, ItemLabels(bar));
                     app.Press(KeyCode.Escape);
                     app.Until(() => !bar.IsVisible, "the bar closed");
