@@ -44,14 +44,13 @@ namespace Tests
         private static double Duration(string path)
         {
             double result = 0;
-            CaldaLix.CaldaLix.ProcessName = "ffprobe";
+            CaldaLix.CaldaLix.ProcessName = "ffmpeg";
             CaldaLix.CaldaLix.OutputDataFileLength = line =>
             {
                 if (line != null && line.StartsWith("duration="))
                     result = double.Parse(line.Substring(9), CultureInfo.InvariantCulture);
             };
             CaldaLix.CaldaLix.GetAudioFileLength(path);
-            CaldaLix.CaldaLix.ProcessName = "ffmpeg";
             return result;
         }
 

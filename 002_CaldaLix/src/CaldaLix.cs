@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Globalization;
+using System.IO;
 
 namespace CaldaLix
 {
@@ -19,7 +20,8 @@ namespace CaldaLix
             Process process = new Process();
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.UseShellExecute = false;
-            process.StartInfo.FileName = ProcessName;
+            // The length comes from ffprobe, beside the ffmpeg that ProcessName names.
+            process.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(ProcessName), "ffprobe" + Path.GetExtension(ProcessName));
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.Arguments = "-v quiet -show_entries format=duration " + Quote(inputPath);
             // The handler also receives null Data once the output stream closes.
@@ -49,6 +51,7 @@ namespace CaldaLix
             }
 
             process.WaitForExit();
+            process.Dispose();
 
             var meanVolumeDbLine = output.Where(x => x.Contains("mean_volume")).SingleOrDefault();
             // A line such as "mean_volume: -20.3 dB" is split after the colon and cut at the "d"
@@ -69,6 +72,7 @@ namespace CaldaLix
                     + GetFadesArguments(fadeIn, fadeOut, end) + "\" " + Quote(outputPath);
                 process.Start();
                 process.WaitForExit();
+                process.Dispose();
 
                 return ProcessName + " " + process.StartInfo.Arguments;
             }
