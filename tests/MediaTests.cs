@@ -176,12 +176,14 @@ namespace Tests
             {
                 unmount = PlayerDrives();
                 Directory.CreateDirectory("/mnt/media_rw/USB1/Films");
+                Directory.CreateDirectory("/mnt/media_rw/USB2");
                 var ended = new List<ConnectErrorEnum>();
                 using (var app = FolderSelection(d =>
                 {
                     d.StorageRoot = storage;
                     d.Servers.Add("NAS7");
                     d.UsbDrives.Add("/mnt/media_rw/USB1|MYDISK");
+                    d.UsbDrives.Add("/mnt/media_rw/USB2|");
                     d.SmbLogins["bob"] = CryptoHelper.Encrypt("secret", "ENCRYPTION_KEY_PLACEHOLDER");
                 }, ended))
                 {
@@ -189,6 +191,8 @@ namespace Tests
                     app.Press(KeyCode.DownArrow);
                     app.Press(KeyCode.Return);
                     app.UntilShown("MYDISK");
+                    app.UntilShown("/mnt/media_rw/USB2");
+                    PressUntilSelected(app, KeyCode.DownArrow, "MYDISK");
                     app.Press(KeyCode.Return);
                     app.UntilShown("Films");
                     app.Press(KeyCode.Return);

@@ -235,6 +235,8 @@ namespace Assets.Scripts.Business
             catch (Exception ex)
             {
                 Debug.LogError(ex);
+                fileInfoParsed(null);
+                yield break;
             }
 
             // Do/while yields at least one frame before the first check. A failed check ends the
@@ -255,9 +257,17 @@ namespace Assets.Scripts.Business
             } while (isrunning);
 			
 		    Debug.LogError("AndroidMediaInfoHelperJAVA GetMediaAction");
-		    // Not inside a try, so an exception here propagates out of the coroutine and the
-		    // callback is not called.
-		    fileInfoParsed(Bridge.CallStatic<string>("GetMediaAction"));
+		    // A failed read hands null to the callback.
+		    string value = null;
+		    try
+		    {
+			    value = Bridge.CallStatic<string>("GetMediaAction");
+		    }
+		    catch (Exception ex)
+		    {
+			    Debug.LogError(ex);
+		    }
+		    fileInfoParsed(value);
 	    }
 
         public bool PlayMP4WithDefaultPlayer(string filePath)
@@ -290,11 +300,17 @@ namespace Assets.Scripts.Business
             try
             {
                 // A local JNI frame holds the references created while passing the string arrays;
-                // PopLocalFrame frees them. When the call throws, the pop is skipped.
+                // PopLocalFrame frees them, also when the call throws.
                 AndroidJNI.PushLocalFrame(400);
 
-                Bridge.CallStatic("PasteFiles", Activity, sourceFolders, destinationFolders, sourceFiles, destinationFiles, keepOriginalFiles, isCutOperation, taskId, indice, max);
-                AndroidJNI.PopLocalFrame(IntPtr.Zero);
+                try
+                {
+                    Bridge.CallStatic("PasteFiles", Activity, sourceFolders, destinationFolders, sourceFiles, destinationFiles, keepOriginalFiles, isCutOperation, taskId, indice, max);
+                }
+                finally
+                {
+                    AndroidJNI.PopLocalFrame(IntPtr.Zero);
+                }
                 return true;
             }
             catch
@@ -308,8 +324,14 @@ namespace Assets.Scripts.Business
             try
             {
                 AndroidJNI.PushLocalFrame(200);
-                Bridge.CallStatic("DeleteFiles", Activity, files);
-                AndroidJNI.PopLocalFrame(IntPtr.Zero);
+                try
+                {
+                    Bridge.CallStatic("DeleteFiles", Activity, files);
+                }
+                finally
+                {
+                    AndroidJNI.PopLocalFrame(IntPtr.Zero);
+                }
                 return true;
             }
             catch

@@ -34,17 +34,18 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 		    foreach (var usbInfo in usbInfos)
 		    {
 			    // Each entry is expected as "path|label"; an entry with no label after the split
-			    // throws on infos[1].
+			    // gets a null label.
 			    var infos = usbInfo.Split(new[] {'|'}, StringSplitOptions.RemoveEmptyEntries);
+			    var label = infos.Length > 1 ? infos[1] : null;
 			    // Existing keys are overwritten so a relabelled drive picks up its new label on
 			    // reload.
 			    if (!_volumeLabels.ContainsKey(infos[0]))
 			    {
-				    _volumeLabels.Add(infos[0], infos[1]);
+				    _volumeLabels.Add(infos[0], label);
 			    }
 			    else
 			    {
-				    _volumeLabels[infos[0]] = infos[1];
+				    _volumeLabels[infos[0]] = label;
 			    }
 		    }
         }

@@ -57,7 +57,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             if (onResult == null)
                 yield break;
             SharedFoldersResult result = null;
-            yield return StartCoroutine(RenvetecClient.GetSharedFolders(path, username, cryptedPassword, null, k => result = k));
+            yield return StartCoroutine(RenvetecClient.GetSharedFolders(path, username, cryptedPassword, workgroup, k => result = k));
             // A transport failure and a server error both report null.
             if (result == null || result.ErrorCode != ErrorCode.Ok)
             {
@@ -75,16 +75,18 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 yield break;
             TestCredentialResult result = null;
             yield return StartCoroutine(RenvetecClient.TestCredentialRequest(path, username, cryptedPassword, k => result = k));
-            // The login is kept only when the server answered, even if it says the credentials are
-            // invalid.
+            // The login is kept only when the server answered that the credentials are valid.
             if (result == null || result.ErrorCode != ErrorCode.Ok)
             {
                 onResult(false);
             }
             else
             {
-                User = username;
-                CryptedPassword = cryptedPassword;
+                if (result.IsValid)
+                {
+                    User = username;
+                    CryptedPassword = cryptedPassword;
+                }
                 onResult(result.IsValid);
             }
         }

@@ -308,8 +308,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
 
             try
             {
-                XmlReader reader = XmlReader.Create(_configurationPath);
-
+                using (XmlReader reader = XmlReader.Create(_configurationPath))
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
@@ -354,8 +353,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         {
             try
             {
-                XmlReader reader = XmlReader.Create(_configurationPath);
-
+                using (XmlReader reader = XmlReader.Create(_configurationPath))
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
@@ -392,8 +390,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         {
             try
             {
-                XmlReader reader = XmlReader.Create(_configurationPath);
-
+                using (XmlReader reader = XmlReader.Create(_configurationPath))
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
