@@ -251,6 +251,10 @@ namespace Tests
                     Assert.Equal("Lost Folder", Focused());
                     Assert.Contains("Movie 11", app.Screen);
                     Assert.DoesNotContain("Night Train", app.Screen);
+                    // On the second page too, Down with no tile a row below goes to the last one.
+                    app.Press(KeyCode.LeftArrow);
+                    app.Press(KeyCode.DownArrow);
+                    Assert.Equal("Lost Folder", Focused());
 
                     // The folder the server does not have: it says so, and the focus stays.
                     app.Press(KeyCode.Return);

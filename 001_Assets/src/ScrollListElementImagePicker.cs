@@ -58,8 +58,10 @@ public class ScrollListElementImagePicker : AbstractScrollListElementComponent<I
 
 			_childs[i].GetComponent<ImagePickerSubElementComponent>().Refresh();
 
-            // Links are added to the existing OnLeft/OnRight lists, so each rebind of a reused
-            // child adds further entries.
+            // The links of an earlier binding are cleared first, so a reused child leads only to
+            // its current neighbours.
+            _childs[i].GetComponent<Assets.Scripts.UI.DynamicNavigation>().OnLeft.Clear();
+            _childs[i].GetComponent<Assets.Scripts.UI.DynamicNavigation>().OnRight.Clear();
             if (i > 0)
                 _childs[i].GetComponent<Assets.Scripts.UI.DynamicNavigation>().OnLeft.Add(_childs[i - 1].GetComponent<UnityEngine.UI.Selectable>());
 

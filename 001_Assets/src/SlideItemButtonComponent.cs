@@ -52,12 +52,9 @@ public class SlideItemButtonComponent : MonoBehaviour
         if (Popup != null)
         {
             UpdateText();
-            // A handler is added on each call and never removed, so repeated refreshes stack
-            // handlers.
-            Popup.SelectedValueChanged += delegate (string s)
-            {
-                UpdateText();
-            };
+            // A handler is added on each call and removed only on destroy, so repeated refreshes
+            // stack handlers.
+            Popup.SelectedValueChanged += OnSelectedValueChanged;
         }
     }
 
@@ -76,9 +73,15 @@ public class SlideItemButtonComponent : MonoBehaviour
         }
     }
 
-    void Destroy()
+    void OnDestroy()
     {
-        Popup.SelectedValueChanged -= null;
+        if (Popup != null)
+            Popup.SelectedValueChanged -= OnSelectedValueChanged;
+    }
+
+    private void OnSelectedValueChanged(string s)
+    {
+        UpdateText();
     }
 
     private void UpdateText()

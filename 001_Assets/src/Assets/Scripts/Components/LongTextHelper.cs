@@ -123,5 +123,11 @@ namespace Assets.Scripts.Components
         {
             return TextRectWidth > _parentRect.rect.width;
         }
+
+        private void OnDestroy()
+        {
+            // The label's own material goes with it.
+            Destroy(_fadeOutMaterial);
+        }
     }
 }

@@ -50,6 +50,10 @@ namespace Assets.Scripts.Components.Crossbar
 		/// ignored.
 		/// </summary>
 		private bool _ready;
+		/// <summary>
+		/// The coroutine creating the bar's buttons frame by frame; closing the bar stops it.
+		/// </summary>
+		private Coroutine _showButtons;
 
 		private void Start()
 		{
@@ -75,7 +79,8 @@ namespace Assets.Scripts.Components.Crossbar
 
 		public override void OnClose(bool forceClose = false)
 		{
-
+			if (_showButtons != null)
+				StopCoroutine(_showButtons);
 			DestroyAllElements();
 			GetComponent<SlidePanelComponent>().Init(new MenuBarItem[0]);
 			IsVisible = _canvas.enabled = false;
@@ -264,7 +269,7 @@ namespace Assets.Scripts.Components.Crossbar
 			}
 
 			// Rebuilds the vertical list for the new panel across the next frames.
-			StartCoroutine(ShowButtonsForThisPanel());
+			_showButtons = StartCoroutine(ShowButtonsForThisPanel());
 		}
 
 		private IEnumerator ShowButtonsForThisPanel()
@@ -334,6 +339,13 @@ namespace Assets.Scripts.Components.Crossbar
 				}
 			}
 
+			// With no visible item in any panel there is nothing to show: the bar stays closed.
+			if (_panels.Count == 0)
+			{
+				OnClose();
+				return;
+			}
+
 			// The first panel flagged HasFocusOnStart opens selected; otherwise the first panel
 			// does.
 			MenuBarPanelContext defaultPanel = _panels.Where(k => k.HasFocusOnStart).FirstOrDefault();
@@ -350,7 +362,7 @@ namespace Assets.Scripts.Components.Crossbar
 			UpdateServerAndCollectionText();
 			IsVisible = _canvas.enabled = true;
 
-			StartCoroutine(ShowMainPanelButtons());
+			_showButtons = StartCoroutine(ShowMainPanelButtons());
 		}
 
 		private void InitPanels()

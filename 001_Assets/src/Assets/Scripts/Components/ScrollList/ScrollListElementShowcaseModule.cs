@@ -167,6 +167,9 @@ namespace Assets.Scripts.Components.ScrollList
             Sprite spriteFromBuffer = RenvetecController.Instance.GetSpriteFromBuffer(model.Image, 491, 307);
             if (spriteFromBuffer != null)
             {
+                // The previous model's load is stopped here too, or it would replace this artwork.
+                if (_coroutineImageLoader != null)
+                    StopCoroutine(_coroutineImageLoader);
                 ShowArt(spriteFromBuffer);
                 return;
             }

@@ -64,7 +64,7 @@ namespace Assets.Scripts.Components.Slideshow
             {
                 // At 0.5 per second, a full sweep takes about two seconds at any frame rate.
                 var newValue = this.SlidePicture.material.GetFloat("_Cutoff") - 0.5f*Time.deltaTime;
-                this.SlidePicture.material.SetFloat("_Cutoff", Math.Min(newValue, 1f));
+                this.SlidePicture.material.SetFloat("_Cutoff", Math.Max(newValue, 0f));
                 yield return null;
             }
             this.SlideState = SlideStateEnum.Visible;
