@@ -391,6 +391,23 @@ namespace Tests
             }
         }
 
+        // A second request from another thread while the first runs: the first gives way, and both callers go on.
+        [Fact]
+        public void ASecondRequestWhileTheFirstRunsReleasesBothCallers()
+        {
+            var folder = NewFolder();
+            File.WriteAllText(folder + "/a.xml", "<Mediainfo><File><track type=\"Video\"><Format>AVC</Format></track></File></Mediainfo>");
+            using (var app = new AppHarness(d => { d.MediaInfoCommand = XmlAnswer(folder); d.TaskPolls = 100; }, TestScreen))
+            {
+                app.UntilShown("Testx264_1080p");
+                var worker = TestMediaInfoComponent.Instance.MediaInfoWorker;
+                var first = Task.Run(() => worker.ComputeMediaInfo(folder + "/a.xml"));
+                app.Until(() => app.Device.Calls.Any(k => k.Member == "GetMediaInfo"), "the first request");
+                var second = Task.Run(() => worker.ComputeMediaInfo(folder + "/a.xml"));
+                app.Until(() => first.IsCompleted && second.IsCompleted, "both requests");
+            }
+        }
+
         [Fact]
         public void EveryAudioAndTextTrackGivesItsLanguageAndTheFirstVideoItsHdrDepth()
         {

@@ -155,6 +155,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAlertWhoseViewFailsToLoadIsSkipped()
+        {
+            var resources = Resources.HostRoot;
+            var folder = Path.Combine(Path.GetTempPath(), "no-alert-view");
+            foreach (var file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(folder, Path.GetRelativePath(resources, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            File.Delete(Path.Combine(folder, "ContextualViews/PopupWindows/GlobalAlertView.prefab"));
+            try
+            {
+                Resources.HostRoot = folder;
+                using (var app = new AppHarness())
+                    Assert.Equal("language wizard service", ToLicenceCheck(app));
+            }
+            finally { Resources.HostRoot = resources; }
+        }
+
+        [Fact]
         public void HiddenKeySequencesAct()
         {
             var output = Common + "directOutputConfiguration.xml";

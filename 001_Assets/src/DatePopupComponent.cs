@@ -228,7 +228,7 @@ public class DatePopupComponent : MonoBehaviour
         // culture.
         if (string.IsNullOrWhiteSpace(format))
         {
-            culture = new CultureInfo("EN-en");
+            culture = new CultureInfo("en-US");
             format = this.GetDateFormat(culture);
         }
 

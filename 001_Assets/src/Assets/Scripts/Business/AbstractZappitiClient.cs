@@ -156,8 +156,8 @@ namespace Assets.Scripts.Business
             var url = api + function;
 
             var json = JsonWriter.Serialize(request);
-            // The body uses the platform default encoding, while the cache key is hashed as UTF-8.
-            byte[] data = Encoding.Default.GetBytes(json);
+            // The body is sent as UTF-8, as application/json expects and as the cache key is hashed.
+            byte[] data = Encoding.UTF8.GetBytes(json);
 
             if (ZappitiBusiness.Configuration.IsOffline)
             {

@@ -35,6 +35,7 @@ namespace Assets.Scripts.Components
         private bool _hasToCompute;
         private string _destinationFolder;
         private Coroutine _processCoroutine;
+        private bool _isProcessing;
 
         private void Start()
         {
@@ -68,6 +69,8 @@ namespace Assets.Scripts.Components
                 StopCoroutine(_processCoroutine);
                 RenvetecPluginFirmwareBridge z = new RenvetecPluginFirmwareBridge();
                 z.StopTask("getMediaInfo");
+                // A run stopped before its end never released its caller, so it is released here.
+                if (_isProcessing) AutoResetEvent.Set();
             }
 
             _processCoroutine = null;
@@ -87,6 +90,7 @@ namespace Assets.Scripts.Components
         /// </summary>
         public IEnumerator ProcessNewFile()
         {
+            _isProcessing = true;
             RenvetecPluginFirmwareBridge plugin = new RenvetecPluginFirmwareBridge();
             // The plugin writes its output to this fixed file name, so only one request can be in
             // flight.
@@ -102,6 +106,7 @@ namespace Assets.Scripts.Components
                 Debug.LogError("MediaInfoRaw has failed");
                 _mediaInfoEntity = null;
                 File.Delete(filePath);
+                _isProcessing = false;
                 AutoResetEvent.Set();
                 yield break;
             }
@@ -121,7 +126,7 @@ namespace Assets.Scripts.Components
             {
                 // Streams the XML and only materialises each track element, keeping memory low for
                 // large reports.
-                XmlReader reader = XmlReader.Create(filePath);
+                using (XmlReader reader = XmlReader.Create(filePath))
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element && reader.Name == "track")
@@ -206,6 +211,7 @@ namespace Assets.Scripts.Components
             File.Delete(filePath);
 
             // Releases the waiting caller whether parsing succeeded or not.
+            _isProcessing = false;
             AutoResetEvent.Set();
         }
 

@@ -350,7 +350,11 @@ namespace Assets.Scripts.Components
             TechnicalInfo technical = null;
 
             var pathHelper = PathHelperFactory.Create();
-            if (pathHelper == null) yield break;
+            if (pathHelper == null)
+            {
+                TrueResultText.text = "Failed to retrieve data";
+                yield break;
+            }
 
             var mediaInfo = FactoryMediaInfoHelper.Create();
             var tmpPath = Paths[index];

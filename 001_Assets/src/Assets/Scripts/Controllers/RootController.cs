@@ -373,6 +373,10 @@ namespace Assets.Scripts.Controllers
             GlobalAlertComponent warninComp = null;
 
             yield return StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<GlobalAlertComponent>("ContextualViews/PopupWindows/GlobalAlertView", CanvasGrid.gameObject, (result2) => { warninComp = result2; }));
+            if (warninComp == null)
+            {
+                yield break;
+            }
 
             // The full text, tag line included, goes to the view together with its index.
             warninComp.Prepare(decodedValue, value);
