@@ -47,7 +47,7 @@ namespace Assets.Scripts.API
 
         /// <summary>
         /// Builds a CDN URL sized from the theme's synopsis settings. It returns null when there
-        /// are no picture hash, no theme or synopsis settings, or when the media or picture type is
+        /// is no picture hash, no theme or synopsis settings, or when the media or picture type is
         /// unsupported.
         /// </summary>
         private static string GetPictureUrl(string hash, PictureType pictureType, Renvetec.Api.Common.MediaType mediaType)
