@@ -306,21 +306,28 @@ namespace Tests
         }
 
         // The sign-in deletes the downloaded videos that the remote indexes no longer list, or that
-        // are older than the server's copy.
+        // are older than the server's copy. The indexes list a new.mp4 that the server does not
+        // have yet: its check fails, the file stays, and the files on either side are still checked.
         [Fact]
         public void SignInCleansTheDownloadedVideos()
         {
-            var files = new[] { "MireVideo/bars-1080p.mp4", "MireVideo/gone.mp4", "Trinnov/demo-surround.mp4", "Trinnov/gone.mp4" };
+            var files = new[] { "MireVideo/bars-1080p.mp4", "MireVideo/gone.mp4", "MireVideo/new.mp4", "MireVideo/old.mp4", "Trinnov/demo-surround.mp4", "Trinnov/new.mp4", "Trinnov/gone.mp4" };
             foreach (var file in files)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Common + file));
                 File.WriteAllText(Common + file, "video");
             }
-            File.SetCreationTimeUtc(Common + files[2], new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            File.SetCreationTimeUtc(Common + files[4], new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            var data = MenuTests.CopyOfTheCollection("clean-up-collection", menus => { });
+            foreach (var index in new[] { "/hosts/media-storage.example/mire/hd/index.xml", "/hosts/mediacloud.example/trinnov/demos/index.xml" })
+                File.WriteAllText(data + index, File.ReadAllText(data + index).Replace("</root>", "<video name=\"new.mp4\" url=\"https://mediacloud.example/trinnov/demos/new.mp4\" /></root>"));
 
-            using (var app = SignedIn(MenuTests.Configuration))
+            using (var app = MenuTests.Start())
             {
-                Assert.Equal(new[] { true, false, false, false }, files.Select(k => File.Exists(Common + k)));
+                AppHarness.Server.Reload(data);
+                MenuTests.SignIn(app);
+                app.UntilShown("TV Shows");
+                Assert.Equal(new[] { true, false, true, false, false, true, false }, files.Select(k => File.Exists(Common + k)));
             }
         }
     }

@@ -102,20 +102,29 @@ namespace Assets.Scripts.Business.Auth.Steps
         private void CheckDateLastModification(MireVideoElement element, FileInfo fileInfo)
         {
             // A HEAD request reads only the headers, so the video body is not downloaded. The
-            // request is synchronous and blocks the frame.
-            var request = WebRequest.Create(Path.Combine(MireVideoComponent.GetPrefix(), element.Path));
-            request.Method = "HEAD";
-            using (var response = request.GetResponse())
+            // request is synchronous and blocks the frame. A failed request, or a missing or other
+            // Last-Modified format (ParseExact throws), is logged and keeps the file, so the
+            // remaining files are still checked.
+            try
             {
-                // Last-Modified uses the RFC 1123 format, for example "Tue, 15 Nov 1994 08:12:31
-                // GMT". A missing header or any other format makes ParseExact throw.
-                var lastModification = DateTime.ParseExact(response.Headers.Get("Last-Modified"), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AdjustToUniversal);
-                // The file is deleted when its local creation time is earlier than the server's
-                // modification time.
-                if (File.GetCreationTimeUtc(fileInfo.FullName).CompareTo(lastModification) < 0)
+                var request = WebRequest.Create(Path.Combine(MireVideoComponent.GetPrefix(), element.Path));
+                request.Method = "HEAD";
+                using (var response = request.GetResponse())
                 {
-                    DeleteMireFile(fileInfo.FullName);
+                    // Last-Modified uses the RFC 1123 format, for example "Tue, 15 Nov 1994 08:12:31
+                    // GMT".
+                    var lastModification = DateTime.ParseExact(response.Headers.Get("Last-Modified"), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AdjustToUniversal);
+                    // The file is deleted when its local creation time is earlier than the server's
+                    // modification time.
+                    if (File.GetCreationTimeUtc(fileInfo.FullName).CompareTo(lastModification) < 0)
+                    {
+                        DeleteMireFile(fileInfo.FullName);
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
             }
         }
 

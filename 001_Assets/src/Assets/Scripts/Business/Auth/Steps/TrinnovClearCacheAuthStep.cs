@@ -101,18 +101,26 @@ namespace Assets.Scripts.Business.Auth.Steps
         private void CheckDateLastModification(TrinnovVideoElement element, FileInfo fileInfo)
         {
             // The HEAD request uses the element's DownloadUrl, not a prefix plus a path. It is
-            // synchronous and blocks the frame.
-            var request = WebRequest.Create(element.DownloadUrl);
-            request.Method = "HEAD";
-            using (var response = request.GetResponse())
+            // synchronous and blocks the frame. A failed request, or a missing or other Last-Modified
+            // format (ParseExact throws), is logged and keeps the file, so the remaining files are
+            // still checked.
+            try
             {
-                // Last-Modified uses the RFC 1123 format. A missing header or any other format
-                // makes ParseExact throw.
-                var lastModification = DateTime.ParseExact(response.Headers.Get("Last-Modified"), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AdjustToUniversal);
-                if (File.GetCreationTimeUtc(fileInfo.FullName).CompareTo(lastModification) < 0)
+                var request = WebRequest.Create(element.DownloadUrl);
+                request.Method = "HEAD";
+                using (var response = request.GetResponse())
                 {
-                    DeleteTrinnovFile(fileInfo.FullName);
+                    // Last-Modified uses the RFC 1123 format.
+                    var lastModification = DateTime.ParseExact(response.Headers.Get("Last-Modified"), "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AdjustToUniversal);
+                    if (File.GetCreationTimeUtc(fileInfo.FullName).CompareTo(lastModification) < 0)
+                    {
+                        DeleteTrinnovFile(fileInfo.FullName);
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Trinnov check " + fileInfo.FullName + ", ex : " + e);
             }
         }
 
