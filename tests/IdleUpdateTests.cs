@@ -231,17 +231,53 @@ namespace Tests
             using (var app = new AppHarness())
             {
                 ToLicenceCheck(app);
-                StartApplication(app, true);
+                app.Root.StartApplication();
+                app.UntilShown("Media Center 1.1.0");
+                // A slow changelog server: the view shows meanwhile.
+                AppHarness.Server.WebHostBytesPerSecond = 100;
+                try
+                {
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Installed version");
+                    Assert.DoesNotContain("Search by director", app.Screen);
+                }
+                finally { AppHarness.Server.WebHostBytesPerSecond = 0; }
 
                 app.UntilShown("Search by director");
                 Assert.DoesNotContain("Test patterns in their TV system", app.Screen); // the next version's
                 Assert.Contains(AppHarness.Server.ReceivedUrls(), u => u.Contains("/Changelog?application=video&culture=en-US&version=1.1"));
                 app.UntilShown("Download complete.");
+                // Leaving the application before Install and coming back does not quit it.
+                EngineHost.SendApplicationFocus(false);
+                EngineHost.SendApplicationFocus(true);
+                Assert.False(Application.HostQuitRequested);
                 app.Press(KeyCode.Return);
 
                 var package = AppHarness.DataFolder + "/updates/Zappiti-1.1.0.apk";
                 app.Until(() => app.Device.FilesOpened.Contains(package), "the installer");
                 Assert.StartsWith("Stand-in package Zappiti", File.ReadAllText(package));
+                EngineHost.SendApplicationFocus(true); // back from the installer
+                Assert.True(Application.HostQuitRequested);
+            }
+        }
+
+        // A download that fails is not reported complete, and Install has nothing to install.
+        [Fact]
+        public void UpdateThatCannotDownloadSaysSo()
+        {
+            using (var app = new AppHarness())
+            {
+                ToLicenceCheck(app);
+                app.Root.StartApplication();
+                app.UntilShown("Media Center 1.1.0");
+                AppHarness.Server.InternetDown = true;
+                try
+                {
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The action failed.");
+                    Assert.DoesNotContain("Download complete.", app.Screen);
+                }
+                finally { AppHarness.Server.InternetDown = false; }
             }
         }
 

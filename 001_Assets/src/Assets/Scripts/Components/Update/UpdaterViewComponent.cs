@@ -73,6 +73,7 @@ namespace Assets.Scripts.Components.Update
         private string _targetVersion;
         private string _installerPath;
         private byte[] _downloadData;
+        private bool _installStarted;
 
         private UpdateHelper _updateHelper;
 
@@ -90,7 +91,7 @@ namespace Assets.Scripts.Components.Update
             this._versions.text = string.Format(LocalizationComponent.TranslateText("UpdaterView.Versions"), UnityVersion.Version, this._targetVersion);
         }
 
-        private void RetrieveChangelog()
+        private IEnumerator RetrieveChangelog()
         {
             var application = string.Empty;
 
@@ -105,7 +106,7 @@ namespace Assets.Scripts.Components.Update
             else
             {
                 this._pleaseWaitChangelog.GetComponent<Text>().text = LocalizationComponent.TranslateText("Messages.ChangelogEmpty");
-                return;
+                yield break;
             }
 
             var culture = RenvetecBusiness.Instance.Configuration.LastCultureUsed == "fr-FR" ? "fr-FR" : "en-US";
@@ -116,7 +117,12 @@ namespace Assets.Scripts.Components.Update
             byte[] payload = null;
 
             var webRequest = new WebRequestHelper();
-            payload = webRequest.GetData(url);
+            // Fetched on a thread, so a slow changelog server does not freeze the view.
+            var waiter = new ThreadedMethod(() => payload = webRequest.GetData(url)).WaitThreadOver();
+            while (waiter.MoveNext())
+            {
+                yield return null;
+            }
 
             if (payload != null)
             {
@@ -326,6 +332,13 @@ namespace Assets.Scripts.Components.Update
                 yield return null;
             }
 
+            // A failed or aborted download gives no data: it is not reported complete.
+            if (this._downloadData == null)
+            {
+                NotifierHelper.Show("Messages.ActionFailed", NotificationType.Error);
+                yield break;
+            }
+
             if (!Directory.Exists(Path.GetDirectoryName(this._installerPath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(this._installerPath));
@@ -412,6 +425,7 @@ namespace Assets.Scripts.Components.Update
 
             File.WriteAllBytes(this._installerPath, this._downloadData);
 
+            this._installStarted = true;
             this._updateHelper.Install(this._installerPath);
         }
 
@@ -482,14 +496,15 @@ namespace Assets.Scripts.Components.Update
             this.StartAllAnimations();
             this.SetMainTitle();
             this.SetVersions();
-            this.RetrieveChangelog();
+            this.StartCoroutine(this.RetrieveChangelog());
 
             this.StartCoroutine(this.StartDownloadCoroutine());
         }
 
         public void OnApplicationFocus(bool focus)
         {
-            if (focus && this._done)
+            // The focus comes back from the installer: only once Install was pressed.
+            if (focus && this._installStarted)
             {
                 Application.Quit();
             }
