@@ -231,17 +231,53 @@ namespace Tests
             using (var app = new AppHarness())
             {
                 ToLicenceCheck(app);
-                StartApplication(app, true);
+                app.Root.StartApplication();
+                app.UntilShown("Media Center 1.1.0");
+                // A slow changelog server: the view shows meanwhile.
+                AppHarness.Server.WebHostBytesPerSecond = 100;
+                try
+                {
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("Installed version");
+                    Assert.DoesNotContain("Search by director", app.Screen);
+                }
+                finally { AppHarness.Server.WebHostBytesPerSecond = 0; }
 
                 app.UntilShown("Search by director");
                 Assert.DoesNotContain("Test patterns in their TV system", app.Screen); // the next version's
                 Assert.Contains(AppHarness.Server.ReceivedUrls(), u => u.Contains("/Changelog?application=video&culture=en-US&version=1.1"));
                 app.UntilShown("Download complete.");
+                // Leaving the application before Install and coming back does not quit it.
+                EngineHost.SendApplicationFocus(false);
+                EngineHost.SendApplicationFocus(true);
+                Assert.False(Application.HostQuitRequested);
                 app.Press(KeyCode.Return);
 
                 var package = AppHarness.DataFolder + "/updates/Zappiti-1.1.0.apk";
                 app.Until(() => app.Device.FilesOpened.Contains(package), "the installer");
                 Assert.StartsWith("Stand-in package Zappiti", File.ReadAllText(package));
+                EngineHost.SendApplicationFocus(true); // back from the installer
+                Assert.True(Application.HostQuitRequested);
+            }
+        }
+
+        // A download that fails is not reported complete, and Install has nothing to install.
+        [Fact]
+        public void UpdateThatCannotDownloadSaysSo()
+        {
+            using (var app = new AppHarness())
+            {
+                ToLicenceCheck(app);
+                app.Root.StartApplication();
+                app.UntilShown("Media Center 1.1.0");
+                AppHarness.Server.InternetDown = true;
+                try
+                {
+                    app.Press(KeyCode.Return);
+                    app.UntilShown("The action failed.");
+                    Assert.DoesNotContain("Download complete.", app.Screen);
+                }
+                finally { AppHarness.Server.InternetDown = false; }
             }
         }
 
@@ -306,21 +342,28 @@ namespace Tests
         }
 
         // The sign-in deletes the downloaded videos that the remote indexes no longer list, or that
-        // are older than the server's copy.
+        // are older than the server's copy. The indexes list a new.mp4 that the server does not
+        // have yet: its check fails, the file stays, and the files on either side are still checked.
         [Fact]
         public void SignInCleansTheDownloadedVideos()
         {
-            var files = new[] { "MireVideo/bars-1080p.mp4", "MireVideo/gone.mp4", "Trinnov/demo-surround.mp4", "Trinnov/gone.mp4" };
+            var files = new[] { "MireVideo/bars-1080p.mp4", "MireVideo/gone.mp4", "MireVideo/new.mp4", "MireVideo/old.mp4", "Trinnov/demo-surround.mp4", "Trinnov/new.mp4", "Trinnov/gone.mp4" };
             foreach (var file in files)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Common + file));
                 File.WriteAllText(Common + file, "video");
             }
-            File.SetCreationTimeUtc(Common + files[2], new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            File.SetCreationTimeUtc(Common + files[4], new DateTime(2023, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            var data = MenuTests.CopyOfTheCollection("clean-up-collection", menus => { });
+            foreach (var index in new[] { "/hosts/media-storage.example/mire/hd/index.xml", "/hosts/mediacloud.example/trinnov/demos/index.xml" })
+                File.WriteAllText(data + index, File.ReadAllText(data + index).Replace("</root>", "<video name=\"new.mp4\" url=\"https://mediacloud.example/trinnov/demos/new.mp4\" /></root>"));
 
-            using (var app = SignedIn(MenuTests.Configuration))
+            using (var app = MenuTests.Start())
             {
-                Assert.Equal(new[] { true, false, false, false }, files.Select(k => File.Exists(Common + k)));
+                AppHarness.Server.Reload(data);
+                MenuTests.SignIn(app);
+                app.UntilShown("TV Shows");
+                Assert.Equal(new[] { true, false, true, false, false, true, false }, files.Select(k => File.Exists(Common + k)));
             }
         }
     }
