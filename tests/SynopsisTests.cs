@@ -31,6 +31,13 @@ namespace Tests
             return path;
         }
 
+        /// <summary>Direct output on: the TV system follows the video, AUTO (0) after it.</summary>
+        private static void DirectOutputOn()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
+            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration>");
+        }
+
         /// <summary>The device with the stored configuration, the Long Road's file on this machine.</summary>
         private static AppHarness Start(Action<DeviceStandIn.Device> setUp = null, string configuration = null)
         {
@@ -99,13 +106,17 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void OpeningAMovieWithAnimatedBackgroundsDownloadsCachesAndPlaysItsVideo()
+        // Downloaded now, or cached by an earlier run (this run never checked it).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OpeningAMovieWithAnimatedBackgroundsDownloadsCachesAndPlaysItsVideo(bool cachedBefore)
         {
-            using (var app = Start(null, Configuration.Replace("\"Theme\":", "\"IsAnimatedBackgroundEnabledByDefault\":true,\"Theme\":")))
+            var cached = Path.Combine(AppHarness.DataFolder, "AnimatedBackgrounds", "bg-long-road.mp4");
+            using (var app = Start(d => { if (cachedBefore) File.Copy(Path.Combine(ServerStandIn.Server.DefaultDataFolder, "animated-backgrounds", "bg-long-road.mp4"), Directory.CreateDirectory(Path.GetDirectoryName(cached)).FullName + "/bg-long-road.mp4", true); },
+                Configuration.Replace("\"Theme\":", "\"IsAnimatedBackgroundEnabledByDefault\":true,\"Theme\":")))
             {
                 OpenSynopsis(app);
-                var cached = Path.Combine(AppHarness.DataFolder, "AnimatedBackgrounds", "bg-long-road.mp4");
                 var background = RenvetecController.Instance.BackgroundManager;
                 app.Until(() => background.CurrentPlayingVideoPath == cached, "the animated background");
 
@@ -177,8 +188,7 @@ namespace Tests
         [Fact]
         public void ThePlayKeyPlaysOnThePlayerInTheVideosTvSystemAndRestoresIt()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(DirectOutputFile));
-            File.WriteAllText(DirectOutputFile, "<DirectOutputConfiguration><ForceResolutionBasedOnLaunchedVideo>true</ForceResolutionBasedOnLaunchedVideo><ForceResolutionValue>0</ForceResolutionValue></DirectOutputConfiguration>");
+            DirectOutputOn();
             var errors = 0;
             Action<string, string> count = (level, text) => { if (level == "Exception") errors++; };
             try
@@ -202,6 +212,41 @@ namespace Tests
             {
                 UnityEngine.Debug.HostLogReceived -= count;
                 File.Delete(DirectOutputFile);
+            }
+        }
+
+        // A Blu-ray folder (Escape on the menu question) or a folder with no disc in it: nothing
+        // plays, the overlay closes and the TV system is put back.
+        [Theory]
+        [InlineData("BDMV")]
+        [InlineData("")]
+        public void AFolderThatPlaysNothingClosesTheOverlayAndRestoresTheTvSystem(string disc)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "synopsis-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, disc));
+            DirectOutputOn();
+            try
+            {
+                using (var app = Start(d => { AppHarness.Server.SetMediaField(LongRoad, "Path", folder); AppHarness.Server.SetMediaField(LongRoad, "TrueTechnicalInfo", new { Width = "1920", Height = "1080", VideoFramerate = "23.976" }); },
+                    Configuration.Replace("\"NewMenuInfo\":true", "\"NewMenuInfo\":true,\"HelpLeftRightButton\":true")))
+                {
+                    var synopsis = OpenSynopsis(app);
+                    app.Press(KeyCode.Space);
+                    if (disc != "")
+                    {
+                        app.UntilShown("Blu-ray menu");
+                        app.Press(KeyCode.Escape);
+                    }
+                    app.Until(() => synopsis.OverSyno == null, "the overlay to close");
+
+                    Assert.Empty(app.Device.VideosPlayed);
+                    Assert.Equal(new[] { 18, 0 }, app.Device.TvSystemsSet);
+                }
+            }
+            finally
+            {
+                File.Delete(DirectOutputFile);
+                Directory.Delete(folder, true);
             }
         }
 
@@ -299,9 +344,11 @@ namespace Tests
                 app.UntilShown("01:30");
                 Assert.Contains("Night Train\n01:00\n01:30", app.Screen);
 
+                var texture = player.VideoPlayerToControl.GetComponentInChildren<UnityEngine.Video.VideoPlayer>().targetTexture;
                 app.Press(KeyCode.Escape);
                 app.UntilShown("The Long Road");
                 Assert.Null(app.Find<VideoControlComponent>());
+                Assert.True(texture == null, "the render texture is released");
 
                 app.Press(KeyCode.LeftArrow);
                 app.Press(KeyCode.Return);

@@ -321,10 +321,11 @@ public class VideoControlComponent : MonoBehaviour
         SwitchPlayPauseButton.gameObject.SetActive(!isSlow);
 
 
-        // the time is reinitialized when there is mouse movement / left click
+        // the time is reinitialized when there is mouse movement / left click, unless a button is
+        // pointed at (its Infinity stays)
         if (Input.GetMouseButton(0) || (_lastMousePosition - Input.mousePosition).sqrMagnitude != 0)
         {
-            _controlsOpenedAt = Time.time;
+            _controlsOpenedAt = Mathf.Max(_controlsOpenedAt, Time.time);
         }
         else if (_isVideoControlVisible && (Time.time - _controlsOpenedAt >= AutoCloseControlsAfterSeconds))
         {

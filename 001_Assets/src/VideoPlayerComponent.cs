@@ -41,6 +41,8 @@ public class VideoPlayerComponent : MonoBehaviour
 
     private string _url;
 
+    private RenderTexture _renderTexture;
+
     private void Start()
     {
         _videoPlayer.seekCompleted += OnSeekCompleted;
@@ -59,6 +61,17 @@ public class VideoPlayerComponent : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The render texture goes with the player.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (_renderTexture != null)
+        {
+            Destroy(_renderTexture);
+        }
+    }
+
     public void InitVideoAndPlay(string targetUrl)
     {
         _url = targetUrl;
@@ -71,11 +84,11 @@ public class VideoPlayerComponent : MonoBehaviour
         _videoRender.enabled = false;
         _videoPlayer.playOnAwake = false;
 
-        RenderTexture renderTexture = new RenderTexture(Screen.width, Screen.height, 24);
-        renderTexture.name = "GeneratedRenderTexture";
+        _renderTexture = new RenderTexture(Screen.width, Screen.height, 24);
+        _renderTexture.name = "GeneratedRenderTexture";
 
-        _videoPlayer.targetTexture = renderTexture;
-        this._videoRender.material.mainTexture = renderTexture;
+        _videoPlayer.targetTexture = _renderTexture;
+        this._videoRender.material.mainTexture = _renderTexture;
         _videoPlayer.source = VideoSource.Url;
         _videoPlayer.url = _url;
         Debug.Log("Url is set to " + _videoPlayer.url);

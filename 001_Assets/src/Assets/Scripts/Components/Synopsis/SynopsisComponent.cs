@@ -663,18 +663,18 @@ namespace Assets.Scripts.Components.Synopsis
         /// <summary>
         /// Decides whether the server must be asked again. With no id known, it asks again after
         /// one day; with an id, it asks when the cached file is missing or the last check is over
-        /// three days old.
+        /// three days old. A button never checked (no check time) is asked at once.
         /// </summary>
         private bool DoesItNeedToAskAnimatedBackgroundInfoFromServer(string animatedBackgroundId)
         {
             if (string.IsNullOrWhiteSpace(animatedBackgroundId))
             {
-                if (IsDeadLineMet(Button.LastTimeAnimatedBackgroundChecked.Value, 1))
+                if (IsDeadLineMet(Button.LastTimeAnimatedBackgroundChecked.GetValueOrDefault(), 1))
                 {
                     return true;
                 }
             }
-            else if (!DoesLocalAnimatedBackgroundFileExist(animatedBackgroundId) || IsDeadLineMet(Button.LastTimeAnimatedBackgroundChecked.Value, 3))
+            else if (!DoesLocalAnimatedBackgroundFileExist(animatedBackgroundId) || IsDeadLineMet(Button.LastTimeAnimatedBackgroundChecked.GetValueOrDefault(), 3))
             {
                 return true;
             }

@@ -188,9 +188,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
             catch (Exception e)
             {
-                // The exception message is used as a format string; a message with braces makes
-                // Format throw here.
-                NotifierHelper.Show(string.Format(e.Message, currentVideo ?? string.Empty), NotificationType.Error);
+                // The exception message is shown as it is, braces and all.
+                NotifierHelper.Show(e.Message, NotificationType.Error);
                 b = false;
             }
 
@@ -298,9 +297,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
             catch (Exception)
             {
-                // Any I/O failure returns null, which makes the playlist coroutine throw on
-                // Length.
-                files = null;
+                // Any I/O failure goes on to OpenMusicFile, which reports it and returns false.
+                throw;
             }
 
             return files;

@@ -290,10 +290,14 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
 
 
-            // On a cancelled launch, UnityIsPaused was set but is not cleared here, and the TV
-            // system is not restored.
+            // On a cancelled launch nothing plays: UnityIsPaused is cleared here, and the TV
+            // system is restored.
             if (playError == ErrorCode.OperationCanceled)
             {
+                StartVideoService.UnityIsPaused = false;
+                if (directOutputEnabled) {
+                    DirectOutputHelper.SetTVSystemBack();
+                }
                 StartVideoService.UiMediaPath = null;
                 result.IsVideoStarted = false;
                 if (playNatifReturn != null)
@@ -304,6 +308,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
             else if (playError == ErrorCode.Failed)
             {
+                // Nothing started, so no return from a player clears UnityIsPaused.
+                StartVideoService.UnityIsPaused = false;
                 NotifierHelper.Show(String.Format(LocalizationComponent.TranslateText("Messages.ErrorPlayMedia"), uiMediaPath ?? contextualMediaPath), NotificationType.Error);
             }
 
@@ -432,7 +438,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 }
             }
 
-            if (RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Undefined.ToString())
+            // A setting never chosen is Undefined: the user is asked.
+            if (string.IsNullOrEmpty(RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour) || RenvetecBusiness.Instance.Settings.BluRayMenuLaunchBehaviour == BluRayLaunchMenuBehaviourEnum.Undefined.ToString())
             {
                 SimpleConfirmPopup confirmPop = null;
                 yield return RootController.Instance.StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SimpleConfirmPopup>("ContextualViews/PopupWindows/SimpleConfirmBox", RenvetecController.Instance.Canvas.gameObject, res => confirmPop = res));
@@ -638,9 +645,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
             catch (Exception exception)
             {
-                // The exception message is used as a format string, so braces in it can make
-                // String.Format throw outside this catch.
-                NotifierHelper.Show(String.Format(exception.Message, currentVideo ?? string.Empty), NotificationType.Error);
+                // The exception message is shown as it is, braces and all.
+                NotifierHelper.Show(exception.Message, NotificationType.Error);
                 result = false;
             }
 
@@ -756,8 +762,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             }
             catch (Exception e)
             {
-                // Any failure returns null, which PreparePlaylistCoroutine then dereferences.
-                files = null;
+                // Any failure goes on to OpenMusicFile, which reports it and returns false.
+                throw;
             }
 
             return files;
