@@ -295,7 +295,8 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             if (playError == ErrorCode.OperationCanceled)
             {
                 StartVideoService.UnityIsPaused = false;
-                if (directOutputEnabled) {
+                if (directOutputEnabled)
+                {
                     DirectOutputHelper.SetTVSystemBack();
                 }
                 StartVideoService.UiMediaPath = null;
