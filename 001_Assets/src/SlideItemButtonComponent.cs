@@ -52,8 +52,8 @@ public class SlideItemButtonComponent : MonoBehaviour
         if (Popup != null)
         {
             UpdateText();
-            // A handler is added on each call and removed only on destroy, so repeated refreshes
-            // stack handlers.
+            // One handler per item, whatever the number of refreshes; it goes on destroy.
+            Popup.SelectedValueChanged -= OnSelectedValueChanged;
             Popup.SelectedValueChanged += OnSelectedValueChanged;
         }
     }
