@@ -172,7 +172,7 @@ namespace Tests
                 using (var app = new AppHarness())
                     Assert.Equal("language wizard service", ToLicenceCheck(app));
             }
-            finally { Resources.HostRoot = resources; }
+            finally { Resources.HostRoot = resources; Directory.Delete(folder, true); }
         }
 
         [Fact]
