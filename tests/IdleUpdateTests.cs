@@ -50,9 +50,10 @@ namespace Tests
             app.Press(KeyCode.Return);
         }
 
+        // Frames as short as the screen saver's fades, so that its timers meet as on the device.
         private static void Idle(AppHarness app, float seconds)
         {
-            for (var t = 0f; t < seconds; t += 5f) app.Device.Step(5f);
+            for (var t = 0f; t < seconds; t += 0.25f) app.Device.Step(0.25f);
         }
 
         // Behind the licence check on the stored configuration, with these tiles last in the main menu

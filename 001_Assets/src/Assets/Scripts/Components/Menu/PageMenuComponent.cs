@@ -246,7 +246,9 @@ namespace Assets.Scripts.Components.Menu
             if (!_isUnloading)
                 yield break;
 
-            foreach (var actor in _actors.ToList())
+            // As the engine's animation events do, the end of the fade reaches only the tiles still
+            // shown: a second fade-out of a hidden menu opens nothing again.
+            foreach (var actor in _actors.Where(a => a.isActiveAndEnabled).ToList())
                 actor.OnFadeOutCompleted();
             if (_content != null)
                 _content.SetActive(false);
