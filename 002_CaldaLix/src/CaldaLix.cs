@@ -31,7 +31,7 @@ namespace CaldaLix
             process.WaitForExit();
         }
 
-        public static string ProcessSoundtrack(string inputPath, string outputPath, float start, float end, bool fadeIn, bool fadeOut)
+        public static string ProcessSoundtrack(string inputPath, string outputPath, float start, float duration, bool fadeIn, bool fadeOut)
         {
             var output = new List<string>();
             Process process = new Process();
@@ -67,9 +67,9 @@ namespace CaldaLix
                 process.StartInfo.FileName = ProcessName;
                 // The gain is the target minus the measured level: with MeanVolumeDb -15 and a
                 // file at -20.3, the filter gets volume=5.3dB.
-                process.StartInfo.Arguments = "-y -ss " + Format(start) + " -t " + Format(end)
+                process.StartInfo.Arguments = "-y -ss " + Format(start) + " -t " + Format(duration)
                     + " -vn -i " + Quote(inputPath) + " -af \"volume=" + Format(MeanVolumeDb - meanVolumeFileDb) + "dB,"
-                    + GetFadesArguments(fadeIn, fadeOut, end) + "\" " + Quote(outputPath);
+                    + GetFadesArguments(fadeIn, fadeOut, duration) + "\" " + Quote(outputPath);
                 process.Start();
                 process.WaitForExit();
                 process.Dispose();
@@ -82,13 +82,13 @@ namespace CaldaLix
             return null;
         }
 
-        private static string GetFadesArguments(bool fadeIn, bool fadeOut, float endTime)
+        private static string GetFadesArguments(bool fadeIn, bool fadeOut, float duration)
         {
 
             var fadeInString = "afade=t=in:st=0:d=" + FadeDuration;
-            // The fade-out starts FadeDuration before endTime: with endTime 30 and FadeDuration 2
-            // this gives st=28:d=2.
-            var fadeOutString = "afade=t=out:st=" + Format(endTime - FadeDuration) + ":d=" + FadeDuration;
+            // The fade-out starts FadeDuration before the end of the excerpt: with duration 30 and
+            // FadeDuration 2 this gives st=28:d=2.
+            var fadeOutString = "afade=t=out:st=" + Format(duration - FadeDuration) + ":d=" + FadeDuration;
 
             if (fadeIn && fadeOut)
             {
