@@ -149,7 +149,7 @@ namespace Assets.Scripts.Controllers
             // make the bar jump between them. With curr 250 and total 1000 the fill is 0.25.
             if (whom == _whom)
             {
-                _loadingFillValue = ((float)curr / (float)total);
+                _loadingFillValue = ((float)curr / total);
             }
         }
 
