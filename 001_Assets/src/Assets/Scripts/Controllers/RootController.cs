@@ -212,10 +212,10 @@ namespace Assets.Scripts.Controllers
             RipAudioCodecHelper = new RipAudioCodecNasHelper();
 
             DirectOutputHelper.VerboseMode = false;
-            var kcee1 = gameObject.AddComponent<KceeHelper>();
-            kcee1.keycodes = new InputEnum[] { InputEnum.key_F6, InputEnum.key_1, InputEnum.key_0, InputEnum.key_8, InputEnum.key_0 };
-            kcee1.onKc = new UnityEvent();
-            kcee1.onKc.AddListener(() =>
+            var verboseModeListener = gameObject.AddComponent<KceeHelper>();
+            verboseModeListener.keycodes = new InputEnum[] { InputEnum.key_F6, InputEnum.key_1, InputEnum.key_0, InputEnum.key_8, InputEnum.key_0 };
+            verboseModeListener.onKc = new UnityEvent();
+            verboseModeListener.onKc.AddListener(() =>
             {
                 if (DirectOutputHelper.VerboseMode)
                 {
@@ -230,10 +230,10 @@ namespace Assets.Scripts.Controllers
 
             });
 
-            var kcee2 = gameObject.AddComponent<KceeHelper>();
-            kcee2.keycodes = new InputEnum[] { InputEnum.key_F6, InputEnum.key_1, InputEnum.key_2, InputEnum.key_3 };
-            kcee2.onKc = new UnityEvent();
-            kcee2.onKc.AddListener(() =>
+            var tvSystemFallbackListener = gameObject.AddComponent<KceeHelper>();
+            tvSystemFallbackListener.keycodes = new InputEnum[] { InputEnum.key_F6, InputEnum.key_1, InputEnum.key_2, InputEnum.key_3 };
+            tvSystemFallbackListener.onKc = new UnityEvent();
+            tvSystemFallbackListener.onKc.AddListener(() =>
             {
                 DirectOutputHelper.SetTVSystemEmergencyFallback();
             });
