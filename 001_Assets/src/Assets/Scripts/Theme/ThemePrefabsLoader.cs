@@ -15,16 +15,16 @@ namespace Assets.Scripts.Theme
         /// </summary>
         public static string GetButtonPrefab(MenuCode menuCode, string variant)
         {
-            var themeDefinitionLoader = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
-            var applicationUIPrefab = themeDefinitionLoader.ButtonPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
+            var applicationUIPrefabs = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
+            var applicationUIPrefab = applicationUIPrefabs.ButtonPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
             if (applicationUIPrefab == null)
             {
-                return Fallback(themeDefinitionLoader.ButtonPrefabs);
+                return Fallback(applicationUIPrefabs.ButtonPrefabs);
             }
             var menuVariant = applicationUIPrefab.MenuVariants.Where(k => k.VariantName == variant).SingleOrDefault();
             if (menuVariant == null)
             {
-                return Fallback(themeDefinitionLoader.ButtonPrefabs, menuCode.ToString());
+                return Fallback(applicationUIPrefabs.ButtonPrefabs, menuCode.ToString());
             }
 
             return menuVariant.PrefabName;
@@ -32,16 +32,16 @@ namespace Assets.Scripts.Theme
 
         public static string GetBorderPrefab(MenuCode menuCode, string variant)
         {
-            var themeDefinitionLoader = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
-            var applicationUIPrefab = themeDefinitionLoader.BorderPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
+            var applicationUIPrefabs = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
+            var applicationUIPrefab = applicationUIPrefabs.BorderPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
             if (applicationUIPrefab == null)
             {
-                return Fallback(themeDefinitionLoader.BorderPrefabs);
+                return Fallback(applicationUIPrefabs.BorderPrefabs);
             }
             var menuVariant = applicationUIPrefab.MenuVariants.Where(k => k.VariantName == variant).SingleOrDefault();
             if (menuVariant == null)
             {
-                return Fallback(themeDefinitionLoader.BorderPrefabs, menuCode.ToString());
+                return Fallback(applicationUIPrefabs.BorderPrefabs, menuCode.ToString());
             }
 
             return menuVariant.PrefabName;
@@ -49,16 +49,16 @@ namespace Assets.Scripts.Theme
 
         public static string GetShadowPrefab(MenuCode menuCode, string variant)
         {
-            var themeDefinitionLoader = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
-            var applicationUIPrefab = themeDefinitionLoader.ShadowPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
+            var applicationUIPrefabs = JsonReader.Deserialize<ApplicationUIPrefabs>((Resources.Load("Prefabs/ApplicationUIPrefabs") as TextAsset).text);
+            var applicationUIPrefab = applicationUIPrefabs.ShadowPrefabs.Where(k => k.MenuCode == menuCode.ToString()).SingleOrDefault();
             if (applicationUIPrefab == null)
             {
-                return Fallback(themeDefinitionLoader.ShadowPrefabs);
+                return Fallback(applicationUIPrefabs.ShadowPrefabs);
             }
             var menuVariant = applicationUIPrefab.MenuVariants.Where(k => k.VariantName == variant).SingleOrDefault();
             if (menuVariant == null)
             {
-                return Fallback(themeDefinitionLoader.ShadowPrefabs, menuCode.ToString());
+                return Fallback(applicationUIPrefabs.ShadowPrefabs, menuCode.ToString());
             }
 
             return menuVariant.PrefabName;
