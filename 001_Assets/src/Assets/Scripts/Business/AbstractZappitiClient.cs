@@ -40,7 +40,7 @@ namespace Assets.Scripts.Business
         /// The file name is the SHA-1 of function name plus request JSON, so the same call with the
         /// same body always maps to the same file and a newer response overwrites the old one.
         /// </summary>
-        private static void SaveRequestCache(string pathName, byte[] result, string function)
+        private static void SaveRequestCache(string json, byte[] result, string function)
         {
             // Null or empty responses are never written, so a failed call cannot replace a good
             // cached answer.
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Business
                 path = BusinessPath.MediaMenuRequestCachePath;
             }
 
-            File.WriteAllBytes(Path.Combine(path, Sha1Helper.ComputeSHA1FromUTF8(function + pathName)), result);
+            File.WriteAllBytes(Path.Combine(path, Sha1Helper.ComputeSHA1FromUTF8(function + json)), result);
         }
 
         /// <summary>
