@@ -73,9 +73,9 @@ namespace Assets.Scripts.Business.Auth.Steps
                 UnityEngine.Debug.LogError("The current variation isn't the one for the current theme");
                 // The variation is expected to be "theme_suffix", for example "Dark_Blue". With
                 // theme "Light" this builds "Light_Blue". A variation that has no underscore makes
-                // tmp[1] throw.
-                var tmp = RenvetecBusiness.Instance.Configuration.ThemeVariation.Split('_');
-                var variationForCurrentTheme = string.Format("{0}_{1}", RenvetecBusiness.Instance.Settings.Theme, tmp[1]);
+                // variationParts[1] throw.
+                var variationParts = RenvetecBusiness.Instance.Configuration.ThemeVariation.Split('_');
+                var variationForCurrentTheme = string.Format("{0}_{1}", RenvetecBusiness.Instance.Settings.Theme, variationParts[1]);
 
                 UnityEngine.Debug.LogError(string.Format("Load {0} for {1} theme, instead.", variationForCurrentTheme, RenvetecBusiness.Instance.Settings.Theme));
 
