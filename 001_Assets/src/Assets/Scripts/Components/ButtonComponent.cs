@@ -198,8 +198,8 @@ namespace Assets.Scripts.Components
 			{
 				return;
 			}
-			this.s = sprite;
-			if (this.s == null)
+			this.currentSprite = sprite;
+			if (this.currentSprite == null)
 			{
 				this.SetDefaultSprite();
 				this.Image.sprite = this.defaultSprite;
@@ -211,13 +211,13 @@ namespace Assets.Scripts.Components
 			}
 			else
 			{
-				this.Image.sprite = this.s;
+				this.Image.sprite = this.currentSprite;
                 if (this.ImageFitter != null)
                 {
                     ImageFitter.aspectMode = this.AspectMode;
 					// The float cast keeps the division from being an integer division, which
 					// would give 0 for portrait posters.
-					this.ImageFitter.aspectRatio = this.s.texture.width / (float)this.s.texture.height;
+					this.ImageFitter.aspectRatio = this.currentSprite.texture.width / (float)this.currentSprite.texture.height;
                 }
 			}
 		}
@@ -268,7 +268,7 @@ namespace Assets.Scripts.Components
 		{
 			if (this.Image.sprite != this.defaultSprite)
 			{
-				this.s = this.defaultSprite;
+				this.currentSprite = this.defaultSprite;
 				UnityEngine.Object.Destroy(this.Image.sprite.texture);
 				this.Image.sprite = this.defaultSprite;
 			}
@@ -439,7 +439,7 @@ namespace Assets.Scripts.Components
 					{
 						// Poster-style tiles show their title only when no poster sprite is
 						// loaded, or when the title is asked for or forced by the menu settings.
-						titleVisible = this.s == null || this.TitleVisible;
+						titleVisible = this.currentSprite == null || this.TitleVisible;
 					}
 					break;
 				case ButtonType.Menu:
@@ -647,7 +647,7 @@ namespace Assets.Scripts.Components
 		public Text Duration;
         public Image BackgroundShadow;
         private TweenScale _tweenScale;
-		private Sprite defaultSprite, s;
+		private Sprite defaultSprite, currentSprite;
 		public int CurrentPage;
 		public string Name;
 		public bool TitleVisible
