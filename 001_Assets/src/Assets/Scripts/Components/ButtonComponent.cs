@@ -289,7 +289,7 @@ namespace Assets.Scripts.Components
 				this._tweenScale.ScaleYCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 				this._tweenScale.ScaleZCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 			}
-			this._tweenScale.Duration= velocity;
+			this._tweenScale.Duration= tweenDuration;
 			this._tweenScale.Name = "FadeOut";
 			float finalScale = 0f;
 			if (this.Animator.GetBool("Selected"))
@@ -323,7 +323,7 @@ namespace Assets.Scripts.Components
 				this._tweenScale.ScaleZCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 				 
 			}
-			this._tweenScale.Duration = velocity;
+			this._tweenScale.Duration = tweenDuration;
 			this._tweenScale.Name = "FadeOut";
 		 
 			this._tweenScale.FromScale = base.gameObject.transform.localScale;
@@ -590,7 +590,7 @@ namespace Assets.Scripts.Components
 				this._tweenScale.ScaleZCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 				 
 			}
-			this._tweenScale.Duration = velocity;
+			this._tweenScale.Duration = tweenDuration;
 			this._tweenScale.Name = "onNormal";
 			this._tweenScale.OnCompleted = new UnityEvent();
 			this._tweenScale.FromScale = base.gameObject.transform.localScale;
@@ -615,7 +615,7 @@ namespace Assets.Scripts.Components
 				this._tweenScale.ScaleZCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 				 
 			}
-			this._tweenScale.Duration = velocity;
+			this._tweenScale.Duration = tweenDuration;
 			this._tweenScale.Name = "onHighlight";
 			this._tweenScale.OnCompleted = new UnityEvent();
 			this._tweenScale.FromScale = base.gameObject.transform.localScale;
@@ -776,6 +776,6 @@ namespace Assets.Scripts.Components
 			this.Animator.logWarnings = false;
 			yield break;
 		}
-		private float velocity =0.2f;
+		private float tweenDuration =0.2f;
 	}
 }
