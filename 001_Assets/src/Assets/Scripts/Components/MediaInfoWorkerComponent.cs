@@ -67,8 +67,8 @@ namespace Assets.Scripts.Components
                 // StopCoroutine alone would leave the native getMediaInfo task running, so it is
                 // stopped explicitly too.
                 StopCoroutine(_processCoroutine);
-                RenvetecPluginFirmwareBridge z = new RenvetecPluginFirmwareBridge();
-                z.StopTask("getMediaInfo");
+                RenvetecPluginFirmwareBridge plugin = new RenvetecPluginFirmwareBridge();
+                plugin.StopTask("getMediaInfo");
                 // A run stopped before its end never released its caller, so it is released here.
                 if (_isProcessing) AutoResetEvent.Set();
             }
