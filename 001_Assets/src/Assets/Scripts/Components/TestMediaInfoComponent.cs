@@ -262,11 +262,11 @@ namespace Assets.Scripts.Components
             _globalScoreMax += 11;
         }
 
-        private void ShowOutputOneShot(string v)
+        private void ShowOutputOneShot(string message)
         {
             var go = Instantiate(OutputOneShotPrefab, OneShotView.transform);
             var txt = go.GetComponent<Text>();
-            txt.text = v;
+            txt.text = message;
             
             _outputs.Add(go.transform);
         }
