@@ -1634,7 +1634,7 @@ namespace Assets.Scripts.Components.Synopsis
                         PosterImage.sprite = _posterSprite;
                         // The aspect ratio comes from the texture. Example: a 680×1000 poster
                         // gives 0.68.
-                        PosterImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)_posterSprite.texture.width / (float)_posterSprite.texture.height;
+                        PosterImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)_posterSprite.texture.width / _posterSprite.texture.height;
                         PosterImage.rectTransform.sizeDelta = new Vector2(_posterSprite.texture.width, _posterSprite.texture.height);
                     }
                 }
@@ -1970,7 +1970,7 @@ namespace Assets.Scripts.Components.Synopsis
                 LogoComponent logoText = localText.GetComponentInChildren<LogoComponent>();
                 logoText.LogoImage.gameObject.SetActive(false);
                 var text = logoText.LogoText.GetComponentInChildren<Text>();
-                text.fontSize = (int)((float)text.fontSize * scaleLogoFactor);
+                text.fontSize = (int)(text.fontSize * scaleLogoFactor);
                 text.text = str;
             }
 

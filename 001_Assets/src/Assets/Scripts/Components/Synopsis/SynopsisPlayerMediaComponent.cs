@@ -302,7 +302,7 @@ namespace Assets.Scripts.Components.Synopsis
                 string[] arrStrPerc = bookmarkValues.Split('|');
                 int currentPosition = int.Parse(arrStrPerc[0]);
                 int duration = int.Parse(arrStrPerc[1]);
-                return ((float)currentPosition / (float)duration) * 100f;
+                return ((float)currentPosition / duration) * 100f;
             }
             catch (Exception e)
             {
