@@ -80,7 +80,7 @@ namespace Assets.Scripts.Components.ScrollList
                 BackText.RelativeSize = Vector2.Lerp(new Vector2(1f, BackTextUnfocused), new Vector2(1f, BackTextFocused), ShowcaseMenuComponent.Instance.AnimCurve.Evaluate(p));
             };
             // Snaps to exact end values, since the curve may not land on them at p = 1.
-            _anim.OnFinish = (Action)delegate
+            _anim.OnFinish = delegate
             {
                 Content.GetComponent<GridElement>().RelativeSize = _originRelativeSize * 1.08f;
                 BackText.RelativeSize = new Vector2(1f, BackTextFocused);
@@ -226,7 +226,7 @@ namespace Assets.Scripts.Components.ScrollList
                 Content.GetComponent<GridElement>().RelativeSize = Vector2.Lerp(_originRelativeSize * 1.08f, _originRelativeSize, ShowcaseMenuComponent.Instance.AnimCurve.Evaluate(p));
                 BackText.RelativeSize = Vector2.Lerp(new Vector2(1f, BackTextFocused), new Vector2(1f, BackTextUnfocused), ShowcaseMenuComponent.Instance.AnimCurve.Evaluate(p));
             };
-            _anim.OnFinish = (Action)delegate
+            _anim.OnFinish = delegate
             {
                 Content.GetComponent<GridElement>().RelativeSize = _originRelativeSize;
                 BackText.RelativeSize = new Vector2(1f, BackTextUnfocused);
