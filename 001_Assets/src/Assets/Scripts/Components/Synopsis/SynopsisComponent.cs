@@ -361,7 +361,7 @@ namespace Assets.Scripts.Components.Synopsis
                 // One budget is shared by directors and actors: directors use at most 2 of the 6
                 // slots, then actors take up to 4. With 2 directors and 5 actors, the panel shows
                 // 2 + 4 names.
-                int maxPersons = 6;
+                int maxPersons = NbInstanciablePerson;
 
                 List<string> persons = new List<string>();
 
