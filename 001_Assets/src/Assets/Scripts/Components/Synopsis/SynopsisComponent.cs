@@ -767,7 +767,7 @@ namespace Assets.Scripts.Components.Synopsis
         /// The callback runs only on a successful reply that carries an id, so callers find their
         /// result variable still null on any failure.
         /// </summary>
-        private IEnumerator GetAnimatedBackgroundInfo(Action<GetAnimatedBackgroundInfoResult> animatedBackgroundId)
+        private IEnumerator GetAnimatedBackgroundInfo(Action<GetAnimatedBackgroundInfoResult> onResult)
         {
             GetAnimatedBackgroundInfoResult getAnimatedBackgroundInfoResult = null;
             yield return RenvetecClient.GetAnimatedBackgroundInfo(Button.Id, result => getAnimatedBackgroundInfoResult = result);
@@ -777,10 +777,10 @@ namespace Assets.Scripts.Components.Synopsis
                 yield break;
             }
 
-            if (animatedBackgroundId != null &&
+            if (onResult != null &&
                 getAnimatedBackgroundInfoResult.AnimatedBackgroundId != null)
             {
-                animatedBackgroundId(getAnimatedBackgroundInfoResult);
+                onResult(getAnimatedBackgroundInfoResult);
             }
         }
 
