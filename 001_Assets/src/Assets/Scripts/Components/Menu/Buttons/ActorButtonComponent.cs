@@ -273,17 +273,17 @@ namespace Assets.Scripts.Components.Menu.Buttons
 			_tweenScale.Duration = AnimationDuration;
 
 			_tweenScale.Name = "FadeOut";
-			float t = 0f;
+			float scale = 0f;
 			// A selected tile tweens to twice its size as the menu fades out, while every other
 			// tile shrinks to zero.
 			if (Animator.GetBool("Selected"))
 			{
-				t = 2.0f;
+				scale = 2.0f;
 			}
 
 			_tweenScale.OnCompleted = new UnityEvent();
 			_tweenScale.FromScale = this.gameObject.transform.localScale;
-			_tweenScale.ToScale = new Vector3(1, 1, 1) *t;
+			_tweenScale.ToScale = new Vector3(1, 1, 1) *scale;
 
 			this.RunTween(_tweenScale.Name);
 
