@@ -229,7 +229,7 @@ namespace Assets.Scripts.Components.MireVideo
                 Destroy(externalAssetDownloader.gameObject);
             }
 
-            var factory = (ZappitiPlayerHelper)PlayerHelperFactory.Create();
+            var playerHelper = (ZappitiPlayerHelper)PlayerHelperFactory.Create();
             RenvetecPluginFirmwareBridge pluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
 
             int? bestSystem = null;
@@ -238,7 +238,7 @@ namespace Assets.Scripts.Components.MireVideo
             if (DirectOutputHelper.IsEnabled() && pluginFirmwareBridge.IsPlayerMireVideoAvailable())
             {
                 TechnicalInfo technicalInfo = null;
-                yield return factory.AnalyseMediaCoroutine(Path.Combine(Path.Combine(BusinessPath.CommonPath, "MireVideo"), Path.GetFileName(element.Path)), k => { technicalInfo = k; });
+                yield return playerHelper.AnalyseMediaCoroutine(Path.Combine(Path.Combine(BusinessPath.CommonPath, "MireVideo"), Path.GetFileName(element.Path)), k => { technicalInfo = k; });
 
                 int width, height;
                 float frameRate;
