@@ -239,10 +239,10 @@ namespace Assets.Scripts.Components.Trinnov
 
         public void CreateTrinnovFolderOnPlayerIfNeeded()
         {
-            string currentUpdatePath = Path.Combine(BusinessPath.CommonPath, "Trinnov");
-            if (!Directory.Exists(currentUpdatePath))
+            string path = Path.Combine(BusinessPath.CommonPath, "Trinnov");
+            if (!Directory.Exists(path))
             {
-                Directory.CreateDirectory(currentUpdatePath);
+                Directory.CreateDirectory(path);
             }
         }
 
