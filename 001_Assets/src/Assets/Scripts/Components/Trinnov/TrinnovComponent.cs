@@ -198,8 +198,8 @@ namespace Assets.Scripts.Components.Trinnov
             }
 
             yield return null;
-            var video = new RenvetecPluginFirmwareBridge();
-            video.PlayVideo(Path.Combine(Path.Combine(BusinessPath.CommonPath, "Trinnov"), Path.GetFileName(element.Path)), false, "Local");
+            var pluginFirmwareBridge = new RenvetecPluginFirmwareBridge();
+            pluginFirmwareBridge.PlayVideo(Path.Combine(Path.Combine(BusinessPath.CommonPath, "Trinnov"), Path.GetFileName(element.Path)), false, "Local");
             this._applicationFocusLost = true;
 
         }
