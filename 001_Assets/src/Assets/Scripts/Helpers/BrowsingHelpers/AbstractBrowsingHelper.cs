@@ -71,8 +71,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         /// </summary>
         public static AbstractBrowsingHelper Create(GameObject target)
         {
-            var aB = target.AddComponent<AndroidPlayerBrowsingHelper>();
-            return aB;
+            return target.AddComponent<AndroidPlayerBrowsingHelper>();
         }
 
         public abstract bool IsPlayerSharedFolderAvailable(string playerName);
@@ -113,7 +112,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
             if (host != null)
             {
-                var path = new Folder()
+                return new Folder()
                            {
                                Path = folderInfo.Path,
                                Type = FolderType.NETWORK,
@@ -123,7 +122,6 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                                UserCryptedPassword = CryptedPassword,
                                VolumeLabel = host.ToString()
                            };
-                return path;
             }
 
             bool b = true;

@@ -191,12 +191,11 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         {
             var devices = bridge.GetSubnetServersResult();
             
-            var result = new FoldersResult
+            return new FoldersResult
             {
                 ErrorCode = ErrorCode.Ok,
                 Folders = devices
             };
-            return result;
         }
 
         public override IEnumerator GetFolders(List<FolderInfo> pathList, Action<FoldersResult> onRefreshCompleted)
@@ -437,15 +436,13 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 Debug.Log("GetSmbShares : smb://" + device + "/");
                 var dirList = new AndroidJavaClass("com.elvenix.zmc4k.pluginandroid.Bridge").CallStatic<string[]>("GetFoldersFromPath", path, false);
 
-                var infos = dirList.Select(
+                return dirList.Select(
                     shareName =>
                     {
                         var windowsLikeShare = "\\\\" + device + "\\" + shareName;
                         return FolderInfo.Create(shareName, windowsLikeShare, FolderInfoType.Share, BrowseStorageMethod.SenselessBrowsingMethod);
                     })
                         .ToArray();
-
-                return infos;
             }
             catch (Exception ex)
             {
