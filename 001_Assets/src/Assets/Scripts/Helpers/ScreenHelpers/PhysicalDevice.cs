@@ -78,14 +78,12 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
 
         private static Vector2 GetCurrentScreenDimensionsInInches()
         {
-            Vector2 dim = new Vector2((float)Screen.width / ScreenDpi, (float)Screen.height / ScreenDpi);
-            return dim;
+            return new Vector2((float)Screen.width / ScreenDpi, (float)Screen.height / ScreenDpi);
         }
 
         private static float GetCurrentScreenDiagonalFromDimensionInInches(float width, float height)
         {
-            float diag = Mathf.Sqrt(Mathf.Pow(width, 2) + Mathf.Pow(height, 2));
-            return diag;
+            return Mathf.Sqrt(Mathf.Pow(width, 2) + Mathf.Pow(height, 2));
         }
         /// <summary>
         /// Get the Dpi for the current device from its resolution and screen diag
