@@ -78,7 +78,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
 
         private static Vector2 GetCurrentScreenDimensionsInInches()
         {
-            return new Vector2((float)Screen.width / ScreenDpi, (float)Screen.height / ScreenDpi);
+            return new Vector2(Screen.width / ScreenDpi, Screen.height / ScreenDpi);
         }
 
         private static float GetCurrentScreenDiagonalFromDimensionInInches(float width, float height)
