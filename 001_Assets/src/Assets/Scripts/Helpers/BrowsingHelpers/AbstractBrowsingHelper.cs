@@ -29,13 +29,13 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         /// </summary>
         public IEnumerator GetZappitiShareDevices(Action<FoldersResult> onGetDevicesCompleted)
         {
-            var b = new ZmcNetworkAnalyse();
+            var networkAnalyse = new ZmcNetworkAnalyse();
 
-            b.StartBroadcast();
+            networkAnalyse.StartBroadcast();
             // Only players that answered within these 3 seconds appear in the result.
             yield return new WaitForSeconds(3);
 
-            var players = b.PlayerDiscovered;
+            var players = networkAnalyse.PlayerDiscovered;
             var foldersResult = new FoldersResult();
             var list = new List<FolderInfo>();
 
@@ -124,7 +124,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                            };
             }
 
-            bool b = true;
+            bool reloadVolumeLabels = true;
             return new Folder
                    {
                        Path = folderInfo.Path,
@@ -133,7 +133,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                        Domain = null,
                        UserName = User,
                        UserCryptedPassword = CryptedPassword,
-                       VolumeLabel = GetLabelIfAny(folderInfo.Path, ref b)
+                       VolumeLabel = GetLabelIfAny(folderInfo.Path, ref reloadVolumeLabels)
 
                    };
         }
@@ -185,19 +185,19 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             var credential = RenvetecBusiness.Instance.Configuration.GetCredential(path.Name);
             if (credential != null)
             {
-                var u = credential.User;
-                var p = credential.CryptedPassword;
+                var storedUser = credential.User;
+                var storedCryptedPassword = credential.CryptedPassword;
 
                 yield return
-                    StartCoroutine(TestCredential(path, u, p, result =>
+                    StartCoroutine(TestCredential(path, storedUser, storedCryptedPassword, result =>
                     {
                         isValid = result;
                     }));
 
                 if (isValid)
                 {
-                    User = u;
-                    CryptedPassword = p;
+                    User = storedUser;
+                    CryptedPassword = storedCryptedPassword;
                     onResult(isValid);
                     yield break;
                 }
