@@ -50,7 +50,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             // composed path.
             contextualMediaPath = contextualMediaPath.Normalize();
 
-            bool b;
+            bool isVideoStarted;
             var androidBridge = new AndroidBridge();
             // Manage case of missing file (wrong path or something else)
             try
@@ -66,23 +66,23 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                     yield break;
                 }
   
-                b = androidBridge.PlayMP4WithDefaultPlayer(contextualMediaPath);
+                isVideoStarted = androidBridge.PlayMP4WithDefaultPlayer(contextualMediaPath);
             }
             catch (Exception)
             {
                 // Any exception from the check or the bridge is reported the same way as a refused
                 // start.
-                b = false;
+                isVideoStarted = false;
             }
 
-            if (!b)
+            if (!isVideoStarted)
             {
                 NotifierHelper.Show(string.Format(LocalizationComponent.TranslateText("Messages.ErrorPlayMedia"), uiMediaPath ?? contextualMediaPath), NotificationType.Error);
             }
 
             if (playNatifReturn != null)
             {
-                playNatifResult.IsVideoStarted = b;
+                playNatifResult.IsVideoStarted = isVideoStarted;
                 playNatifReturn(playNatifResult);
             }
         }
@@ -147,7 +147,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             if (playlist == null || playlist.Count() == 0)
                 return true;
 
-            bool b;
+            bool success;
             var fileVideo = Application.persistentDataPath + "/RenvetecExplorerPlaylist.txt";
             var fileVideoTitle = Application.persistentDataPath + "/RenvetecExplorerPlaylist_title.txt";
             var windowmode = "local";
@@ -184,19 +184,19 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 }
 
                 bool repeatBool = RenvetecBusiness.Instance.Configuration.RepeatVideo;
-                b = (renvetecPluginFirmwareBridge.VideoPlaylist(fileVideo, fileVideoTitle, currentVideo, 0, repeatBool, windowmode));
+                success = (renvetecPluginFirmwareBridge.VideoPlaylist(fileVideo, fileVideoTitle, currentVideo, 0, repeatBool, windowmode));
             }
             catch (Exception e)
             {
                 // The exception message is shown as it is, braces and all.
                 NotifierHelper.Show(e.Message, NotificationType.Error);
-                b = false;
+                success = false;
             }
 
-            if (!b)
+            if (!success)
                 NotifierHelper.Show(string.Format(LocalizationComponent.TranslateText("Messages.ErrorPlayMedia"), currentVideo ?? string.Empty), NotificationType.Error);
 
-            return b;
+            return success;
         }
 
         public override bool OpenMusicFile(string contextualMediaPath, string uiMediaPath, bool subFolderIncluded = false, bool forcePlaylist = false)
@@ -316,7 +316,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         protected override IEnumerator GetYoutubeVideoUrl(string youtubevideoId, Action<string> onResult)
         {
             string url = null;
-            yield return RootController.Instance.StartCoroutine(GetYoutubeExtractedLaunchUrl(youtubevideoId, (string url2, Renvetec.Api.Common.ErrorCode errorCode) => { url = url2; }));
+            yield return RootController.Instance.StartCoroutine(GetYoutubeExtractedLaunchUrl(youtubevideoId, (string extractedUrl, Renvetec.Api.Common.ErrorCode errorCode) => { url = extractedUrl; }));
 
             onResult?.Invoke(url);
         }
