@@ -12,9 +12,9 @@ namespace Assets.Scripts.Helpers.AnalyseHelpers.MediaInfoHelpers
         public static AbstractMediaInfoHelper Create()
         {
             var bridge = new RenvetecPluginFirmwareBridge();
-            bool contains = bridge.IsPlayerMediaInfoAvailable();
+            bool isPlayerMediaInfoAvailable = bridge.IsPlayerMediaInfoAvailable();
 
-            if (contains)
+            if (isPlayerMediaInfoAvailable)
             {
                 return new PlayerHdrMediaInfoHelper();
             }
