@@ -35,7 +35,7 @@ namespace Assets.Scripts.Helpers
             { InputEnum.key_8, Digit(8) },
             { InputEnum.key_9, Digit(9) },
             { InputEnum.key_0, Digit(0) },
-            { InputEnum.key_F6, new[] { (KeyCode)287 } }
+            { InputEnum.key_F6, new[] { KeyCode.F6 } }
         };
 
         private static KeyCode[] Digit(int digit)
