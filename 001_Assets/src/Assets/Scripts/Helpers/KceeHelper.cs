@@ -40,8 +40,7 @@ namespace Assets.Scripts.Helpers
 
         private static KeyCode[] Digit(int digit)
         {
-            // Alpha0 = 48, Keypad0 = 256.
-            return new[] { (KeyCode)(48 + digit), (KeyCode)(256 + digit) };
+            return new[] { KeyCode.Alpha0 + digit, KeyCode.Keypad0 + digit };
         }
 
         private void Update()
