@@ -126,7 +126,7 @@ public class DatePopupComponent : MonoBehaviour
     public bool VerifyInput(string input)
     {
         // Accepts only input that parses as an integer, which keeps the sequence to digits.
-        return Int32.TryParse(input, out int day);
+        return Int32.TryParse(input, out int number);
     }
 
     private void StartSequence(string input)
