@@ -126,15 +126,15 @@ public class CacheManagerComponent : MonoBehaviour
     /// </summary>
     public static long GetDirectorySize(DirectoryInfo directory)
     {
-        long s = 0;
+        long size = 0;
         if (directory == null)
             return 0;
 
         var files = directory.GetFiles();
         foreach (var f in files)
         {
-            s += f.Length;
+            size += f.Length;
         }
-        return s;
+        return size;
     }
 }
