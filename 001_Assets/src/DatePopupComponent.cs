@@ -237,7 +237,6 @@ public class DatePopupComponent : MonoBehaviour
 
     private string GetDateFormat(CultureInfo culture)
     {
-        string format = null;
         // Picks the first long date pattern that contains exactly one 'd' run (the day), skipping
         // patterns where the day letter appears twice.
         foreach (var pattern in culture.DateTimeFormat.GetAllDateTimePatterns('D'))
@@ -248,7 +247,7 @@ public class DatePopupComponent : MonoBehaviour
             }
         }
 
-        return format;
+        return null;
     }
 
     private void OnDestroy()
