@@ -1339,7 +1339,7 @@ namespace Assets.Scripts.Controllers
                 currentVersion = pluginFirmwareBridge.GetPackageVersion(AppPackages.Service);
                 Debug.Log("Version:" + currentVersion);
             }
-            var updaterViewVM = new RenvetecServiceUpdateHelper();
+            var updateHelper = new RenvetecServiceUpdateHelper();
             VersionChannel channel = VersionChannel.Stable;
 
             if (RenvetecBusiness.Instance.CurrentBehaviour == RenvetecBehaviourModeEnum.Administrator)
@@ -1350,12 +1350,12 @@ namespace Assets.Scripts.Controllers
             yield return Instance.StartCoroutine(attribution.ComputeCloudServerAttribution());
 
             AvailableVersionResult availableVersionResult = null;
-            yield return StartCoroutine(updaterViewVM.GetAllVersions((k) => { availableVersionResult = k; }));
+            yield return StartCoroutine(updateHelper.GetAllVersions((k) => { availableVersionResult = k; }));
             if (availableVersionResult == null)
             {
                 yield break;
             }
-            var version = updaterViewVM.GetLastVersion(channel, availableVersionResult);
+            var version = updateHelper.GetLastVersion(channel, availableVersionResult);
 
             if (version == null)
             {
@@ -1364,7 +1364,7 @@ namespace Assets.Scripts.Controllers
 
             // The update is only offered when CompareVersion returns 1, meaning the published
             // version is newer than the installed one.
-            if (updaterViewVM.CompareVersion(version.Version, currentVersion) != 1)
+            if (updateHelper.CompareVersion(version.Version, currentVersion) != 1)
             {
                 yield break;
 
@@ -1391,7 +1391,7 @@ namespace Assets.Scripts.Controllers
             confirmPop.Disclaimer.text = LocalizationComponent.TranslateText("Messages.DownloadRenvetecService");
             confirmPop.OnYes = () =>
             {
-                InstanciateUpdateController(version, updaterViewVM);
+                InstanciateUpdateController(version, updateHelper);
             };
             confirmPop.Refresh();
             yield return StartCoroutine(confirmPop.WaitForClose());
