@@ -139,7 +139,7 @@ namespace Assets.Scripts.Components.Update
 
         private void EmptyLine()
         {
-            var go = (GameObject)Instantiate(
+            var go = Instantiate(
                 (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                 this._changelogContent);
 
@@ -159,7 +159,7 @@ namespace Assets.Scripts.Components.Update
 
                 if (!string.IsNullOrWhiteSpace(result.Title))
                 {
-                    var go = (GameObject)Instantiate(
+                    var go = Instantiate(
                         (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                         this._changelogContent);
 
@@ -170,7 +170,7 @@ namespace Assets.Scripts.Components.Update
 
                 if (!string.IsNullOrWhiteSpace(result.Features))
                 {
-                    var go = (GameObject)Instantiate(
+                    var go = Instantiate(
                         (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                         this._changelogContent);
 
@@ -180,7 +180,7 @@ namespace Assets.Scripts.Components.Update
 
                     foreach (var entry in result.Features.Split('\n'))
                     {
-                        var go2 = (GameObject)Instantiate(
+                        var go2 = Instantiate(
                             (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                             this._changelogContent);
 
@@ -192,7 +192,7 @@ namespace Assets.Scripts.Components.Update
 
                 if (!string.IsNullOrWhiteSpace(result.Improvements))
                 {
-                    var go = (GameObject)Instantiate(
+                    var go = Instantiate(
                         (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                         this._changelogContent);
 
@@ -202,7 +202,7 @@ namespace Assets.Scripts.Components.Update
 
                     foreach (var entry in result.Improvements.Split('\n'))
                     {
-                        var go2 = (GameObject)Instantiate(
+                        var go2 = Instantiate(
                             (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                             this._changelogContent);
 
@@ -214,7 +214,7 @@ namespace Assets.Scripts.Components.Update
 
                 if (!string.IsNullOrWhiteSpace(result.Fixes))
                 {
-                    var go = (GameObject)Instantiate(
+                    var go = Instantiate(
                         (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                         this._changelogContent);
 
@@ -224,7 +224,7 @@ namespace Assets.Scripts.Components.Update
 
                     foreach (var entry in result.Fixes.Split('\n'))
                     {
-                        var go2 = (GameObject)Instantiate(
+                        var go2 = Instantiate(
                             (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                             this._changelogContent);
 
@@ -236,7 +236,7 @@ namespace Assets.Scripts.Components.Update
 
                 if (!string.IsNullOrWhiteSpace(result.Various))
                 {
-                    var go = (GameObject)Instantiate(
+                    var go = Instantiate(
                         (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                         this._changelogContent);
 
@@ -246,7 +246,7 @@ namespace Assets.Scripts.Components.Update
 
                     foreach (var entry in result.Various.Split('\n'))
                     {
-                        var go2 = (GameObject)Instantiate(
+                        var go2 = Instantiate(
                             (GameObject)Resources.Load("ContextualViews/PopupWindows/ChangelogEntry"),
                             this._changelogContent);
 
