@@ -72,8 +72,7 @@ namespace Assets.Scripts.Theme
 
 
                 // Bottom overscan is mapped over 0..150 and Lerp clamps it, so a value of 75 with
-                // "-5_-3" gives -4. If Bottom is an integer type, this is integer division and
-                // only steps at 150.
+                // "-5_-3" gives -4.
                 return Mathf.Lerp(ParseFloat.Compute(verticalPosition[0]), ParseFloat.Compute(verticalPosition[1]), overscanConfig.Bottom / 150);
             }
             catch (Exception ex)
