@@ -104,8 +104,8 @@ namespace Assets.Scripts.Components
                 yield break;
             }
 
-            // The child view gets this panel as Parent, presumably to call SetActive or NewUser on
-            // it when done; the panel hides only after the view exists.
+            // The child view gets this panel as Parent, to show it again on Cancel and to hand it
+            // on to the agreement popup; the panel hides only after the view exists.
             newAccountComponent.Parent = this;
             SetActive(false);
         }
